@@ -1,0 +1,7 @@
+namespace BennuGameObjects.Data
+{
+    public enum ControlScheme
+    {
+        Default, New
+    }
+}

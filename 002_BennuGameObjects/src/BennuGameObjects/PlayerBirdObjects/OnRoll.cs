@@ -1,0 +1,4 @@
+namespace BennuGameObjects.PlayerBirdObjects
+{
+    public delegate void OnRoll(bool toTheRight);
+}

@@ -1,0 +1,4 @@
+namespace BennuGameObjects.PlayerBirdObjects
+{
+    public delegate void OnRotation(BirdTail.State state, bool clockwise, float factor);
+}

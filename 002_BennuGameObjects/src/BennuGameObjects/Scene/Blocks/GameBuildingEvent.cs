@@ -1,0 +1,4 @@
+namespace BennuGameObjects.Scene.Blocks
+{
+    public delegate void GameBuildingEvent(GameBuildingEventArgs args);
+}

@@ -1,0 +1,11 @@
+namespace BennuGameObjects.Scene.Bosses
+{
+    public interface Boss
+    {
+        int Health
+        {
+            get;
+            set;
+        }
+    }
+}

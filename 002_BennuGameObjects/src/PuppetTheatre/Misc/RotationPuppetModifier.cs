@@ -1,0 +1,77 @@
+using FarseerGames.FarseerXNAGame.Scene;
+using Microsoft.Xna.Framework;
+using FarseerGames.FarseerXNAGame;
+
+namespace BennuGameObjects.PuppetTheatre.Modifiers
+{
+    /// <summary>
+    /// Class that represents a rotation puppet modifier.
+    /// </summary>
+    public class RotationPuppetModifier : PuppetModifier
+    {
+        private float centerOrientation;
+        private float maxRotation;
+        private float minRotation;
+        private float speed;
+        private bool rotatingToMax;
+
+        /// <summary>
+        /// Creates a new instance of the class 'RotationPuppetModifier'.
+        /// </summary>
+        /// <param name="newMaxRotation">The maximum rotation</param>
+        /// <param name="newMinRotation">The minimum rotation</param>
+        /// <param name="newSpeed">The speed</param>
+        /// <param name="newRotatingToMax">The rotating side at the beginning of the rotation</param>
+        public RotationPuppetModifier(float newMaxRotation, float newMinRotation, float newSpeed, bool newRotatingToMax) : this(0, newMaxRotation, newMinRotation, newSpeed, newRotatingToMax)
+        {
+        }
+
+        /// <summary>
+        /// Creates a new instance of the class 'RotationPuppetModifier'.
+        /// </summary>
+        /// <param name="newCenterOrientation">The center orientation</param>
+        /// <param name="newMaxRotation">The maximum rotation</param>
+        /// <param name="newMinRotation">The minimum rotation</param>
+        /// <param name="newSpeed">The speed</param>
+        /// <param name="newRotatingToMax">The rotating side at the beginning of the rotation</param>
+        public RotationPuppetModifier(float newCenterOrientation, float newMaxRotation, float newMinRotation, float newSpeed, bool newRotatingToMax)
+        {
+            centerOrientation = MathHelper.ToRadians(newCenterOrientation);
+            maxRotation = MathHelper.ToRadians(newMaxRotation);
+            minRotation = MathHelper.ToRadians(newMinRotation);
+            speed = newSpeed;
+            rotatingToMax = newRotatingToMax;
+        }
+
+        /// <summary>
+        /// Update logic of the rotation puppet modifier.
+        /// </summary>
+        /// <param name="puppetSceneObject">The puppet that will be modified</param>
+        /// <param name="gameTime">The game time</param>
+        public override void Update(PuppetSceneObject puppetSceneObject, GameTime gameTime)
+        {
+            if (rotatingToMax)
+            {
+                if (puppetSceneObject.Rotation - centerOrientation > maxRotation)
+                {
+                    rotatingToMax = false;
+                }
+                else
+                {
+                    puppetSceneObject.Rotate(speed);
+                }
+            }
+            else
+            {
+                if (puppetSceneObject.Rotation - centerOrientation < minRotation)
+                {
+                    rotatingToMax = true;
+                }
+                else
+                {
+                    puppetSceneObject.Rotate(-speed);
+                }
+            }
+        }
+    }
+}
