@@ -18,7 +18,7 @@ namespace BennuGame
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(ex.ToString());
+                Console.Error.WriteLine(ex);
 
                 using (DebugGame game = new DebugGame(ex))
                 {

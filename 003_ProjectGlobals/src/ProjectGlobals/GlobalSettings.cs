@@ -168,6 +168,14 @@ namespace ProjectGlobals
         NoSelection,
         DoNotSave,
         CouldNotLoad,
-        Selected
+        Selected,
+        Saved,
+        Attempting,
+        Declined,
+        Waiting,
+        NotFound,
+        LoadingDataIO_Error,
+        CantAccess,
+        BeingAccessed
     }
 }
