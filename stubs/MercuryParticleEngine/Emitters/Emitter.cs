@@ -86,23 +86,27 @@ namespace MercuryParticleEngine.Emitters
             foreach (Modifier modifier in modifiers)
                 modifier.UpdateEmitter(totalTime, elapsedTime, this);
 
+            Particles.RemoveAll(delegate(Particle particle)
+            {
+                particle.lived += elapsedTime;
+                return particle.lived >= particle.lifespan;
+            });
+            foreach (Particle particle in Particles)
+            {
+                particle.Position.X += (float)Math.Cos(particle.orientation) * particle.speed * elapsedTime / 1000;
+                particle.Position.Y += (float)Math.Sin(particle.orientation) * particle.speed * elapsedTime / 1000;
+            }
+
             if (triggered)
             {
                 triggered = false;
                 Emit(totalTime, elapsedTime, modifiers);
             }
 
-            Particles.RemoveAll(delegate(Particle particle)
-            {
-                particle.lived += elapsedTime;
-                return particle.lived >= particle.lifespan;
-            });
-
+            //New particles too, so that they are drawn as the modifiers have them
             foreach (Particle particle in Particles)
             {
                 particle.age = particle.lived / particle.lifespan;
-                particle.Position.X += (float)Math.Cos(particle.orientation) * particle.speed * elapsedTime / 1000;
-                particle.Position.Y += (float)Math.Sin(particle.orientation) * particle.speed * elapsedTime / 1000;
                 foreach (Modifier modifier in modifiers)
                     modifier.UpdateParticle(totalTime, elapsedTime, particle);
             }
