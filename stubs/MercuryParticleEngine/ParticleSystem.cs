@@ -57,7 +57,7 @@ namespace MercuryParticleEngine
         public void RemoveEmitter(Emitter emitter, bool disposeReferences)
         {
             if (emitters.Remove(emitter) && disposeReferences)
-                foreach (Modifier modifier in emitter.Modifiers.ToArray())
+                foreach (Modifier modifier in emitter.modifiers.ToArray())
                     modifier.DisposeReferences();
         }
 
@@ -124,7 +124,7 @@ namespace MercuryParticleEngine
                 Rectangle source = strip != null ? strip.GetFrame(emitter.Frame, texture.Width) : texture.Bounds;
                 Vector2 origin = new Vector2(source.Width, source.Height) / 2;
 
-                foreach (Particle particle in emitter.Particles)
+                foreach (Particle particle in emitter.particles)
                     spriteBatch.Draw(texture, particle.Position, source, new Color(new Vector4(particle.color, particle.opacity)),
                         0, origin, particle.scale, SpriteEffects.None, 0);
             }

@@ -80,7 +80,7 @@ namespace Bennu.Tests
             for (int i = 0; i < 6; i++)
                 Step(system, 50);
 
-            Particle particle = emitter.Particles[0];
+            Particle particle = emitter.particles[0];
             Assert.Equal(0.25f, particle.age, 3);
             Assert.Equal(0.75f, particle.scale, 3);
             Assert.Equal(1, particle.opacity, 3);
@@ -102,13 +102,13 @@ namespace Bennu.Tests
             system.AddEmitter(emitter);
 
             Step(system, 999);
-            Assert.Empty(emitter.Particles);
+            Assert.Empty(emitter.particles);
             Step(system, 1);
-            Assert.Equal(3, emitter.Particles.Count);
+            Assert.Equal(3, emitter.particles.Count);
             Step(system, 99);
-            Assert.Equal(3, emitter.Particles.Count);
+            Assert.Equal(3, emitter.particles.Count);
             Step(system, 1);
-            Assert.Empty(emitter.Particles);
+            Assert.Empty(emitter.particles);
         }
     }
 }

@@ -16,8 +16,8 @@ namespace MercuryParticleEngine.Emitters
 
         private uint budget;
         private bool triggered;
-        internal readonly List<Modifier> Modifiers = new List<Modifier>();
-        internal readonly List<Particle> Particles = new List<Particle>();
+        internal readonly List<Modifier> modifiers = new List<Modifier>();
+        internal readonly List<Particle> particles = new List<Particle>();
 
         #endregion
 
@@ -64,12 +64,12 @@ namespace MercuryParticleEngine.Emitters
         public void ApplyModifier(Modifier modifier)
         {
             if (modifier != null)
-                Modifiers.Add(modifier);
+                modifiers.Add(modifier);
         }
 
         public void RemoveModifier(Modifier modifier)
         {
-            Modifiers.Remove(modifier);
+            modifiers.Remove(modifier);
         }
 
         /// <summary>Releases DischargeQuantity particles at the next update.</summary>
@@ -80,18 +80,18 @@ namespace MercuryParticleEngine.Emitters
 
         internal void Update(float totalTime, float elapsedTime)
         {
-            Modifier[] modifiers = Modifiers.ToArray();
+            Modifier[] current = modifiers.ToArray();
 
             //Modifiers place the emitter (and may trigger it) before it releases
-            foreach (Modifier modifier in modifiers)
+            foreach (Modifier modifier in current)
                 modifier.UpdateEmitter(totalTime, elapsedTime, this);
 
-            Particles.RemoveAll(delegate(Particle particle)
+            particles.RemoveAll(delegate(Particle particle)
             {
                 particle.lived += elapsedTime;
                 return particle.lived >= particle.lifespan;
             });
-            foreach (Particle particle in Particles)
+            foreach (Particle particle in particles)
             {
                 particle.Position.X += (float)Math.Cos(particle.orientation) * particle.speed * elapsedTime / 1000;
                 particle.Position.Y += (float)Math.Sin(particle.orientation) * particle.speed * elapsedTime / 1000;
@@ -100,22 +100,22 @@ namespace MercuryParticleEngine.Emitters
             if (triggered)
             {
                 triggered = false;
-                Emit(totalTime, elapsedTime, modifiers);
+                Emit(totalTime, elapsedTime, current);
             }
 
             //New particles too, so that they are drawn as the modifiers have them
-            foreach (Particle particle in Particles)
+            foreach (Particle particle in particles)
             {
                 particle.age = particle.lived / particle.lifespan;
-                foreach (Modifier modifier in modifiers)
+                foreach (Modifier modifier in current)
                     modifier.UpdateParticle(totalTime, elapsedTime, particle);
             }
         }
 
-        internal virtual void Emit(float totalTime, float elapsedTime, Modifier[] modifiers)
+        internal virtual void Emit(float totalTime, float elapsedTime, Modifier[] current)
         {
             for (uint i = 0; i < DischargeQuantity; i++)
-                Spawn(Position, totalTime, elapsedTime, modifiers);
+                Spawn(Position, totalTime, elapsedTime, current);
         }
 
         /// <summary>Where a new particle starts, relative to the emitter, and which way it moves.</summary>
@@ -125,9 +125,9 @@ namespace MercuryParticleEngine.Emitters
             orientation = RandomFloat(0, MathHelper.TwoPi);
         }
 
-        internal void Spawn(Vector2 origin, float totalTime, float elapsedTime, Modifier[] modifiers)
+        internal void Spawn(Vector2 origin, float totalTime, float elapsedTime, Modifier[] current)
         {
-            if (Particles.Count >= budget)
+            if (particles.Count >= budget)
                 return;
 
             Vector2 offset;
@@ -139,9 +139,9 @@ namespace MercuryParticleEngine.Emitters
             particle.color = ParticleColor.ToVector3();
             particle.opacity = ParticleOpacity * ParticleColor.A / 255f;
             particle.lifespan = ParticleLifespan;
-            Particles.Add(particle);
+            particles.Add(particle);
 
-            foreach (Modifier modifier in modifiers)
+            foreach (Modifier modifier in current)
                 modifier.ParticleSpawned(totalTime, elapsedTime, particle);
         }
 

@@ -27,11 +27,11 @@ namespace MercuryParticleEngine.Emitters
         }
 
         /// <summary>Releases DischargeQuantity particles at every object.</summary>
-        internal override void Emit(float totalTime, float elapsedTime, Modifier[] modifiers)
+        internal override void Emit(float totalTime, float elapsedTime, Modifier[] current)
         {
             foreach (MultiEmitterObject emitterObject in emitterObjects.ToArray())
                 for (uint i = 0; i < DischargeQuantity; i++)
-                    Spawn(emitterObject.EmitterPosition + Position, totalTime, elapsedTime, modifiers);
+                    Spawn(emitterObject.EmitterPosition + Position, totalTime, elapsedTime, current);
         }
     }
 }
