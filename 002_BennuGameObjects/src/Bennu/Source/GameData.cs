@@ -114,26 +114,26 @@ namespace BennuGameObjects.Data
                 {
                     StorageContainer container = ProjectGlobals.GlobalSettings.Instance.StorageDevice.OpenContainer("Bennu");
 
-                    if (File.Exists(container.Path + "\\Content\\Data\\Game.xml"))
+                    if (File.Exists(container.Path + "/Content/Data/Game.xml"))
                     {
-                        LoadFromFile(container.Path + "\\Content\\Data\\Game.xml");
+                        LoadFromFile(container.Path + "/Content/Data/Game.xml");
                     }
                     else
                     {
-                        LoadFromFile("Content\\Data\\Game.xml");
+                        LoadFromFile("Content/Data/Game.xml");
                     }
 
                     container.Dispose();
                 }
                 catch (Exception)
                 {
-                    LoadFromFile("Content\\Data\\Game.xml");
+                    LoadFromFile("Content/Data/Game.xml");
                     ProjectGlobals.GlobalSettings.Instance.StorageDeviceState = ProjectGlobals.StorageDeviceState.CantAccess;
                 }
             }
             else
             {
-                LoadFromFile("Content\\Data\\Game.xml");
+                LoadFromFile("Content/Data/Game.xml");
             }
         }
 
@@ -247,7 +247,7 @@ namespace BennuGameObjects.Data
                 if (ProjectGlobals.GlobalSettings.Instance.StorageDevice != null)
                 {
                     StorageContainer container = ProjectGlobals.GlobalSettings.Instance.StorageDevice.OpenContainer("Bennu");
-                    string path = container.Path + "\\Content\\Data\\";
+                    string path = container.Path + "/Content/Data/";
 
                     if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 

@@ -129,7 +129,7 @@ namespace BennuGameObjects
             // Load Level XML matrix
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load("Content\\Data\\Levels\\" + name + ".xml");
+            doc.Load("Content/Data/Levels/" + name + ".xml");
             // The root node is the "Level" node
             XmlNode nodeLevel = doc.ChildNodes[1];
             List<SceneObject> sceneObjects;
@@ -165,7 +165,7 @@ namespace BennuGameObjects
             // Load Level XML matrix
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load("Content\\Data\\Levels\\" + (Data.GameData.GameplayMode == Data.GameplayMode.CoOp ? "Coop\\" : "") + name + ".xml");
+            doc.Load("Content/Data/Levels/" + (Data.GameData.GameplayMode == Data.GameplayMode.CoOp ? "Coop/" : "") + name + ".xml");
             // The root node is the "Level" node
             XmlNode nodeLevel = doc.ChildNodes[1];
 
@@ -177,7 +177,7 @@ namespace BennuGameObjects
                     Globals.WaitPopupManager.StartPopup(new ProjectGlobals.ProcessPopup(ProjectGlobals.ProcessPopupNames.PLEASE_WAIT, "Loading Please Wait", null), true, false, true, false);
                     doc = new XmlDocument();
                     doc.XmlResolver = null;
-                    doc.Load("Content\\Data\\Levels\\" + nodeLevel.Attributes["OnRestart"].Value + ".xml");
+                    doc.Load("Content/Data/Levels/" + nodeLevel.Attributes["OnRestart"].Value + ".xml");
                     // The root node is the "Level" node
                     nodeLevel = doc.ChildNodes[1];
                 }
@@ -309,7 +309,7 @@ namespace BennuGameObjects
             }
 
             // Save the file
-            document.Save("Content\\Data\\Levels\\" + (Data.GameData.GameplayMode == Data.GameplayMode.CoOp ? "Coop\\" : "") + name + ".xml");
+            document.Save("Content/Data/Levels/" + (Data.GameData.GameplayMode == Data.GameplayMode.CoOp ? "Coop/" : "") + name + ".xml");
             return true;
         }
     }

@@ -128,7 +128,7 @@ namespace BennuGameObjects.Scene.Blocks
             try
             {
                 System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
-                xmlDoc.Load("Content\\Data\\BlockAlphabet.xml");
+                xmlDoc.Load("Content/Data/BlockAlphabet.xml");
 
                 System.Xml.XmlNode rootNode = xmlDoc.ChildNodes[1];
                 string[] blockPositions;
