@@ -17,9 +17,10 @@ namespace FarseerGames.FarseerPhysics.Enums
     }
 }
 
-// Imported by the game's files; nothing the game uses lives in them.
-namespace FarseerGames.FarseerPhysics.Factories { }
-namespace FarseerGames.FarseerPhysics.Controllers { }
-namespace FarseerGames.FarseerPhysics.Mathematics { }
-namespace FarseerGames.FarseerPhysics.Interfaces.Dynamics { }
-namespace FarseerGames.FarseerPhysics.Dynamics.Joints { }
+// Imported by the game's files, which use nothing from them. A namespace exists in an assembly
+// only through a type, so each holds an empty internal one.
+namespace FarseerGames.FarseerPhysics.Factories { internal static class NamespaceMarker { } }
+namespace FarseerGames.FarseerPhysics.Controllers { internal static class NamespaceMarker { } }
+namespace FarseerGames.FarseerPhysics.Mathematics { internal static class NamespaceMarker { } }
+namespace FarseerGames.FarseerPhysics.Interfaces.Dynamics { internal static class NamespaceMarker { } }
+namespace FarseerGames.FarseerPhysics.Dynamics.Joints { internal static class NamespaceMarker { } }
