@@ -36,7 +36,7 @@ namespace FarseerGames.FarseerPhysics.Collisions
             CollisionResponseEnabled = true;
             CollisionCategories = CollisionCategories.All;
             CollidesWith = CollisionCategories.All;
-            RestitutionCoefficient = 0.2f;
+            RestitutionCoefficient = 0;
             FrictionCoefficient = 0.2f;
 
             body.Geometries.Add(this);

@@ -45,10 +45,13 @@ namespace FarseerGames.FarseerPhysics.Dynamics
     /// <summary>Pins two bodies together at an anchor point, around which they may turn.</summary>
     public class RevoluteJoint : Joint
     {
+        // Softness is measured at this step length, so that sub-steps do not stiffen a soft joint.
+        private const float SoftnessStep = 1 / 60f;
+
         private Vector2 localAnchor1, localAnchor2;
         private Vector2 r1, r2, bias, accumulatedImpulse;
         private Matrix effectiveMass;
-        private float error;
+        private float error, softness, lastDt;
 
         public RevoluteJoint()
         {
@@ -81,6 +84,8 @@ namespace FarseerGames.FarseerPhysics.Dynamics
                 return;
             localAnchor1 = Body1.GetLocalPosition(Anchor);
             localAnchor2 = Body2.GetLocalPosition(Anchor);
+            accumulatedImpulse = Vector2.Zero;
+            lastDt = 0;
         }
 
         internal override void PreStep(float dt)
@@ -92,9 +97,10 @@ namespace FarseerGames.FarseerPhysics.Dynamics
 
             float im1 = Body1.InverseMass, im2 = Body2.InverseMass;
             float ii1 = Body1.InverseMomentOfInertia, ii2 = Body2.InverseMomentOfInertia;
-            float k11 = im1 + im2 + ii1 * r1.Y * r1.Y + ii2 * r2.Y * r2.Y + Softness;
+            softness = Softness * (SoftnessStep / dt) * (SoftnessStep / dt);
+            float k11 = im1 + im2 + ii1 * r1.Y * r1.Y + ii2 * r2.Y * r2.Y + softness;
             float k12 = -ii1 * r1.X * r1.Y - ii2 * r2.X * r2.Y;
-            float k22 = im1 + im2 + ii1 * r1.X * r1.X + ii2 * r2.X * r2.X + Softness;
+            float k22 = im1 + im2 + ii1 * r1.X * r1.X + ii2 * r2.X * r2.X + softness;
             float det = k11 * k22 - k12 * k12;
             det = det == 0 ? 0 : 1 / det;
             effectiveMass = Matrix.Identity;
@@ -105,7 +111,13 @@ namespace FarseerGames.FarseerPhysics.Dynamics
             Vector2 difference = Body2.Position + r2 - Body1.Position - r1;
             error = difference.Length();
             bias = -BiasFactor / dt * difference;
-            accumulatedImpulse = Vector2.Zero;
+
+            // Start from the last step's impulse, so that a chain holds its load without sagging.
+            if (lastDt > 0)
+                accumulatedImpulse *= dt / lastDt;
+            lastDt = dt;
+            Body1.ApplyImpulse(-accumulatedImpulse, r1);
+            Body2.ApplyImpulse(accumulatedImpulse, r2);
         }
 
         internal override void Solve()
@@ -113,7 +125,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics
             if (!IsActive(Body1, Body2))
                 return;
             Vector2 velocity = Body2.GetVelocityAt(r2) - Body1.GetVelocityAt(r1);
-            Vector2 impulse = Vector2.Transform(bias - velocity - Softness * accumulatedImpulse, effectiveMass);
+            Vector2 impulse = Vector2.Transform(bias - velocity - softness * accumulatedImpulse, effectiveMass);
             Body1.ApplyImpulse(-impulse, r1);
             Body2.ApplyImpulse(impulse, r2);
             accumulatedImpulse += impulse;
@@ -133,6 +145,7 @@ namespace FarseerGames.FarseerPhysics.Dynamics
 
         private Body body1, body2;
         private float effectiveMass, bias, accumulatedImpulse;
+        // 1 below the lower limit, -1 above the upper one, 2 when the limits are one angle, 0 within.
         private int side;
 
         public AngleLimitJoint(Body body1, Body body2, float lowerLimit, float upperLimit)
