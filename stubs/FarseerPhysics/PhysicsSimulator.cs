@@ -18,6 +18,8 @@ namespace FarseerGames.FarseerPhysics
         private const int MaxSubSteps = 16;
         // Slower approaches do not bounce, so that resting bodies stay at rest.
         private const float RestitutionThreshold = 30;
+        // Resting bodies are left this deep in each other at least, so that their contacts persist.
+        private const float MinRestingDepth = 0.5f;
         #endregion
 
         #region Fields
@@ -31,6 +33,9 @@ namespace FarseerGames.FarseerPhysics
         private List<ContactConstraint> constraints = new List<ContactConstraint>();
         // Whether each touching pair answered its collision callbacks with a response, this update.
         private Dictionary<(Geom, Geom), bool> responses = new Dictionary<(Geom, Geom), bool>();
+        // The last step's impulse (normal, friction) of each contact, to start the next step from.
+        private Dictionary<(Geom, Geom, int), Vector2> lastImpulses = new Dictionary<(Geom, Geom, int), Vector2>();
+        private float lastDt;
         #endregion
 
         public PhysicsSimulator(Vector2 gravity, int sceneWidth, int sceneHeight)
@@ -178,10 +183,15 @@ namespace FarseerGames.FarseerPhysics
             for (int i = 0; i < Iterations; i++)
             {
                 foreach (ContactConstraint constraint in constraints)
-                    constraint.Solve(BiasFactor / dt, AllowedPenetration);
+                    constraint.Solve(BiasFactor / dt, Math.Max(AllowedPenetration, MinRestingDepth));
                 foreach (Joint joint in joints)
                     joint.Solve();
             }
+
+            lastImpulses.Clear();
+            foreach (ContactConstraint constraint in constraints)
+                lastImpulses[constraint.Key] = constraint.Impulse;
+            lastDt = dt;
 
             foreach (Body body in bodies)
                 body.IntegratePosition(dt);
@@ -197,12 +207,19 @@ namespace FarseerGames.FarseerPhysics
         private void FindContacts(float dt)
         {
             constraints.Clear();
+            // Sweep along x: only geometries whose extents overlap there are tested further.
             Geom[] geoms = geomList.ToArray();
+            Array.Sort(geoms, (a, b) => a.min.X.CompareTo(b.min.X));
             for (int i = 0; i < geoms.Length; i++)
             {
-                for (int j = i + 1; j < geoms.Length; j++)
+                for (int j = i + 1; j < geoms.Length && geoms[j].min.X <= geoms[i].max.X; j++)
                 {
                     Geom geom1 = geoms[i], geom2 = geoms[j];
+                    if (geom1.id > geom2.id)
+                    {
+                        geom1 = geoms[j];
+                        geom2 = geoms[i];
+                    }
                     if (!CanCollide(geom1, geom2) || !geom1.BoundsOverlap(geom2))
                         continue;
 
@@ -217,7 +234,12 @@ namespace FarseerGames.FarseerPhysics
                         geom1.simulator == this && geom2.simulator == this)
                     {
                         foreach (Contact contact in contacts)
-                            constraints.Add(new ContactConstraint(geom1, geom2, contact));
+                        {
+                            Vector2 impulse;
+                            if (lastImpulses.TryGetValue((geom1, geom2, contact.Id), out impulse))
+                                impulse *= dt / lastDt;
+                            constraints.Add(new ContactConstraint(geom1, geom2, contact, impulse));
+                        }
                     }
                 }
             }
@@ -259,13 +281,15 @@ namespace FarseerGames.FarseerPhysics
         /// </summary>
         private class ContactConstraint
         {
+            public readonly (Geom, Geom, int) Key;
             private Body body1, body2;
             private Vector2 r1, r2, normal, tangent;
             private float depth, friction, targetVelocity, massNormal, massTangent;
             private float normalImpulse, tangentImpulse, pushImpulse;
 
-            public ContactConstraint(Geom geom1, Geom geom2, Contact contact)
+            public ContactConstraint(Geom geom1, Geom geom2, Contact contact, Vector2 startImpulse)
             {
+                Key = (geom1, geom2, contact.Id);
                 body1 = geom1.Body;
                 body2 = geom2.Body;
                 normal = contact.Normal;
@@ -280,6 +304,15 @@ namespace FarseerGames.FarseerPhysics
                 float approach = Vector2.Dot(body2.GetVelocityAt(r2) - body1.GetVelocityAt(r1), normal);
                 float restitution = (geom1.RestitutionCoefficient + geom2.RestitutionCoefficient) / 2;
                 targetVelocity = approach < -RestitutionThreshold ? -restitution * approach : 0;
+
+                normalImpulse = startImpulse.X;
+                tangentImpulse = MathHelper.Clamp(startImpulse.Y, -friction * normalImpulse, friction * normalImpulse);
+                Apply(normalImpulse * normal + tangentImpulse * tangent);
+            }
+
+            public Vector2 Impulse
+            {
+                get { return new Vector2(normalImpulse, tangentImpulse); }
             }
 
             private float EffectiveMass(Vector2 direction)

@@ -13,6 +13,8 @@ namespace FarseerGames.FarseerPhysics.Collisions
         public Vector2 Normal;
         /// <summary>Negative: how deep the vertex lies inside.</summary>
         public float Separation;
+        // Which vertex made it: i for geometry1's vertex i, -1 - i for geometry2's.
+        internal int Id;
     }
 
     /// <summary>The nearest point of an outline, in the geometry's local coordinates.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for Farseer Physics: a polygon that follows its body and collides with other polygons.
 using System;
+using System.Threading;
 using Microsoft.Xna.Framework;
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Enums;
@@ -22,6 +23,10 @@ namespace FarseerGames.FarseerPhysics.Collisions
         // +1 when the vertices run clockwise on screen (y down), -1 otherwise.
         private float winding;
 
+        private static int lastId;
+
+        // Orders the geometries of a pair the same way every step.
+        internal readonly int id = Interlocked.Increment(ref lastId);
         internal Vector2 min, max;
         internal PhysicsSimulator simulator;
         #endregion
@@ -109,24 +114,66 @@ namespace FarseerGames.FarseerPhysics.Collisions
             return min.X <= other.max.X && other.min.X <= max.X && min.Y <= other.max.Y && other.min.Y <= max.Y;
         }
 
-        /// <summary>Adds a contact for each vertex of this geometry that lies inside the other one.</summary>
+        /// <summary>
+        /// Adds a contact for each vertex of this geometry that lies inside the other one. Its surface is
+        /// the edge of the other through which the vertex came in, seen from this body's centre (so that a
+        /// corner resting exactly on a corner is held up, and a thin body is not passed through),
+        /// else the nearest edge.
+        /// </summary>
         internal void FindContacts(Geom other, bool reversed, ContactList contacts)
         {
+            Vector2[] surface = other.worldVertices;
             for (int i = 0; i < worldVertices.Length; i++)
             {
                 Vector2 vertex = worldVertices[i];
                 if (!other.ContainsWorldPoint(vertex))
                     continue;
-                int edge;
-                Vector2 nearest;
+                int edge = EntryEdge(surface, other.winding, body.Position, vertex);
+                Vector2 outward;
                 Contact contact = new Contact();
+                if (edge >= 0)
+                {
+                    outward = VertexHelper.GetEdgeNormal(surface, edge, other.winding);
+                    contact.Separation = Vector2.Dot(vertex - surface[edge], outward);
+                }
+                else
+                {
+                    contact.Separation = -NearestEdge(surface, vertex, out edge, out outward);
+                    outward = VertexHelper.GetEdgeNormal(surface, edge, other.winding);
+                }
                 contact.Position = vertex;
-                contact.Separation = -NearestEdge(other.worldVertices, vertex, out edge, out nearest);
+                contact.Id = reversed ? -1 - i : i;
                 // The normal points from geometry1 towards geometry2.
-                Vector2 outward = VertexHelper.GetEdgeNormal(other.worldVertices, edge, other.winding);
                 contact.Normal = reversed ? outward : -outward;
                 contacts.Add(contact);
             }
+        }
+
+        /// <summary>The last edge the line from start to end enters the polygon through, or -1.</summary>
+        private static int EntryEdge(Vector2[] vertices, float winding, Vector2 start, Vector2 end)
+        {
+            Vector2 direction = end - start;
+            float last = -1;
+            int entry = -1;
+            for (int i = 0; i < vertices.Length; i++)
+            {
+                Vector2 a = vertices[i], edge = vertices[(i + 1) % vertices.Length] - a;
+                float denominator = Cross(direction, edge);
+                if (Vector2.Dot(direction, VertexHelper.GetEdgeNormal(vertices, i, winding)) >= 0 || denominator == 0)
+                    continue;
+                float t = Cross(a - start, edge) / denominator, u = Cross(a - start, direction) / denominator;
+                if (t >= 0 && t <= 1 && u >= 0 && u <= 1 && t > last)
+                {
+                    last = t;
+                    entry = i;
+                }
+            }
+            return entry;
+        }
+
+        private static float Cross(Vector2 a, Vector2 b)
+        {
+            return a.X * b.Y - a.Y * b.X;
         }
 
         /// <summary>Even-odd test, so that concave outlines work too.</summary>
