@@ -317,20 +317,10 @@ namespace FarseerGames.FarseerPhysics
 
             private float EffectiveMass(Vector2 direction)
             {
-                float cross1 = Cross(r1, direction), cross2 = Cross(r2, direction);
+                float cross1 = VertexHelper.Cross(r1, direction), cross2 = VertexHelper.Cross(r2, direction);
                 float inverse = body1.InverseMass + body2.InverseMass +
                     body1.InverseMomentOfInertia * cross1 * cross1 + body2.InverseMomentOfInertia * cross2 * cross2;
                 return inverse == 0 ? 0 : 1 / inverse;
-            }
-
-            private static float Cross(Vector2 a, Vector2 b)
-            {
-                return a.X * b.Y - a.Y * b.X;
-            }
-
-            private static Vector2 Cross(float w, Vector2 r)
-            {
-                return new Vector2(-w * r.Y, w * r.X);
             }
 
             public void Solve(float pushRate, float allowedPenetration)
@@ -346,8 +336,7 @@ namespace FarseerGames.FarseerPhysics
                 Apply((total - tangentImpulse) * tangent);
                 tangentImpulse = total;
 
-                Vector2 pushVelocity = body2.biasVelocity + Cross(body2.biasAngularVelocity, r2) -
-                    body1.biasVelocity - Cross(body1.biasAngularVelocity, r1);
+                Vector2 pushVelocity = body2.GetBiasVelocityAt(r2) - body1.GetBiasVelocityAt(r1);
                 float wanted = pushRate * Math.Max(depth - allowedPenetration, 0);
                 total = Math.Max(pushImpulse + massNormal * (wanted - Vector2.Dot(pushVelocity, normal)), 0);
                 body1.ApplyBiasImpulse(-(total - pushImpulse) * normal, r1);

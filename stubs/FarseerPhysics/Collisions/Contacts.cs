@@ -62,11 +62,13 @@ namespace FarseerGames.FarseerPhysics.Collisions
         {
             float area = 0;
             for (int i = 0; i < vertices.Length; i++)
-            {
-                Vector2 a = vertices[i], b = vertices[(i + 1) % vertices.Length];
-                area += a.X * b.Y - b.X * a.Y;
-            }
+                area += Cross(vertices[i], vertices[(i + 1) % vertices.Length]);
             return area / 2;
+        }
+
+        internal static float Cross(Vector2 a, Vector2 b)
+        {
+            return a.X * b.Y - a.Y * b.X;
         }
     }
 

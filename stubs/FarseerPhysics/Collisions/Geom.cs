@@ -158,10 +158,10 @@ namespace FarseerGames.FarseerPhysics.Collisions
             for (int i = 0; i < vertices.Length; i++)
             {
                 Vector2 a = vertices[i], edge = vertices[(i + 1) % vertices.Length] - a;
-                float denominator = Cross(direction, edge);
+                float denominator = VertexHelper.Cross(direction, edge);
                 if (Vector2.Dot(direction, VertexHelper.GetEdgeNormal(vertices, i, winding)) >= 0 || denominator == 0)
                     continue;
-                float t = Cross(a - start, edge) / denominator, u = Cross(a - start, direction) / denominator;
+                float t = VertexHelper.Cross(a - start, edge) / denominator, u = VertexHelper.Cross(a - start, direction) / denominator;
                 if (t >= 0 && t <= 1 && u >= 0 && u <= 1 && t > last)
                 {
                     last = t;
@@ -169,11 +169,6 @@ namespace FarseerGames.FarseerPhysics.Collisions
                 }
             }
             return entry;
-        }
-
-        private static float Cross(Vector2 a, Vector2 b)
-        {
-            return a.X * b.Y - a.Y * b.X;
         }
 
         /// <summary>Even-odd test, so that concave outlines work too.</summary>

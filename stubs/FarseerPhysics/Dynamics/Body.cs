@@ -21,8 +21,8 @@ namespace FarseerGames.FarseerPhysics.Dynamics
         internal Vector2 force;
         internal float torque;
         // Pseudo velocities that push penetrating bodies apart without adding energy.
-        internal Vector2 biasVelocity;
-        internal float biasAngularVelocity;
+        private Vector2 biasVelocity;
+        private float biasAngularVelocity;
         internal PhysicsSimulator simulator;
         #endregion
 
@@ -127,6 +127,11 @@ namespace FarseerGames.FarseerPhysics.Dynamics
         internal Vector2 GetVelocityAt(Vector2 r)
         {
             return LinearVelocity + new Vector2(-AngularVelocity * r.Y, AngularVelocity * r.X);
+        }
+
+        internal Vector2 GetBiasVelocityAt(Vector2 r)
+        {
+            return biasVelocity + new Vector2(-biasAngularVelocity * r.Y, biasAngularVelocity * r.X);
         }
 
         internal void ApplyImpulse(Vector2 impulse, Vector2 r)
