@@ -116,6 +116,27 @@ namespace Bennu.Tests
         }
 
         [Fact]
+        public void PointQueriesFindAGeometryAndTheNearestPointOfItsOutline()
+        {
+            PhysicsSimulator simulator = NewSimulator();
+            Body box = AddBox(simulator, 40, 20, new Vector2(400, 100), true);
+            box.Rotation = MathHelper.PiOver2;
+            box.Geometries[0].CollisionEnabled = false;
+
+            Vector2 outside = new Vector2(415, 100), inside = new Vector2(403, 92), local;
+            Assert.Null(simulator.Collide(ref outside));
+            Geom geom = simulator.Collide(ref inside);
+            Assert.Same(box, geom.Body);
+
+            Feature feature;
+            geom.TransformToLocalCoordinates(ref inside, out local);
+            Assert.True(geom.Intersect(ref local, out feature));
+            Vector2 surface = box.Position + Vector2.Transform(feature.Position, Matrix.CreateRotationZ(box.Rotation));
+            Assert.Equal(410, surface.X, 3);
+            Assert.Equal(92, surface.Y, 3);
+        }
+
+        [Fact]
         public void RotationWrapsIntoOneTurnWhileTotalRotationCountsOn()
         {
             PhysicsSimulator simulator = NewSimulator();
