@@ -49,7 +49,7 @@ namespace FarseerGames.FarseerPhysics
         }
 
         #region Properties
-        /// <summary>Penetration in pixels that is left alone.</summary>
+        /// <summary>Penetration in pixels that is left alone (never less than half a pixel, so that resting contacts persist).</summary>
         public float AllowedPenetration { get; set; }
         /// <summary>The share of a penetration that is pushed out in one step.</summary>
         public float BiasFactor { get; set; }

@@ -8,8 +8,6 @@ namespace FarseerGames.FarseerPhysics.Dynamics
 {
     public class Body
     {
-        private const float TwoPi = MathHelper.TwoPi;
-
         #region Fields
         private Vector2 position;
         private float rotation;
@@ -182,11 +180,11 @@ namespace FarseerGames.FarseerPhysics.Dynamics
 
         private static float Wrap(float angle)
         {
-            if (angle > TwoPi || angle <= 0)
+            if (angle > MathHelper.TwoPi || angle <= 0)
             {
-                angle %= TwoPi;
+                angle %= MathHelper.TwoPi;
                 if (angle <= 0)
-                    angle += TwoPi;
+                    angle += MathHelper.TwoPi;
             }
             return angle;
         }
