@@ -43,7 +43,7 @@ namespace BennuGameObjects.Scene
         {
             Position = newPosition;
             this.timeout = newTimeout;
-            screenLayer = ScreenLayer.TwelfthLayer;
+            screenLayer = ScreenLayer.Top;
             isFixed = true;
 
             eclipseParticleFX = new BennuGameObjects.PlayerBirdObjects.EclipseParticleFX(sceneManager.GuiParticleSystem, this);
@@ -76,7 +76,7 @@ namespace BennuGameObjects.Scene
             }
 
             //Back Texture
-            if (currentScreenLayer == ScreenLayer.TenthLayer)
+            if (currentScreenLayer == ScreenLayer.Front)
             {
                 Color backColor;
                 float currentLength = (finalMoonPosition - moonPosition).Length();

@@ -26,7 +26,7 @@ namespace BennuGameObjects.Bonus
 		public float Height { get { return this.height; } }
 
 		public ColorSnakeBlock(SceneManager newSceneManager, Vector2 newPosition, float newWidth, float newHeight, GameColor newColor) :
-			base(newSceneManager, "Content\\Textures\\blueSnake", ScreenLayer.Fourth)
+			base(newSceneManager, "Content\\Textures\\blueSnake", ScreenLayer.Middle)
 		{
 			this.contactNormal = Vector2.Zero;
 			this.width = newWidth;

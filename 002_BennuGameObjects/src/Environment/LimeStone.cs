@@ -54,7 +54,7 @@ namespace BennuGameObjects.Scene
         /// <param name="newTypeName">The type name</param>
         /// <param name="newTypeIndex">The type index</param>
         public LimeStone(SceneManager newSceneManager, string newTypeName, int newTypeIndex)
-            : base(newSceneManager, "Content\\Textures\\Obstacles" + Path.DirectorySeparatorChar + newTypeName + newTypeIndex, ScreenLayer.Third)
+            : base(newSceneManager, "Content\\Textures\\Obstacles" + Path.DirectorySeparatorChar + newTypeName + newTypeIndex, ScreenLayer.Middle)
         {
             typeName = newTypeName;
             typeIndex = newTypeIndex;

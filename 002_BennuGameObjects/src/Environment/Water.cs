@@ -156,7 +156,7 @@ namespace BennuGameObjects.Scene
         {
             switch (currentScreenLayer)
             {
-                case ScreenLayer.First:
+                case ScreenLayer.Middle:
                     for (int i = 0; i < 2 && i < layerCount; i++)
                     {
                         for (int j = 0; j < width; j++)
@@ -165,7 +165,7 @@ namespace BennuGameObjects.Scene
                         }
                     }
                     break;
-                case ScreenLayer.Third:
+                case ScreenLayer.Front:
                     for (int i = 2; i < layerCount; i++)
                     {
                         for (int j = 0; j < width; j++)

@@ -123,20 +123,20 @@ namespace BennuGameObjects.GUI
 		public LevelResultFrame(SceneManager newSceneManager)
 			: base(newSceneManager, new Vector2(150, 10), SIZE_X, SIZE_Y, 0.0f, 0.0f)
 		{
-			this.screenLayer = ScreenLayer.Screen;
+			this.screenLayer = ScreenLayer.Overlay;
 
 			this.initialSetPos = this.Position + new Vector2(22, 92);
 			this.initialIsisPos = this.Position + new Vector2(22, 82);
 
 			this.setPuppetFactory = new SetPuppetFactory();
 			this.setPuppet = setPuppetFactory.CreatePuppet(sceneManager);
-			this.setPuppetFactory.SetTextureProperties(this.setPuppet, ScreenLayer.Screen, ScreenLayer.Screen, 0.5f, true);
+			this.setPuppetFactory.SetTextureProperties(this.setPuppet, ScreenLayer.Overlay, ScreenLayer.Overlay, 0.5f, true);
 			this.setPuppet.Resize(-0.4f);
 			this.setPuppet.Position = this.initialSetPos;
 
 			this.isisPuppetFactory = new IsisPuppetFactory();
 			this.isisPuppet = this.isisPuppetFactory.CreatePuppet(sceneManager);
-			this.isisPuppetFactory.SetTextureProperties(this.isisPuppet, ScreenLayer.Screen, ScreenLayer.Screen, 0.5f, true);
+			this.isisPuppetFactory.SetTextureProperties(this.isisPuppet, ScreenLayer.Overlay, ScreenLayer.Overlay, 0.5f, true);
 			this.isisPuppet.Resize(-0.4f);
 			this.isisPuppet.Position = this.initialIsisPos;
 
@@ -270,7 +270,7 @@ namespace BennuGameObjects.GUI
 		{
 			base.Draw(spriteBatch, currentScreenLayer, gameTime);
 
-			if (currentScreenLayer == ScreenLayer.UI)
+			if (currentScreenLayer == ScreenLayer.Overlay)
 			{
 				List<CrazyLine> crazyLines;
 				if (this.playerWon)

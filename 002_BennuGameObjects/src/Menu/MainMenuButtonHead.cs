@@ -67,7 +67,7 @@ namespace BennuGameObjects.Menu
 
         public MainMenuButtonHead(SceneManager newSceneManager, Vector2 newPosition, MainButtonType newButtonType) :
             base(newSceneManager, "Content\\Textures\\MainMenu\\Button" + (int)newButtonType, 
-                 ScreenLayer.Four)
+                 ScreenLayer.Front)
         {
             buttonType = newButtonType;
             currentViewState = MainMenuSceneManager.ViewState.Top;   

@@ -33,7 +33,7 @@ namespace BennuGameObjects.Menu
 
 		public MapLocationLevelSceneObject(SceneManager newSceneManager, MapLocationSceneObject newMapLocationSceneObject,
 										   int newId, int newLevelIndex, bool newIsCompleted) :
-			base(newSceneManager, "Content\\Textures\\MainMenu\\LevelSelection\\Level" + (newLevelIndex + 1), ScreenLayer.Fourth)
+			base(newSceneManager, "Content\\Textures\\MainMenu\\LevelSelection\\Level" + (newLevelIndex + 1), ScreenLayer.Front)
 		{
 			mapLocationSceneObject = newMapLocationSceneObject;
 			id = newId;

@@ -116,7 +116,7 @@ namespace BennuGameObjects.Menu
                                                 0,
                                                 -1
                                                 );
-            helpTextFrameNormal.ScreenLayer = ScreenLayer.Layer4;
+            helpTextFrameNormal.ScreenLayer = ScreenLayer.Top;
             helpTextFrameNormal.TextColor = new Color(95, 51, 0);
             helpTextFrameNormal.IsFixed = false;
             helpTextFrameNormal.Start();
@@ -128,7 +128,7 @@ namespace BennuGameObjects.Menu
                                                 0,
                                                 -1
                                                 );
-            helpTextFrameConfirm.ScreenLayer = ScreenLayer.Layer4;
+            helpTextFrameConfirm.ScreenLayer = ScreenLayer.Top;
             helpTextFrameConfirm.TextColor = new Color(95, 51, 0);
             helpTextFrameConfirm.IsFixed = false;
             helpTextFrameConfirm.Start();

@@ -151,7 +151,7 @@ namespace BennuGameObjects.PlayerBirdObjects
         /// Creates a new instance of the class 'Hippo'.
         /// </summary>
         /// <param name="newSceneManager">The scene manager</param>
-        public Hippo(SceneManager newSceneManager, BirdHead newBirdHead) : base(newSceneManager, "Content\\Textures\\HippoBack", ScreenLayer.First)
+        public Hippo(SceneManager newSceneManager, BirdHead newBirdHead) : base(newSceneManager, "Content\\Textures\\HippoBack", ScreenLayer.Middle)
         {
             birdHead = newBirdHead;
 
@@ -227,7 +227,7 @@ namespace BennuGameObjects.PlayerBirdObjects
         {
             base.Draw(spriteBatch, currentScreenLayer, gameTime);
 
-            if (currentScreenLayer == ScreenLayer.Third)
+            if (currentScreenLayer == ScreenLayer.Front)
             {
                 spriteBatch.Draw(sceneManager.TextureCache["HippoFront"], Globals.ToIntVector(body.Position + (isFixed ? Vector2.Zero : -sceneManager.ScreenOffset)), null, tintColor, body.Rotation, textureOrigin, body.Scale, spriteEffects, 1);
             }

@@ -100,7 +100,7 @@ namespace BennuGameObjects.Menu.Options
         private void InitializeHelpTextFrame()
         {
             helpTextFrame = new GUI.TextFrame(this.sceneManager, new Vector2(100f, 1060f), new string[] { "" });
-            helpTextFrame.ScreenLayer = ScreenLayer.Tertiary;
+            helpTextFrame.ScreenLayer = ScreenLayer.Top;
             helpTextFrame.TextColor = new Color(255, 171, 118);
             helpTextFrame.IsFixed = false;
             helpTextFrame.Start();
@@ -251,7 +251,7 @@ namespace BennuGameObjects.Menu.Options
                 }
             }
 
-            if (currentScreenLayer == ScreenLayer.Primary)
+            if (currentScreenLayer == ScreenLayer.Front)
             {
                 spriteBatch.Draw(sceneManager.TextureCache["ControlTweakerBackground"], (position + (isFixed ? Vector2.Zero : -sceneManager.ScreenOffset)).ToIntVector(), null, Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, sortDepth);
             }
@@ -362,9 +362,9 @@ namespace BennuGameObjects.Menu.Options
             //0:N, 1:E...
             switch (direction)
             {
-                case Direction.North:
+                case Direction.Up:
                     return 1;
-                case Direction.East:
+                case Direction.Right:
                     return 4;
                 default:
                     return -1;

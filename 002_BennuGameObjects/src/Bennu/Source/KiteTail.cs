@@ -42,7 +42,7 @@ namespace BennuGameObjects.Bonus
 
         public override void Draw(SpriteBatch spriteBatch, ScreenLayer currentScreenLayer, GameTime gameTime)
         {
-            if (currentScreenLayer != ScreenLayer.Tertiary) return;
+            if (currentScreenLayer != ScreenLayer.Middle) return;
 
             for (int i = 0; i < bodies.Count; i++)
             {

@@ -141,7 +141,7 @@ namespace BennuGameObjects.CutSequences
 
 			isisPuppetFactory = new IsisPuppetFactory();
 			isisPuppet = isisPuppetFactory.CreatePuppet(this);
-			isisPuppetFactory.SetTextureProperties(isisPuppet, ScreenLayer.Second, ScreenLayer.Second, 0.5f, false);
+			isisPuppetFactory.SetTextureProperties(isisPuppet, ScreenLayer.Middle, ScreenLayer.Middle, 0.5f, false);
 			isisPuppet.Position = new Vector2(-180, 744);
 			isisPuppet.Resize(-0.2f);
 
@@ -149,7 +149,7 @@ namespace BennuGameObjects.CutSequences
 
 			bennuPuppetFactory = new BennuPuppetFactory();
 			bennuPuppet = bennuPuppetFactory.CreatePuppet(this);
-			bennuPuppetFactory.SetTextureProperties(bennuPuppet, ScreenLayer.Second, ScreenLayer.Second, 0.5f, false);
+			bennuPuppetFactory.SetTextureProperties(bennuPuppet, ScreenLayer.Middle, ScreenLayer.Middle, 0.5f, false);
 			bennuPuppet.Position = new Vector2(550, 900);
 			bennuPuppet.Rotate(-25);
 			bennuPuppet.Resize(-0.5f);
@@ -271,7 +271,7 @@ namespace BennuGameObjects.CutSequences
 				"EndSequenceBottom");
 			obstacle.Position = new Vector2(400, 1056);
 			obstacle.SortDepth = 0.1f;
-			obstacle.ScreenLayer = ScreenLayer.Second;
+			obstacle.ScreenLayer = ScreenLayer.Middle;
 			sceneObjects.Add(obstacle);
 
 			#endregion // Obstacles
@@ -1027,7 +1027,7 @@ namespace BennuGameObjects.CutSequences
 		{
 			soundManagerComponent.StopSong();
 			
-			SwitchGameStateTo(GameState.Menu);
+			SwitchGameStateTo(GameState.MainMenu);
 		}
 
 		public override void OnGamepadStateChange(GamePadState gamePadState, PlayerIndex playerIndex, bool stateChanged)

@@ -148,7 +148,7 @@ namespace BennuGameObjects.CutSequences
                 }
 
             }
-            SwitchGameStateTo(GameState.Running);
+            SwitchGameStateTo(GameState.TrailerIntroSequence);
         }
 
         public override void OnGamepadStateChange(GamePadState gamePadState, PlayerIndex playerIndex, Boolean stateChanged)

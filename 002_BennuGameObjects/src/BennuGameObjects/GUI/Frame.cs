@@ -648,7 +648,7 @@ namespace BennuGameObjects.GUI
         public LevelPausedFrame(SceneManager newSceneManager) :
             base(newSceneManager, new Vector2(168, 224), SIZE_X, SIZE_Y, 0, 0)
         {
-            screenLayer = ScreenLayer.TopMost;
+            screenLayer = ScreenLayer.Overlay;
             textColor = new Color(255, 224, 208);
             sortDepth = 0.02f;
         }

@@ -120,7 +120,7 @@ namespace BennuGameObjects.Menu.Options
         private void InitializeHelpTextFrame()
         {
             helpTextFrame = new TextFrame(sceneManager, new Vector2(240, 1060), new string[] { "" }, 0, -1);
-            helpTextFrame.ScreenLayer = ScreenLayer.ThreeD;
+            helpTextFrame.ScreenLayer = ScreenLayer.Top;
             helpTextFrame.TextColor = new Color(255, 171, 118);
             helpTextFrame.IsFixed = false;
             helpTextFrame.Start();
@@ -168,7 +168,7 @@ namespace BennuGameObjects.Menu.Options
                 helpTextFrame.Draw(spriteBatch, currentScreenLayer, gameTime);
             }
 
-            if (currentScreenLayer == ScreenLayer.ThreeD)
+            if (currentScreenLayer == ScreenLayer.Front)
             {
                 spriteBatch.Draw(sceneManager.TextureCache["SoundTweakerMusicIndicator"],
                     Globals.ToIntVector(musicIndicatorBody.Position + (isFixed ? Vector2.Zero : -sceneManager.ScreenOffset)), null, Color.White, musicIndicatorBody.Rotation ,
@@ -199,7 +199,7 @@ namespace BennuGameObjects.Menu.Options
                             null, Color.White, musicIndicatorBody.Rotation + MathHelper.PiOver2, Vector2.Zero, 1, SpriteEffects.None, 0);
                 }
             }
-            else if (currentScreenLayer == ScreenLayer.Background)
+            else if (currentScreenLayer == ScreenLayer.Middle)
             {
                 spriteBatch.Draw(sceneManager.TextureCache["SoundTweakerRays"],
                 Globals.ToIntVector(raysPosition + (isFixed ? Vector2.Zero : -sceneManager.ScreenOffset)), null, Color.White, 0,

@@ -235,7 +235,7 @@ namespace BennuGameObjects.Menu
                     break;
                 case MainButtonType.Options:
                     // If it's right or down it will be control #8, which is the Graphics Options
-                    if (direction == Direction.Right || direction == Direction.Top)
+                    if (direction == Direction.Right || direction == Direction.Down)
                         return 8;
                     // If it's left it will be control #4, which is the ZealousnessDifficulty
                     if (direction == Direction.Left)

@@ -61,7 +61,7 @@ namespace BennuGameObjects.Menu
 
         public override void Draw(SpriteBatch spriteBatch, ScreenLayer currentScreenLayer, GameTime gameTime)
         {
-            if (currentScreenLayer != ScreenLayer.Tails)
+            if (currentScreenLayer != ScreenLayer.Front)
                 return;
 
             if (bodies != null)

@@ -83,7 +83,7 @@ namespace BennuGameObjects.Menu
 
         public override void Draw(SpriteBatch spriteBatch, ScreenLayer currentScreenLayer, GameTime gameTime)
         {
-            if (playerlocationObjects != null && currentScreenLayer == ScreenLayer.Two)
+            if (playerlocationObjects != null && currentScreenLayer == ScreenLayer.Front)
             {
                 foreach (MapLocationSceneObject e in playerlocationObjects)
                 {

@@ -23,12 +23,12 @@ namespace BennuGameObjects.Menu.Options
         {
             Vector2 newPosition = (this.Position + (isFixed ? Vector2.Zero : -sceneManager.ScreenOffset)).ToIntVector() - new Vector2(50, -10);
 
-            if (currentScreenLayer == ScreenLayer.Level4)
+            if (currentScreenLayer == ScreenLayer.Front)
             {
                 spriteBatch.Draw(sceneManager.TextureCache["ControlTweakerGizmo2"], newPosition, null, Color.White, 0, new Vector2(7, 59), 1, SpriteEffects.None, this.sortDepth);
             }
 
-            if (currentScreenLayer == ScreenLayer.Level8)
+            if (currentScreenLayer == ScreenLayer.Top)
             {
                 if (this.Hovering)
                 {

@@ -140,7 +140,7 @@ namespace BennuGameObjects.PlayerBirdObjects
         #region Main Methods
 
         public BirdHead(SceneManager newSceneManager, Vector2 newPosition, ColorSwitchMode newColorSwitchMode, GameColor newGameColor, int newIndex)
-            : base(newSceneManager, "Content\\Textures\\BirdHead" + newIndex, ScreenLayer.Layer3)
+            : base(newSceneManager, "Content\\Textures\\BirdHead" + newIndex, ScreenLayer.Middle)
         {
             filterTexture = Globals.ContentManager.Load<Texture2D>("Content\\Textures\\BirdHeadFilter");
 
@@ -185,7 +185,7 @@ namespace BennuGameObjects.PlayerBirdObjects
         public override void Draw(SpriteBatch spriteBatch, ScreenLayer currentScreenLayer, GameTime gameTime)
         {
             base.Draw(spriteBatch, currentScreenLayer, gameTime);
-            if (currentScreenLayer == ScreenLayer.Layer1)
+            if (currentScreenLayer == ScreenLayer.Middle)
             {
                 spriteBatch.Draw(filterTexture, Globals.ToIntVector(body.Position - sceneManager.ScreenOffset), null, tintColor, body.Rotation, textureOrigin, body.Scale, SpriteEffects.None, 0);
             }

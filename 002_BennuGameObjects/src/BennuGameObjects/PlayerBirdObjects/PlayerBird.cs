@@ -218,18 +218,18 @@ namespace BennuGameObjects.PlayerBirdObjects
 
         public override void Draw(SpriteBatch spriteBatch, ScreenLayer currentScreenLayer, GameTime gameTime)
         {
-            if (currentScreenLayer == ScreenLayer.Main || currentScreenLayer == ScreenLayer.Two)
+            if (currentScreenLayer == ScreenLayer.Middle || currentScreenLayer == ScreenLayer.Front)
             {
                 head.Draw(spriteBatch, currentScreenLayer, gameTime);
             }
-            if (currentScreenLayer == ScreenLayer.Main)
+            if (currentScreenLayer == ScreenLayer.Middle)
             {
                 tail.Draw(spriteBatch, currentScreenLayer, gameTime);
             }
 
-            if (currentScreenLayer == ScreenLayer.Highest && GameData.CurrentPlayers[0].CurrentMapLocation == 0 &&
+            if (currentScreenLayer == ScreenLayer.Top && GameData.CurrentPlayers[0].CurrentMapLocation == 0 &&
                 GameData.CurrentPlayers[0].CurrentLevel < 4 && !(sceneManager is BennuGameObjects.CutSequences.TutorialSceneManager) ||
-                currentScreenLayer == ScreenLayer.Highest && sceneManager is BennuGameObjects.CutSequences.TutorialSceneManager)
+                currentScreenLayer == ScreenLayer.Top && sceneManager is BennuGameObjects.CutSequences.TutorialSceneManager)
             {
                 if (tail.CurrentState == BirdTail.State.Existing)
                 {
@@ -248,7 +248,7 @@ namespace BennuGameObjects.PlayerBirdObjects
                 }
             }
 
-            if (currentScreenLayer == ScreenLayer.Highest && displayPointer && tail.CurrentState == BirdTail.State.Destroyed &&
+            if (currentScreenLayer == ScreenLayer.Top && displayPointer && tail.CurrentState == BirdTail.State.Destroyed &&
                 head.CurrentState != BirdHead.State.InHippo)
             {
                 float pointerRotation = head.Body.Rotation + (float)Math.PI / 2;

@@ -52,7 +52,7 @@ namespace BennuGameObjects.Scene.Colors
         //Draws the mushroom.
         public override void Draw(SpriteBatch spriteBatch, ScreenLayer currentScreenLayer, GameTime gameTime)
         {
-            if (currentScreenLayer != ScreenLayer.ThreeD)
+            if (currentScreenLayer != ScreenLayer.Middle)
                 return;
             spriteBatch.Draw(stemTexture, body.Position + Vector2.Transform(new Vector2(0f, 10f) * body.Scale, Matrix.CreateRotationZ(body.Rotation)), null, Color.White, body.Rotation, new Vector2((float)stemTexture.Width / 2f, (float)stemTexture.Height / 2f), body.Scale, SpriteEffects.None, 0f);
             spriteBatch.Draw(headTexture, body.Position + Vector2.Transform(new Vector2(0f, -12f) * body.Scale, Matrix.CreateRotationZ(body.Rotation)), null, Globals.TranslateGameColor(color), body.Rotation, new Vector2((float)headTexture.Width / 2, (float)headTexture.Height / 2), body.Scale, SpriteEffects.None, 0f);

@@ -31,7 +31,7 @@ namespace BennuGameObjects.Scene
 
         public State CurrentState { get; set; }
 
-        public Stone(SceneManager newSceneManager, string newTypeName, int newTypeIndex, bool newAttachable) : base(newSceneManager, @"Content\Textures\Obstacles\" + newTypeName + newTypeIndex, ScreenLayer.Level2)
+        public Stone(SceneManager newSceneManager, string newTypeName, int newTypeIndex, bool newAttachable) : base(newSceneManager, @"Content\Textures\Obstacles\" + newTypeName + newTypeIndex, ScreenLayer.Middle)
         {
             this.typeName = newTypeName;
             this.typeIndex = newTypeIndex;

@@ -54,7 +54,7 @@ namespace BennuGameObjects.Menu
         }
 
         public PlayerSelectionLabel(SceneManager newSceneManager, PlayerSelectionPanel newPlayerSelectionPanel, GamePlayer newPlayer, Vector2 newPosition, int newId)
-            : base(newSceneManager, "Content\\Textures\\MainMenu\\PlayerSelectionLabelBackground", ScreenLayer.OverlayTwo)
+            : base(newSceneManager, "Content\\Textures\\MainMenu\\PlayerSelectionLabelBackground", ScreenLayer.Overlay)
         {
             playerSelectionPanel = newPlayerSelectionPanel;
             player = newPlayer;

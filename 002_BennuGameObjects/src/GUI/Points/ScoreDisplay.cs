@@ -34,7 +34,7 @@ namespace BennuGameObjects.GUI.Points
             // Set up lists.
             pointsTextFrames = new List<PointsScoreTextFrame>();
             movesTextFrames = new List<MoveScoreTextFrame>();
-            screenLayer = ScreenLayer.GUIHidden;
+            screenLayer = ScreenLayer.Top;
         }
 
         public void AddPointsTextFrame(PointsScoreTextFrame newPointsTextFrame)
@@ -45,7 +45,7 @@ namespace BennuGameObjects.GUI.Points
         public void AddMovesTextFrame(MoveScoreTextFrame newMovesTextFrame)
         {
             newMovesTextFrame.Start();
-            newMovesTextFrame.ScreenLayer = ScreenLayer.GUIHidden;
+            newMovesTextFrame.ScreenLayer = ScreenLayer.Top;
             newMovesTextFrame.SortDepth = 0.1f;
             movesTextFrames.Add(newMovesTextFrame);
         }

@@ -118,7 +118,7 @@ namespace BennuGameObjects.Menu.Options
         {
             base.Draw(spriteBatch, currentScreenLayer, gameTime);
 
-            if (currentScreenLayer == ScreenLayer.Five)
+            if (currentScreenLayer == ScreenLayer.Top)
             {
                 spriteBatch.Draw(sceneManager.TextureCache["Fade"], Vector2.Zero, null, bgColor, 0f, Vector2.Zero, 1, SpriteEffects.None, 0f);
                 
@@ -155,7 +155,7 @@ namespace BennuGameObjects.Menu.Options
                     }
                 }
             }
-            else if (currentScreenLayer == ScreenLayer.One)
+            else if (currentScreenLayer == ScreenLayer.Front)
             {
                 spriteBatch.DrawString(Data.GameData.Fonts["Canaith"], keysLeftRightDesc, 
                                 (selectionBody.Position - new Vector2(333, 16) - sceneManager.ScreenOffset).ToIntVector(), 

@@ -29,7 +29,7 @@ namespace BennuGameObjects.Menu.Panes
             mapDrawingSceneObject = new DrawingSceneObject(mainMenuSceneManager, "Backgrounds\\MainMenuBackgroundBottom1P", Vector2.Zero, false, Vector2.Zero);
             mapDrawingSceneObject.Position = new Vector2(0, -87);
             mapDrawingSceneObject.TintColor = new Color(255, 255, 255, 0);
-            mapDrawingSceneObject.ScreenLayer = ScreenLayer.Three;
+            mapDrawingSceneObject.ScreenLayer = ScreenLayer.Middle;
             mapDrawingSceneObject.IsFixed = false;
 
             newGameButton = new NewGameButton(mainMenuSceneManager);
@@ -56,7 +56,7 @@ namespace BennuGameObjects.Menu.Panes
                         tempPlayer.CurrentLevel = levelIndex;
 
                         mainMenuSceneManager.WindParticleFX.Stop(true);
-                        mainMenuSceneManager.SwitchGameStateTo(GameState.TransitionToLevel); 
+                        mainMenuSceneManager.SwitchGameStateTo(GameState.Level); 
                         mainMenuSceneManager.SoundManagerComponent.StopSong();
                         return;
                     } 

@@ -7,7 +7,7 @@ namespace BennuGameObjects.Scene.Colors
     public class ColorDispenserTop : TexturedEditableSceneObject
     {
         public ColorDispenserTop(SceneManager newSceneManager) :
-            base(newSceneManager, "Content\\Textures\\Colors\\ColorDispenserTopFilter", ScreenLayer.Three)
+            base(newSceneManager, "Content\\Textures\\Colors\\ColorDispenserTopFilter", ScreenLayer.Front)
         {
             base.FinalizeBody();
 

@@ -709,7 +709,7 @@ namespace BennuGameObjects.CutSequences
                 GameData.CurrentPlayers[0].CurrentLevel = 0;
                 if (GameData.CurrentPlayers[0].AdvanceToNextLevel(false))
                 {
-                    SwitchGameStateTo(GameState.StoryFrame);
+                    SwitchGameStateTo(GameState.Level);
                 }
                 else
                 {

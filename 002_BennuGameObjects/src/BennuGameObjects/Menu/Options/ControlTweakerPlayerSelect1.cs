@@ -26,10 +26,10 @@ namespace BennuGameObjects.Menu.Options
         public override void Draw(SpriteBatch spriteBatch, ScreenLayer currentScreenLayer, GameTime gameTime)
         {
             Vector2 positionCopy = Globals.ToIntVector(Position + (isFixed ? Vector2.Zero : -sceneManager.ScreenOffset)) - new Vector2(20, -50);
-            if (currentScreenLayer == ScreenLayer.Controls)
+            if (currentScreenLayer == ScreenLayer.Front)
                 spriteBatch.Draw(sceneManager.TextureCache["ControlTweakerGizmo1"], positionCopy, null, Color.White, 0f, new Vector2(26f, 82f), 1f, SpriteEffects.None, sortDepth);
             // Glow ripple if appropriate
-            if (currentScreenLayer == ScreenLayer.Highlights && Hovering)
+            if (currentScreenLayer == ScreenLayer.Top && Hovering)
                 spriteBatch.Draw(sceneManager.TextureCache["Selection"], positionCopy + new Vector2(15, 10), null, Color.White, MathHelper.ToRadians(-148f),
                     new Vector2(sceneManager.TextureCache["Selection"].Width, sceneManager.TextureCache["Selection"].Height) / 2 + new Vector2(-20, -105), 1f, SpriteEffects.None, 0f);
         }
@@ -66,7 +66,6 @@ namespace BennuGameObjects.Menu.Options
             {
                 case Direction.Up:
                     return 1;
-                case Direction.UpRight:
                 case Direction.Right:
                     return 8 + 1;
                 default:

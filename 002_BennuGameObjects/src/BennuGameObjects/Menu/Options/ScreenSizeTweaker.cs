@@ -82,7 +82,7 @@ namespace BennuGameObjects.Menu.Options
         {
             position = new Vector2(183, 731);
                         
-            screenLayer = ScreenLayer.Buttons;
+            screenLayer = ScreenLayer.Front;
 
             ropeTextureOrigin = new Vector2(
             sceneManager.TextureCache[
@@ -129,7 +129,7 @@ namespace BennuGameObjects.Menu.Options
 
             helpTextFrame = new BennuGameObjects.GUI.ImageTextFrame(sceneManager,new Vector2(40,1040),
            new string[]{  "Hold      and press up or down on the           to change screen size."}, images,
-                0,-1) {ScreenLayer=ScreenLayer.UserInterface,
+                0,-1) {ScreenLayer=ScreenLayer.Top,
                 TextColor = new Color((byte)255, (byte)171, (byte)118), IsFixed = false };
 
             helpTextFrame.Start();
@@ -165,7 +165,7 @@ namespace BennuGameObjects.Menu.Options
 
             base.Draw(spriteBatch, currentScreenLayer, gameTime);
 
-            if (currentScreenLayer == ScreenLayer.Dialogs)
+            if (currentScreenLayer == ScreenLayer.Top)
             {
                 spriteBatch.Draw(
                     sceneManager.TextureCache["ScreenSizeTweakerEdges"],
@@ -199,7 +199,7 @@ namespace BennuGameObjects.Menu.Options
 
             }
 
-            else if (currentScreenLayer == ScreenLayer.Buttons)
+            else if (currentScreenLayer == ScreenLayer.Front)
             {
                     orientation = (MathHelper.PiOver2 *
                         (1 - ProjectGlobals.GlobalSettings.Instance.Scale)) / 0.3f;

@@ -121,7 +121,7 @@ namespace BennuGameObjects.Scene.Blocks
             : base(newSceneManager, newPosition, newBlockDestructionMode,
             newBlockExpansionMode)
         {
-            screenLayer = ScreenLayer.Player;
+            screenLayer = ScreenLayer.Middle;
         }
 
 

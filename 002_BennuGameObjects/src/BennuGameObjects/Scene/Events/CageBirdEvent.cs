@@ -50,7 +50,7 @@ namespace BennuGameObjects.Scene.Events
                 }
             }
             birdIsCaged = true;
-            ((BennuSceneManager)sceneManager).NextGameState = FarseerGames.FarseerXNAGame.Scene.GameState.LoadingLevelSelection;
+            ((BennuSceneManager)sceneManager).NextGameState = FarseerGames.FarseerXNAGame.Scene.GameState.MainMenu;
 
         }
 

@@ -670,7 +670,7 @@ namespace BennuGameObjects.Scene
 					new Vector2(lowerEyelidTexture.Width / 2f, lowerEyelidTexture.Height / 2f),
 					torsoBody.Scale, SpriteEffects.None, 0);
             }
-            else if (currentScreenLayer == ScreenLayer.HUD)
+            else if (currentScreenLayer == ScreenLayer.Overlay)
             {
                 spriteBatch.Draw(lifeMeterLeft, new Vector2(570, 15), null, Color.DarkRed, 0.0f, Vector2.Zero, 1f, SpriteEffects.None, 0.911f);
                 spriteBatch.Draw(lifeMeterCenter, new Vector2(591, 20), new Rectangle(0, 0, 160, 15), Color.DarkRed, 0.0f, Vector2.Zero, 1f, SpriteEffects.None, 0.911f);

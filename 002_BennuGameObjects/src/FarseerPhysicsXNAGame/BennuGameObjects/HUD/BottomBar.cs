@@ -23,7 +23,7 @@ namespace BennuGameObjects.HUD
         }
 
         public BottomBar(SceneManager newSceneManager, int timeout)
-            : base(newSceneManager, "Content\\Textures\\BottomBar", ScreenLayer.Screen5)
+            : base(newSceneManager, "Content\\Textures\\BottomBar", ScreenLayer.Top)
         {
             bottomBarPosition = new Vector2(sceneManager.PhysicsSimulator.SceneWidth / 2f,
                                             sceneManager.PhysicsSimulator.SceneHeight - (Texture.Height / 2f));

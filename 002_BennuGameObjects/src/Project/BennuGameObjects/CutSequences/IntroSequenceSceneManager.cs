@@ -177,7 +177,7 @@ namespace BennuGameObjects.CutSequences
             // Create the Set puppet
             setPuppetFactory = new SetPuppetFactory();
             setPuppet = setPuppetFactory.CreatePuppet(this);
-            setPuppetFactory.SetTextureProperties(setPuppet, ScreenLayer.Intro, ScreenLayer.Intro, 0.5f, false);
+            setPuppetFactory.SetTextureProperties(setPuppet, ScreenLayer.Middle, ScreenLayer.Middle, 0.5f, false);
             setPuppet.Position = new Vector2(-180, 784);
             setPuppet.Resize(-0.2f);
             sceneObjects.Add(setPuppet);
@@ -188,7 +188,7 @@ namespace BennuGameObjects.CutSequences
             // Create the Bennu puppet
             bennuPuppetFactory = new BennuPuppetFactory();
             bennuPuppet = bennuPuppetFactory.CreatePuppet(this);
-            bennuPuppetFactory.SetTextureProperties(bennuPuppet, ScreenLayer.Intro, ScreenLayer.Intro, 0.5f, false);
+            bennuPuppetFactory.SetTextureProperties(bennuPuppet, ScreenLayer.Middle, ScreenLayer.Middle, 0.5f, false);
             bennuPuppet.Position = new Vector2(-100, 500);
             bennuPuppet.Resize(-0.3f);
             sceneObjects.Add(bennuPuppet);
@@ -251,7 +251,7 @@ namespace BennuGameObjects.CutSequences
             keysTextFrame = new TextFrame(this, new Vector2(105, 550), 33, 9,
                 new string[] { "Press \"Enter\" to skip text or \"Escape\" to skip the entire sequence." }, 100, 5000);
             keysTextFrame.DisplayFrame = false;
-            keysTextFrame.ScreenLayer = ScreenLayer.Middle2;
+            keysTextFrame.ScreenLayer = ScreenLayer.Top;
             keysTextFrame.SortDepth = 0.9f;
             sceneObjects.Add(keysTextFrame);
 

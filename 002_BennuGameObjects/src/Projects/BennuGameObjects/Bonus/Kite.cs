@@ -54,7 +54,7 @@ namespace BennuGameObjects.Bonus
         public override void Draw(SpriteBatch spriteBatch,
                                   ScreenLayer currentScreenLayer, GameTime gameTime)
         {
-            if (currentScreenLayer != ScreenLayer.Main)
+            if (currentScreenLayer != ScreenLayer.Middle)
             {
                 return;
             }

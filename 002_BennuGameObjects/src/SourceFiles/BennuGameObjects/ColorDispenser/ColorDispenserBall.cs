@@ -105,7 +105,7 @@ namespace BennuGameObjects.Scene.Colors
         #region Constructors
 
         public ColorDispenserBall(SceneManager newSceneManager, GameColor newColor)
-            : base(newSceneManager, @"Content\Textures\Colors\ColorDispenserBall", ScreenLayer.Sprite)
+            : base(newSceneManager, @"Content\Textures\Colors\ColorDispenserBall", ScreenLayer.Middle)
         {
             FinalizeBody();
 
@@ -258,7 +258,7 @@ namespace BennuGameObjects.Scene.Colors
         {
             base.Draw(spriteBatch, currentScreenLayer, gameTime);
 
-            if (currentScreenLayer == ScreenLayer.Background)
+            if (currentScreenLayer == ScreenLayer.Middle)
                 spriteBatch.Draw(sceneManager.TextureCache[@"Content\Textures\Colors\ColorDispenserBallFilter"],
                     Globals.ToIntVector(body.Position + (isFixed ? Vector2.Zero : - sceneManager.ScreenOffset)),
                     null,

@@ -24,7 +24,7 @@ namespace BennuGameObjects.Menu {
 
         public RectangularButton(SceneManager newSceneManager, Vector2 newPosition,
                                  string textureName, string newID)
-            : base(newSceneManager, "Content\\Textures\\" + textureName, ScreenLayer.MainMenu) {
+            : base(newSceneManager, "Content\\Textures\\" + textureName, ScreenLayer.Overlay) {
 
             FinalizeBody(newPosition);
             body.Geometries[0].CollisionCategories = CollisionCategories.Cat2;

@@ -83,7 +83,7 @@ namespace BennuGameObjects.Scene.Blocks
             }
             FindAdjacentBlocks();
             previousScreenOffset = sceneManager.ScreenOffset;
-            screenLayer = ScreenLayer.Screen3;
+            screenLayer = ScreenLayer.Middle;
             fadingEndTime = new DateTime(9999, 1, 1);
         }
 

@@ -168,19 +168,19 @@ namespace BennuGameObjects.Menu {
 
             DrawingSceneObject backgroundObject = new DrawingSceneObject(this, "Backgrounds\\MainMenuBackground", Vector2.Zero,
                 false, Vector2.Zero);
-            backgroundObject.ScreenLayer = ScreenLayer.Fourth;
+            backgroundObject.ScreenLayer = ScreenLayer.Back;
             backgroundObject.IsFixed = false;
             sceneObjects.Add(backgroundObject);
 
             DrawingSceneObject topLeftObject = new DrawingSceneObject(this, "MainMenu\\TopLeft", Vector2.Zero,
                 false, Vector2.Zero);
-            topLeftObject.ScreenLayer = ScreenLayer.Third;
+            topLeftObject.ScreenLayer = ScreenLayer.Middle;
             topLeftObject.IsFixed = false;
             sceneObjects.Add(topLeftObject);
 
             DrawingSceneObject bottomRightObject = new DrawingSceneObject(this, "MainMenu\\BottomRight", Vector2.Zero,
                 false, Vector2.Zero);
-            bottomRightObject.ScreenLayer = ScreenLayer.Third;
+            bottomRightObject.ScreenLayer = ScreenLayer.Middle;
             bottomRightObject.IsFixed = false;
             bottomRightObject.Position = new Vector2(488, 0);
             sceneObjects.Add(bottomRightObject);
