@@ -8,8 +8,6 @@ namespace FarseerGames.FarseerPhysics.Dynamics
 {
     public class Body
     {
-        private const float TwoPi = MathHelper.TwoPi;
-
         #region Fields
         private Vector2 position;
         private float rotation;
@@ -21,8 +19,8 @@ namespace FarseerGames.FarseerPhysics.Dynamics
         internal Vector2 force;
         internal float torque;
         // Pseudo velocities that push penetrating bodies apart without adding energy.
-        internal Vector2 biasVelocity;
-        internal float biasAngularVelocity;
+        private Vector2 biasVelocity;
+        private float biasAngularVelocity;
         internal PhysicsSimulator simulator;
         #endregion
 
@@ -129,6 +127,11 @@ namespace FarseerGames.FarseerPhysics.Dynamics
             return LinearVelocity + new Vector2(-AngularVelocity * r.Y, AngularVelocity * r.X);
         }
 
+        internal Vector2 GetBiasVelocityAt(Vector2 r)
+        {
+            return biasVelocity + new Vector2(-biasAngularVelocity * r.Y, biasAngularVelocity * r.X);
+        }
+
         internal void ApplyImpulse(Vector2 impulse, Vector2 r)
         {
             LinearVelocity += impulse * InverseMass;
@@ -177,11 +180,11 @@ namespace FarseerGames.FarseerPhysics.Dynamics
 
         private static float Wrap(float angle)
         {
-            if (angle > TwoPi || angle <= 0)
+            if (angle > MathHelper.TwoPi || angle <= 0)
             {
-                angle %= TwoPi;
+                angle %= MathHelper.TwoPi;
                 if (angle <= 0)
-                    angle += TwoPi;
+                    angle += MathHelper.TwoPi;
             }
             return angle;
         }
