@@ -156,7 +156,7 @@ namespace BennuGame
             if ((gamePlayer.GetHighestPlayableWorld(false) == 0 && currentHighestCompletedLevel == null) ||
                 (gamePlayer.CurrentMapLocation == 0 && gamePlayer.CurrentLevel == 0))
             {
-                if (GameData.GameplayMode == GameplayMode.Normal)
+                if (GameData.GameplayMode == GameplayMode.SinglePlayer)
                 {
                     InitializeTutorial();
                     return;
@@ -264,7 +264,7 @@ namespace BennuGame
             mouseInputComponent = new MouseInputComponent(this);
             Components.Add(mouseInputComponent);
 
-            Exiting += new EventHandler(OnExiting);
+            Exiting += new EventHandler<ExitingEventArgs>(OnExiting);
 
             foreach (var gameComponent in Components)
             {
@@ -289,7 +289,7 @@ namespace BennuGame
 
         private void DrawTimeElapsed(GameTime gameTime)
         {
-            string timeElapsed = "Time elapsed: " + (1000.0 / gameTime.ElapsedRealTime.TotalMilliseconds);
+            string timeElapsed = "Time elapsed: " + (1000.0 / gameTime.ElapsedGameTime.TotalMilliseconds);
             spriteBatch.DrawString(GameData.Fonts["Canaith"], timeElapsed, new Vector2(30, 30), Color.White, 0, new Vector2(0, 0), 1, SpriteEffects.None, 0.5f);
         }
 
@@ -299,7 +299,7 @@ namespace BennuGame
 
             #region Touch Controls
 
-            graphics.GraphicsDevice.RenderState.ScissorTestEnable = true;
+            graphics.GraphicsDevice.RasterizerState = new RasterizerState { ScissorTestEnable = true };
             graphics.GraphicsDevice.ScissorRectangle = GlobalSettings.Instance.ScissorRectangle;
             
             // Affects scissoring (cropping off part of the edited scene past the Phone Game Scene Area boundaries)
@@ -312,7 +312,7 @@ namespace BennuGame
 
             #region Touch Controls
 
-            graphics.GraphicsDevice.RenderState.ScissorTestEnable = false;
+            graphics.GraphicsDevice.RasterizerState = new RasterizerState { ScissorTestEnable = false };
 
             #endregion
         }
@@ -404,7 +404,7 @@ namespace BennuGame
             }
         }
 
-        protected override void OnExiting(object sender, EventArgs args)
+        protected override void OnExiting(object sender, ExitingEventArgs args)
         {
             GameData.SaveToFile();
             soundManagerComponent.DisposeObjects();

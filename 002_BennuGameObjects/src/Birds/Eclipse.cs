@@ -86,7 +86,7 @@ namespace BennuGameObjects.Scene
                 else
                     colorComponent = (byte)((255 * currentLength) / fullLength);
                 if (timeout != -1)
-                    backColor = new Color(colorComponent, colorComponent, colorComponent, 255);
+                    backColor = new Color(colorComponent, colorComponent, colorComponent, (byte)255);
                 else
                     backColor = Color.Black;
                 spriteBatch.Draw(

@@ -211,7 +211,7 @@ namespace BennuGameObjects.GUI
 
 			if (GameData.CurrentPlayers.Count > 0)
 			{
-				if (GameData.CurrentPlayers[0].CurrentDifficulty == BennuGameSettings.Difficulty.Easy)
+				if (GameData.CurrentPlayers[0].CurrentDifficulty == Difficulty.Normal)
 				{
 					this.loseLines.Add("Have you tried easy mode?\nOh, there isn't an easier mode.");
 				}

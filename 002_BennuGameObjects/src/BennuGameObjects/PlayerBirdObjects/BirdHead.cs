@@ -189,7 +189,7 @@ namespace BennuGameObjects.PlayerBirdObjects
             {
                 spriteBatch.Draw(filterTexture, Globals.ToIntVector(body.Position - sceneManager.ScreenOffset), null, tintColor, body.Rotation, textureOrigin, body.Scale, SpriteEffects.None, 0);
             }
-            if (hippo.CurrentState != Hippo.State.Judging)
+            if (hippo.CurrentState != Hippo.State.Inactive)
                 hippo.Draw(spriteBatch, currentScreenLayer, gameTime);
         }
 
@@ -265,7 +265,7 @@ namespace BennuGameObjects.PlayerBirdObjects
                     {
                         if (contact.Separation < -13f)
                         {
-                            if (BennuGameObjects.Data.GameData.CurrentPlayers[0].CurrentDifficulty == BennuGameObjects.Data.DifficultyType.Easy)
+                            if (BennuGameObjects.Data.GameData.CurrentPlayers[0].CurrentDifficulty == BennuGameObjects.Data.Difficulty.Normal)
                             {
                                 if (state != State.Normal)
                                     break;
@@ -481,7 +481,7 @@ namespace BennuGameObjects.PlayerBirdObjects
                     particleFX.ChangeColor(previousColor, color, (float)elapsedTime.TotalMilliseconds / COLOR_CHANGE_TIME);
                 }
             }
-            if (hippo.CurrentState != Hippo.State.Judging)
+            if (hippo.CurrentState != Hippo.State.Inactive)
                 hippo.Update(gameTime);
         }
 

@@ -20,8 +20,6 @@ using BennuGameObjects.Scene;
 
 namespace BennuGameObjects.PlayerBirdObjects
 {
-    public delegate void OnRotation(BirdTail.State state, bool clockwise, float factor);
-    public delegate void OnTailToggle(BirdTail.State newState);
 
     public class PlayerBird:SceneObject
     {
@@ -231,7 +229,7 @@ namespace BennuGameObjects.PlayerBirdObjects
                 GameData.CurrentPlayers[0].CurrentLevel < 4 && !(sceneManager is BennuGameObjects.CutSequences.TutorialSceneManager) ||
                 currentScreenLayer == ScreenLayer.Highest && sceneManager is BennuGameObjects.CutSequences.TutorialSceneManager)
             {
-                if (tail.CurrentState == BirdTail.State.Existing)
+                if (tail.CurrentState == BirdTail.State.Created)
                 {
                     Vector2 diffVector = tail.ConnectedPos - head.Body.Position;
                     diffVector.Normalize();
@@ -292,7 +290,7 @@ namespace BennuGameObjects.PlayerBirdObjects
 
                     // if the head is inside the hippo and the tail is still existing,
                     // destroy the tail
-                    if (head.CurrentState == BirdHead.State.InHippo && tail.CurrentState == BirdTail.State.Existing)
+                    if (head.CurrentState == BirdHead.State.InHippo && tail.CurrentState == BirdTail.State.Created)
                     {
                         tail.Destroy();
                     }
@@ -300,7 +298,7 @@ namespace BennuGameObjects.PlayerBirdObjects
                     break;
                 case BirdHead.State.Destroying:
                     head.Update(gameTime);
-                    if (tail.CurrentState == BirdTail.State.Existing)
+                    if (tail.CurrentState == BirdTail.State.Created)
                     {
                         tail.Destroy();
                     }
@@ -398,7 +396,7 @@ namespace BennuGameObjects.PlayerBirdObjects
 
             // If the player has no tail apply angular velocity only
             // to the head
-            if (tail.CurrentState != BirdTail.State.Existing)
+            if (tail.CurrentState != BirdTail.State.Created)
             {
                 head.Body.AngularVelocity = factor * (clockwise ? -ANGULAR_VELOCITY : ANGULAR_VELOCITY);
             }

@@ -2,6 +2,7 @@ using MercuryParticleEngine;
 using MercuryParticleEngine.Modifiers;
 using MercuryParticleEngine.Emitters;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework;
 
 using FarseerGames.FarseerPhysics.Dynamics;
 using BennuGameObjects.Scene;

@@ -33,7 +33,7 @@ namespace BennuGameObjects.Menu
 
                 if (selected)
                 {
-                    if (GameData.GameplayMode == GameMode.SinglePlayer)
+                    if (GameData.GameplayMode == GameplayMode.SinglePlayer)
                     {
                         player.GamepadData.PlayerIndex = GameData.CurrentPlayers[0].GamepadData.PlayerIndex;
                         GameData.CurrentPlayers.Clear();

@@ -43,7 +43,7 @@ namespace BennuGameObjects.GUI.Points
 
 		private void RegisterMoveScore(int points, int multiplier, string moveName)
 		{
-			if (GameData.CurrentPlayers[0].CurrentDifficulty == GamePlayer.Difficulty.Easy)
+			if (GameData.CurrentPlayers[0].CurrentDifficulty == Difficulty.Normal)
 			{
 				points = points / 2;
 			}
@@ -212,7 +212,7 @@ namespace BennuGameObjects.GUI.Points
 			//*************************
 			//check if destroyed with ropes
 			//*************************
-			if (this.gamePlayer.PlayerBird.Tail.CurrentState == BirdTail.State.ChainsOn)
+			if (this.gamePlayer.PlayerBird.Tail.CurrentState == BirdTail.State.Created)
 			{
 				this.sameRopeBlocksDestroyed++;
 				if (this.sameRopeBlocksDestroyed > 1)
@@ -233,7 +233,7 @@ namespace BennuGameObjects.GUI.Points
 			//detect color combos
 			//*************************
 			this.sameColorBlocksDestroyed++;
-			if(this.lastSameBlockDestroyedTime != DateTime.MinValue && this.lastBlockColor == ((GameBuilding) block).GameColor)
+			if(this.lastSameBlockDestroyedTime != DateTime.MinValue && this.lastBlockColor == ((Block) block).GameColor)
 			{
 				TimeSpan elapsedTimeBetweenLastSameColor = DateTime.Now - this.lastSameBlockDestroyedTime;
 
@@ -249,7 +249,7 @@ namespace BennuGameObjects.GUI.Points
 			this.lastSameBlockDestroyedTime = DateTime.Now;
 
 			this.diffColorBlocksDestroyed++;
-			if(this.lastDiffBlockDestroyedTime != DateTime.MinValue && this.lastBlockColor != ((GameBuilding) block).GameColor)
+			if(this.lastDiffBlockDestroyedTime != DateTime.MinValue && this.lastBlockColor != ((Block) block).GameColor)
 			{
 				TimeSpan elapsedTimeBetweenLastDiffColor = DateTime.Now - this.lastDiffBlockDestroyedTime;
 
@@ -264,7 +264,7 @@ namespace BennuGameObjects.GUI.Points
 			}
 			this.lastDiffBlockDestroyedTime = DateTime.Now;
 
-			if (this.lastBlockColor == ((GameBuilding) block).GameColor)
+			if (this.lastBlockColor == ((Block) block).GameColor)
 			{
 				ResetDiffColorBlocksCombo();
 			}
@@ -273,7 +273,7 @@ namespace BennuGameObjects.GUI.Points
 				ResetSameColorBlocksCombo();
 			}
 
-			this.lastBlockColor = ((GameBuilding) block).GameColor;
+			this.lastBlockColor = ((Block) block).GameColor;
 		}
 
 		private void OnHippoGrabbingBird()

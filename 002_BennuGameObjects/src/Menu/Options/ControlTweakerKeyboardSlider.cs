@@ -95,7 +95,7 @@ namespace BennuGameObjects.Menu.Options
 
         protected override void OnSliderStateChange()
         {
-            if (currentState == SliderState.Summoned)
+            if (currentState == SliderState.Extended)
             {
                 if (ShowKeys)
                 {
@@ -124,7 +124,7 @@ namespace BennuGameObjects.Menu.Options
                 
                 if (ShowKeys &&
                     (currentState == SliderState.Extending ||
-                     (currentState == SliderState.Summoned && KeyIndex >= 0)))
+                     (currentState == SliderState.Extended && KeyIndex >= 0)))
                 {   
                     if (currentState == SliderState.Extending)
                         alpha += 1.5f;

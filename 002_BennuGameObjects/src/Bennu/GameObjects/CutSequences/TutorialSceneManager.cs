@@ -568,7 +568,7 @@ namespace BennuGameObjects.CutSequences
 
                     tutorialFrameSequence.TextFrames[0].DisplayTime = 4000;
                     if ((tutorialFrameSequence.FramesShown == 0 && state == BirdTail.State.Destroyed) || 
-                        (tutorialFrameSequence.FramesShown == 2 && state == BirdTail.State.Attached))
+                        (tutorialFrameSequence.FramesShown == 2 && state == BirdTail.State.Created))
                     {
                         if (clockwise)
                             rotatedClockwise = true;
@@ -591,7 +591,7 @@ namespace BennuGameObjects.CutSequences
             if (tutorialFrameSequence.FramesShown != 1)
                 return;
 
-            if (state != BirdTail.State.Attached)
+            if (state != BirdTail.State.Created)
                 return;
 
             if (!(playerBird.Tail.ConnectedSceneObject is Stone) || playerBird.Tail.ConnectedSceneObject.Position.Y != 955)

@@ -32,7 +32,6 @@ using  BennuGameObjects.PlayerBirdObjects;
 
 namespace BennuGameObjects.Scene.Blocks
 {
-    public delegate void GameBuildingEvent(GameBuildingEventArgs args);
 
     public class GameBuildingEventArgs
     {
@@ -152,7 +151,7 @@ namespace BennuGameObjects.Scene.Blocks
 
                 foreach (Block block in this.blocks)
                 {
-                    if (block.CurrentState == BlockState.Stationary
+                    if (block.CurrentState == Block.State.Idle
                         && block.AdjacentBlocks.Count < 4)
                         availableBlocks.Add(block);
 
@@ -255,7 +254,7 @@ namespace BennuGameObjects.Scene.Blocks
                 if (block == null)
                     continue;
 
-                if (block.CurrentState == BlockState.Stationary &&
+                if (block.CurrentState == Block.State.Idle &&
                     !values.Contains(block.GameColor))
                     values.Add(block.GameColor);
 
@@ -323,7 +322,7 @@ namespace BennuGameObjects.Scene.Blocks
             Block rpgBlock;
             float spawnSpeed = 
                 (BennuGameObjects.Data.GameData.CurrentPlayers[0].CurrentDifficulty ==
-                    Data.GameData.Difficulty.Easy) ? DEFAULT_NORMAL_SPAWN_SPEED :
+                    Data.Difficulty.Normal) ? DEFAULT_NORMAL_SPAWN_SPEED :
                     DEFAULT_SPAWN_SPEED;
 
             if (node.Attributes["SpawnSpeed"] != null)
@@ -336,7 +335,7 @@ namespace BennuGameObjects.Scene.Blocks
                 // In case it is normal, make it normal spawn speed.
                 if (spawnSpeed == DEFAULT_SPAWN_SPEED &&
                     (BennuGameObjects.Data.GameData.CurrentPlayers[0].CurrentDifficulty ==
-                     Data.GameData.Difficulty.Easy))
+                     Data.Difficulty.Normal))
                     spawnSpeed = DEFAULT_NORMAL_SPAWN_SPEED;
             
             }
@@ -363,7 +362,7 @@ namespace BennuGameObjects.Scene.Blocks
                 rpgBlock.SpawnSpeed = spawnSpeed;
                 rpgBlock.DestructionSpeed = 
                     (BennuGameObjects.Data.GameData.CurrentPlayers[0].CurrentDifficulty ==
-                     Data.GameData.Difficulty.Easy) ?
+                     Data.Difficulty.Normal) ?
                      normalDestructionSpeed : destructionSpeed;
 
 

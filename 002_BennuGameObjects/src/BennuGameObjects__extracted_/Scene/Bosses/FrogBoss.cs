@@ -283,7 +283,7 @@ namespace BennuGameObjects.Scene
             jumps = 0;
 
             // Difficulty...
-            healthLoss = ((GameData.CurrentPlayers[0].CurrentDifficulty == Enumerations.DifficultyLevel.Normal) ? HEALTH_LOSS_PER_HIT_NORMAL : HEALTH_LOSS_PER_HIT);
+            healthLoss = ((GameData.CurrentPlayers[0].CurrentDifficulty == Difficulty.Normal) ? HEALTH_LOSS_PER_HIT_NORMAL : HEALTH_LOSS_PER_HIT);
         }
 
         #endregion
@@ -602,7 +602,7 @@ namespace BennuGameObjects.Scene
             {
                 return true;
             }
-            else if (sceneObject2 is PlayerBird && PlayerBird.Head.CurrentState != PlayerBird.State.Docked)
+            else if (sceneObject2 is PlayerBird && PlayerBird.Head.CurrentState != BirdHead.State.Normal)
             {
                 return false;
             }

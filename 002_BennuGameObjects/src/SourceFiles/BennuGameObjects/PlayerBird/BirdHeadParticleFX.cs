@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework;
 using MercuryParticleEngine;
 using MercuryParticleEngine.Emitters;
 using MercuryParticleEngine.Modifiers;

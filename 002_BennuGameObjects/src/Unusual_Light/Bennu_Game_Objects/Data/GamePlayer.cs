@@ -49,7 +49,7 @@ namespace BennuGameObjects.Data {
         #region Property Region
         public SortedList<int, List<GamePlayerCompletedLevel>> CompletedLevels {
             get {
-                if (GameData.GameplayMode == Mode.SinglePlayer)
+                if (GameData.GameplayMode == GameplayMode.SinglePlayer)
                     return completedLevels;
 
                 //Get the completed levels for co-op
@@ -86,10 +86,10 @@ namespace BennuGameObjects.Data {
 
         public int CurrentMapLocation {
             get {
-                return (GameData.GameplayMode == Mode.SinglePlayer) ? currentSingleMapLocation : currentCoopMapLocation;
+                return (GameData.GameplayMode == GameplayMode.SinglePlayer) ? currentSingleMapLocation : currentCoopMapLocation;
             }
             set {
-                if (GameData.GameplayMode == Mode.SinglePlayer)
+                if (GameData.GameplayMode == GameplayMode.SinglePlayer)
                     currentSingleMapLocation = value;
                 else
                     currentCoopMapLocation = value;
@@ -98,10 +98,10 @@ namespace BennuGameObjects.Data {
 
         public int CurrentLevel {
             get {
-                return (GameData.GameplayMode == Mode.SinglePlayer) ? currentSingleLevel : currentCoopLevel;
+                return (GameData.GameplayMode == GameplayMode.SinglePlayer) ? currentSingleLevel : currentCoopLevel;
             }
             set {
-                if (GameData.GameplayMode == Mode.SinglePlayer)
+                if (GameData.GameplayMode == GameplayMode.SinglePlayer)
                     currentSingleLevel = value;
                 else
                     currentCoopLevel = value;
@@ -109,7 +109,7 @@ namespace BennuGameObjects.Data {
         }
 
         public int Points {
-            get { return (GameData.GameplayMode == Mode.SinglePlayer) ? points : coopPoints; }
+            get { return (GameData.GameplayMode == GameplayMode.SinglePlayer) ? points : coopPoints; }
         }
 
         public int WorldUnblocked {
@@ -304,7 +304,7 @@ namespace BennuGameObjects.Data {
                 }
 
             if (!levelWonBefore) {
-                if (GameData.GameplayMode == Mode.SinglePlayer)
+                if (GameData.GameplayMode == GameplayMode.SinglePlayer)
                     points += scoreManager.CurrentLevelPoints;
                 else
                     coopPoints += scoreManager.CurrentLevelPoints;
@@ -352,7 +352,7 @@ namespace BennuGameObjects.Data {
         }
 
         public void ResetProgress() {
-            if (GameData.GameplayMode == Mode.SinglePlayer) {
+            if (GameData.GameplayMode == GameplayMode.SinglePlayer) {
                 completedLevels.Clear();
                 points = 0;
             } else {
