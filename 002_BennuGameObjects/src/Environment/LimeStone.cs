@@ -8,7 +8,6 @@ using FarseerGames.FarseerXNAGame;
 using FarseerGames.FarseerXNAGame.Scene;
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Collisions;
-using ProjectGlobals.HighLevelObjects;
 
 namespace BennuGameObjects.Scene
 {

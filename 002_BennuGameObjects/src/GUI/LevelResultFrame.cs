@@ -6,7 +6,6 @@ using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerXNAGame;
 using FarseerGames.FarseerXNAGame.Scene;
-using BennuGameObjects.Puppets;
 using BennuGameObjects.Scene;
 using BennuGameObjects.Data;
 using BennuGameObjects.PuppetTheatre;

@@ -51,10 +51,10 @@ namespace BennuGameObjects.Menu
                 switch (currentViewState)
                 {
                     case MainMenuSceneManager.ViewState.GoingDown:                        
-                        backTintColor = new Color(tintColor.R, tintColor.G, tintColor.B, 0);
+                        backTintColor = new Color(tintColor.R, tintColor.G, tintColor.B, (byte)0);
                         break;
                     case MainMenuSceneManager.ViewState.GoingTop:                        
-                        backTintColor = new Color(tintColor.R, tintColor.G, tintColor.B, 255);
+                        backTintColor = new Color(tintColor.R, tintColor.G, tintColor.B, (byte)255);
                         break;
                 }
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FarseerGames.FarseerXNAGame;
-using FarseerGames.FarseerXNAGame.Level;
 using FarseerGames.FarseerXNAGame.Scene;
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Collisions;

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using FarseerGames.FarseerXNAGame;
 using FarseerGames.FarseerXNAGame.Scene;
@@ -99,7 +98,7 @@ namespace BennuGameObjects.Menu.Options
 
         private void InitializeHelpTextFrame()
         {
-            helpTextFrame = new GUI.TextFrame(this.sceneManager, new Vector2(100f, 1060f), new string[] { "" });
+            helpTextFrame = new GUI.TextFrame(this.sceneManager, new Vector2(100f, 1060f), new string[] { "" }, 0, -1);
             helpTextFrame.ScreenLayer = ScreenLayer.Tertiary;
             helpTextFrame.TextColor = new Color(255, 171, 118);
             helpTextFrame.IsFixed = false;

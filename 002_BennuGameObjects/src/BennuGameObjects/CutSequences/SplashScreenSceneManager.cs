@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using BennuGameObjects.Game;
-using BennuGameObjects.GUI.ScoreBoard;
 using FarseerGames.FarseerXNAGame.Components.Input;
 using FarseerXNAGame.Components.Input;
 using FarseerGames.FarseerXNAGame.Scene;

@@ -12,7 +12,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using BennuGameObjects.Data;
-using BennuGameObjects.Sound;
 using BennuGameObjects.GUI;
 using ProjectGlobals;
 

@@ -9,10 +9,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using FarseerGames.FarseerXNAGame.Components.Input;
 using ProjectGlobals;
-using BennuGameObjects.Game;
 using BennuGameObjects.GUI;
 using FarseerGames.FarseerXNAGame.Utilities;
-using BennuGameObjects.Scene.Blocks.Other;
 
 namespace BennuGameObjects.Menu
 {

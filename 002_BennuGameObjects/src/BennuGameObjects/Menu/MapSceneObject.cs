@@ -147,7 +147,7 @@ namespace BennuGameObjects.Menu
                 }
 
                 newObject.TintColor = new Color(newObject.TintColor.R, newObject.TintColor.G,
-                    newObject.TintColor.B, 0);
+                    newObject.TintColor.B, (byte)0);
                 newObject.AddToScene();
                 playerlocationObjects.Add(newObject);
 

@@ -10,7 +10,6 @@ using FarseerGames.FarseerXNAGame;
 
 using ProjectGlobals;
 
-using BennuGameObjects.Components;
 
 namespace BennuGameObjects.Modifiers
 {

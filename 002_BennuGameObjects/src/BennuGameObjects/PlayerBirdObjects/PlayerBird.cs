@@ -12,7 +12,6 @@ using System.Xml;
 
 using ProjectGlobals;
 
-using BennuGameObjects.Components;
 using BennuGameObjects.Data;
 using BennuGameObjects.Modifiers;
 using BennuGameObjects.PuppetTheatre;

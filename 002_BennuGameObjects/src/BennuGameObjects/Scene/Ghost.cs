@@ -1,6 +1,5 @@
 using System;
 using FarseerGames.FarseerXNAGame;
-using FarseerGames.FarseerXNAGame.Level;
 using FarseerGames.FarseerXNAGame.Scene;
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Collisions;

@@ -11,15 +11,12 @@ using FarseerXNAGame.Components.Input;
 using FarseerGames.FarseerXNAGame.Scene;
 using BennuGameObjects.PlayerBirdObjects;
 using BennuGameObjects.Scene.Blocks;
-using BennuGameObjects.Scene.Rope;
 using BennuGameObjects.Scene;
-using BennuGameObjects.Zones;
 using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerXNAGame;
 using FarseerGames.FarseerXNAGame.Components.Sound;
 using FarseerGames.FarseerXNAGame.Utilities;
-using BennuGameObjects.Scene.Blocks.Other;
 
 namespace BennuGameObjects
 {

@@ -22,7 +22,7 @@ namespace BennuGameObjects.PuppetTheatre.Modifiers
         /// <param name="newMinRotation">The minimum rotation</param>
         /// <param name="newSpeed">The speed</param>
         /// <param name="newRotatingToMax">The rotating side at the beginning of the rotation</param>
-        public RotationPuppetModifier(float newMaxRotation, float newMinRotation, float newSpeed, bool newRotatingToMax) : this(0, newMaxRotation, newMinRotation, newSpeed, newRotatingToMax)
+        public RotationPuppetModifier(float newMaxRotation, float newMinRotation, float newSpeed, bool newRotatingToMax = false) : this(0, newMaxRotation, newMinRotation, newSpeed, newRotatingToMax)
         {
         }
 
@@ -34,7 +34,7 @@ namespace BennuGameObjects.PuppetTheatre.Modifiers
         /// <param name="newMinRotation">The minimum rotation</param>
         /// <param name="newSpeed">The speed</param>
         /// <param name="newRotatingToMax">The rotating side at the beginning of the rotation</param>
-        public RotationPuppetModifier(float newCenterOrientation, float newMaxRotation, float newMinRotation, float newSpeed, bool newRotatingToMax)
+        public RotationPuppetModifier(float newCenterOrientation, float newMaxRotation, float newMinRotation, float newSpeed, bool newRotatingToMax = false)
         {
             centerOrientation = MathHelper.ToRadians(newCenterOrientation);
             maxRotation = MathHelper.ToRadians(newMaxRotation);

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using FarseerGames.FarseerXNAGame.Scene;
 using FarseerGames.FarseerXNAGame;
 using BennuGameObjects.PuppetTheatre.Modifiers;
-using ProjectGlobals.HighLevelObjects;
 using FarseerGames.FarseerXNAGame.Utilities;
 
 namespace BennuGameObjects.PuppetTheatre.Trees

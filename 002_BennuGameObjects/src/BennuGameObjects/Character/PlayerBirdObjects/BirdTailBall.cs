@@ -1,7 +1,6 @@
 using System;
 using FarseerGames.FarseerXNAGame;
 using FarseerGames.FarseerXNAGame.Scene;
-using FarseerGames.FarseerXNAGame.Level;
 using FarseerGames.FarseerPhysics.Enums;
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Collisions;

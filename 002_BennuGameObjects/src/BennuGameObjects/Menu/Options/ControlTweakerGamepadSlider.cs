@@ -1,10 +1,8 @@
 using FarseerXNAGame.Scene;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using FarseerXNAGame.Resources;
 using FarseerGames.FarseerXNAGame.Scene;
 using BennuGameObjects.Data;
-using BennuGameObjects.GameScreens.MenuScreens;
 using BennuGameObjects.Menu;
 
 namespace BennuGameObjects.Menu.Options

@@ -19,6 +19,8 @@ using Microsoft.Xna.Framework.Input;
 using FarseerGames.FarseerXNAGame;
 using FarseerGames.FarseerXNAGame.Scene;
 using FarseerGames.FarseerXNAGame.Components.Input;
+using FarseerXNAGame.Scene;
+using FarseerXNAGame.Components.Input;
 #endregion
 
 namespace BennuGameObjects.Menu.Options

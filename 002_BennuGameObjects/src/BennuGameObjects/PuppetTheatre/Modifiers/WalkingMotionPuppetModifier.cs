@@ -44,7 +44,7 @@ namespace BennuGameObjects.PuppetTheatre.Modifiers
         /// <param name="newGoingUp">Whether or not the puppet is currently
         /// moving up.</param>
         public WalkingMotionPuppetModifier(float newWalkingSpeed, float newVerticalSpeed,
-            float newMaxHeight, float newMinHeight, bool newGoingUp)
+            float newMaxHeight, float newMinHeight, bool newGoingUp = false)
         {
             walkingSpeed = newWalkingSpeed;
             verticalSpeed = newVerticalSpeed;

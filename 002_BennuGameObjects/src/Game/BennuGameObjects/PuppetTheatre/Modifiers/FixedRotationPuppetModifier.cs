@@ -9,7 +9,7 @@ namespace BennuGameObjects.PuppetTheatre.Modifiers
         private float speed;
         private bool rotatingClockwise;
 
-        public FixedRotationPuppetModifier(float newSpeed, bool newRotatingClockwise)
+        public FixedRotationPuppetModifier(float newSpeed, bool newRotatingClockwise = true)
         {
             speed = newSpeed;
             rotatingClockwise = newRotatingClockwise;

@@ -18,11 +18,7 @@ using FarseerGames.FarseerXNAGame.Components.Input;
 using FarseerXNAGame.Components.Input;
 using FarseerXNAGame.Scene;
 
-using BennuGameObjects.Multimedia;
-using BennuGameObjects.Constants;
 using BennuGameObjects.Data;
-using BennuGameObjects.Levels;
-using BennuGameObjects.Menu.Model;
 using BennuGameObjects.Menu.Options;
 using BennuGameObjects.Scene;
 using BennuGameObjects.Menu.Panes;
