@@ -126,7 +126,7 @@ namespace BennuGameObjects
             // Load Level XML matrix
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load("Content\\Data\\Levels\\" + name + ".xml");
+            doc.Load("Content/Data/Levels/" + name + ".xml");
             // The root node is the "Level" node
             XmlNode nodeLevel = doc.ChildNodes[1];
             List<SceneObject> sceneObjects;
@@ -162,7 +162,7 @@ namespace BennuGameObjects
             // Load Level XML matrix
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load("Content\\Data\\Levels\\" + (Data.GameData.GameplayMode == Data.GameplayMode.CoOp ? "Coop\\" : "") + name + ".xml");
+            doc.Load("Content/Data/Levels/" + (Data.GameData.GameplayMode == Data.GameplayMode.CoOp ? "Coop/" : "") + name + ".xml");
             // The root node is the "Level" node
             XmlNode nodeLevel = doc.ChildNodes[1];
 
@@ -174,7 +174,7 @@ namespace BennuGameObjects
                     Globals.WaitPopupManager.StartPopup(new ProjectGlobals.ProcessPopup(ProjectGlobals.ProcessPopupNames.PLEASE_WAIT, "Loading Please Wait", null), true, false, true, false);
                     doc = new XmlDocument();
                     doc.XmlResolver = null;
-                    doc.Load("Content\\Data\\Levels\\" + nodeLevel.Attributes["OnRestart"].Value + ".xml");
+                    doc.Load("Content/Data/Levels/" + nodeLevel.Attributes["OnRestart"].Value + ".xml");
                     // The root node is the "Level" node
                     nodeLevel = doc.ChildNodes[1];
                 }
@@ -306,7 +306,7 @@ namespace BennuGameObjects
             }
 
             // Save the file
-            document.Save("Content\\Data\\Levels\\" + (Data.GameData.GameplayMode == Data.GameplayMode.CoOp ? "Coop\\" : "") + name + ".xml");
+            document.Save("Content/Data/Levels/" + (Data.GameData.GameplayMode == Data.GameplayMode.CoOp ? "Coop/" : "") + name + ".xml");
             return true;
         }
     }
