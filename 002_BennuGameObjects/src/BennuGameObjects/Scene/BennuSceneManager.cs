@@ -57,6 +57,7 @@ namespace BennuGameObjects.Scene
         private List<RectangularButton> buttons;
         private RectangularButton hoveredButton;
         private TimeSpan timeElapsed;
+        private TimeSpan lastTotalGameTime;
         private int timeout;
         private bool hasBorders;
         private bool showLevelName;
@@ -140,6 +141,7 @@ namespace BennuGameObjects.Scene
             newMouseInputComponent, cameraPoints != null ? cameraPoints[0] : Vector2.Zero, newGameEditMode)
         {
             timeElapsed = newTimeElapsed;
+            lastTotalGameTime = newTimeElapsed;
             timeout = newTimeout;
             hasBorders = newHasBorders;
             showLevelName = newShowLevelName;
@@ -680,7 +682,7 @@ namespace BennuGameObjects.Scene
             switch (levelState)
             {
                 case LevelState.Travelling:
-                    timeElapsed += gameTime.ElapsedGameTime;
+                    timeElapsed += gameTime.TotalGameTime - lastTotalGameTime;
                     Travel();
                     break;
                 case LevelState.Starting:
@@ -705,7 +707,7 @@ namespace BennuGameObjects.Scene
                     }
                     break;
                 case LevelState.Paused:
-                    timeElapsed += gameTime.ElapsedGameTime;
+                    timeElapsed += gameTime.TotalGameTime - lastTotalGameTime;
                     if (IsKeyPressed(keyboardState, Keys.Escape))
                     {
                         Continue();
@@ -718,6 +720,7 @@ namespace BennuGameObjects.Scene
             }
             previousKeyboardState = keyboardState;
             previousMouseState = mouseState;
+            lastTotalGameTime = gameTime.TotalGameTime;
 
             if (nextGameState.HasValue && (DateTime.Now - nextGameStateTime).TotalMilliseconds > NEXT_GAME_STATE_DELAY)
             {
