@@ -33,7 +33,7 @@ namespace BennuGameObjects.Scene
         private const float FOLLOW_FACTOR = 0.1f;
         private const float DEAD_ZONE = 0.2f;
         private const int BORDER_WIDTH = 40;
-        private const float LEVEL_NAME_SCALE = 0.4f;
+        private const float LEVEL_NAME_SCALE = 0.5f;
         private const double LEVEL_NAME_TIME = 1500;
         private const double TREMBLE_TIME = 1000;
         private const int TREMBLE_AMPLITUDE = 4;

@@ -257,7 +257,6 @@ namespace BennuGameObjects.Scene.Blocks
 
                 case State.Disappearing:
                     progress = Math.Min(progress + destructionSpeed * elapsedSeconds, 1f);
-                    tintColor.A = (byte)(255 * (1f - progress));
                     particleFX.Update();
                     if (progress == 1f)
                     {
@@ -270,8 +269,9 @@ namespace BennuGameObjects.Scene.Blocks
 
         public override void Draw(SpriteBatch spriteBatch, ScreenLayer currentScreenLayer, GameTime gameTime)
         {
-            // the building draws its blocks on its own layer
-            spriteBatch.Draw(texture, Globals.ToIntVector(body.Position - sceneManager.ScreenOffset), null, tintColor,
+            // the building draws its blocks on its own layer; a burning block darkens and fades
+            spriteBatch.Draw(texture, Globals.ToIntVector(body.Position - sceneManager.ScreenOffset), null,
+                state == State.Disappearing ? tintColor * (1f - progress) : tintColor,
                 body.Rotation, textureOrigin, body.Scale * SIZE / texture.Width, SpriteEffects.None, sortDepth);
         }
 
