@@ -20,7 +20,7 @@ namespace BennuGameObjects.Scene.Blocks
     {
         #region Constants and Enums
 
-        public const float SIZE = 40f;
+        private const float SIZE = 40f;
 
         // how far a block has burnt before the blocks waiting for it catch fire
         private const float CATCH_FIRE_PROGRESS = 0.5f;
