@@ -6,7 +6,6 @@ using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerXNAGame;
 using FarseerGames.FarseerXNAGame.Scene;
-using BennuGameObjects.Puppets;
 using BennuGameObjects.Scene;
 using BennuGameObjects.Data;
 using BennuGameObjects.PuppetTheatre;
@@ -211,7 +210,7 @@ namespace BennuGameObjects.GUI
 
 			if (GameData.CurrentPlayers.Count > 0)
 			{
-				if (GameData.CurrentPlayers[0].CurrentDifficulty == BennuGameSettings.Difficulty.Easy)
+				if (GameData.CurrentPlayers[0].CurrentDifficulty == Difficulty.Normal)
 				{
 					this.loseLines.Add("Have you tried easy mode?\nOh, there isn't an easier mode.");
 				}
