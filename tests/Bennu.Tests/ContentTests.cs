@@ -1,5 +1,3 @@
-// Joins the build once GameData, the level manager and the engine compile: define CONTENT_TESTS then.
-#if CONTENT_TESTS
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,4 +71,3 @@ namespace Bennu.Tests
         }
     }
 }
-#endif
