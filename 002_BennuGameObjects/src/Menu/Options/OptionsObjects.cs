@@ -13,6 +13,7 @@ namespace BennuGameObjects.Menu.Options
     {
         ControlTweaker controlTweaker;
         public SoundLevelTweaker soundLevelTweaker;
+        ScreenSizeTweaker screenSizeTweaker;
 
         public override Vector2 Position
         {
@@ -30,6 +31,7 @@ namespace BennuGameObjects.Menu.Options
         {
             controlTweaker = new ControlTweaker(sceneManager);
             soundLevelTweaker = new SoundLevelTweaker(sceneManager);
+            screenSizeTweaker = new ScreenSizeTweaker(sceneManager);
         }
 
         public void AddToScene()
@@ -48,6 +50,7 @@ namespace BennuGameObjects.Menu.Options
         {
             controlTweaker.Draw(spriteBatch, currentScreenLayer, gameTime);
             soundLevelTweaker.Draw(spriteBatch, currentScreenLayer, gameTime);
+            screenSizeTweaker.Draw(spriteBatch, currentScreenLayer, gameTime);
         }
 
         public override void Update(GameTime gameTime)
@@ -56,6 +59,7 @@ namespace BennuGameObjects.Menu.Options
 
             soundLevelTweaker.Update(gameTime);
             controlTweaker.Update(gameTime);
+            screenSizeTweaker.Update(gameTime);
         }
 
         public override SceneObject ContainsBody(Body body)
@@ -85,6 +89,8 @@ namespace BennuGameObjects.Menu.Options
             SceneObject so = ((DirectionGuiSceneObject)controlTweaker).GetIdOwner(id);
             if (so != null) return so;
             so = ((DirectionGuiSceneObject)soundLevelTweaker).GetIdOwner(id);
+            if (so != null) return so;
+            so = screenSizeTweaker.GetIdOwner(id);
             if (so != null) return so;
 
             return null;

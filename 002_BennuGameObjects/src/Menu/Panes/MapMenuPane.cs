@@ -103,6 +103,7 @@ namespace BennuGameObjects.Menu.Panes
 
             OnPlayerButtonClick(mainMenuSceneManager.ClickedButton, MainMenuSceneManager.ViewState.GoingDown);
             newGameButton.AddToScene();            
+            mainMenuSceneManager.ShowingPlayerSelection = true;
         }
 
         // Call after the pane has finished to enter.
@@ -124,6 +125,7 @@ namespace BennuGameObjects.Menu.Panes
         {            
             mainMenuSceneManager.SceneObjects.Remove(mapDrawingSceneObject);
             mapSceneObject.RemoveFromScene();
+            mainMenuSceneManager.ShowingPlayerSelection = false;
 
             // Remove New Game button
             mainMenuSceneManager.RemoveSceneObject(newGameButton);

@@ -426,7 +426,7 @@ namespace BennuGameObjects.Menu.Options
 
         public SceneObject GetIdOwner(int id)
         {
-            if (id == 6)
+            if (id == 7)
                 return this;
 
             else return null;

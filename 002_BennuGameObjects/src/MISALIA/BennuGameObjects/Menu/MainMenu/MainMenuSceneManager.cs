@@ -42,6 +42,7 @@ namespace BennuGameObjects.Menu {
         private MapMenuPane mapMenuPane;
         private OptionsMenuPane optionsMenuPane;
         private Extras.HighScoresSceneObject highscoresSceneObject;
+        private PlayerSelectionPanel playerSelectionPanel;
         private WindParticleFX windParticleFX;
 
         private ViewState currentViewState;
@@ -93,6 +94,13 @@ namespace BennuGameObjects.Menu {
                 return showingPlayerSelection;
             }
             set {
+                if (value && !showingPlayerSelection) {
+                    playerSelectionPanel.AddToScene();
+                    sceneObjects.Add(playerSelectionPanel);
+                } else if (!value && showingPlayerSelection) {
+                    playerSelectionPanel.RemoveFromScene();
+                    sceneObjects.Remove(playerSelectionPanel);
+                }
                 showingPlayerSelection = value;
             }
         }
@@ -190,6 +198,7 @@ namespace BennuGameObjects.Menu {
             currentMenuPane = null;
 
             highscoresSceneObject = new Extras.HighScoresSceneObject(this);
+            playerSelectionPanel = new PlayerSelectionPanel(this, new Vector2(540, 640));
 
             screenOffset = new Vector2(0, 0);
             clickedButton = null;
@@ -463,7 +472,7 @@ namespace BennuGameObjects.Menu {
 
                 OnGamepadStateChange(dpadState, GameData.CurrentPlayers[0].GamepadData.PlayerIndex, true);
 
-                if (!(hoveredSceneObject is SoundLevelTweaker)) {
+                if (!(hoveredSceneObject is SoundLevelTweaker || hoveredSceneObject is ScreenSizeTweaker)) {
                     dpadState = new GamePadState(Vector2.Zero, Vector2.Zero, 0f, 0f, new Buttons[0]);
                     OnGamepadStateChange(dpadState, GameData.CurrentPlayers[0].GamepadData.PlayerIndex, true);
                 }
@@ -475,6 +484,9 @@ namespace BennuGameObjects.Menu {
             }
             if (e.key == Keys.Space) {
                 spaceDown = false;
+            }
+            if (hoveredSceneObject is ScreenSizeTweaker) {
+                hoveredSceneObject.GamepadStateChange(new GamePadState());
             }
         }
 
@@ -597,7 +609,7 @@ namespace BennuGameObjects.Menu {
                 GameData.CheckControllers(gamepadInputComponent, playerIndex);
             }
 
-            foreach (GamePlayer gamePlayer in GameData.CurrentPlayers) {
+            foreach (GamePlayer gamePlayer in GameData.CurrentPlayers.ToArray()) {
                 if (gamePlayer.GamepadData.PlayerIndex == playerIndex) {
                     playerFound = true;
                     GamePadThumbSticks gpts = gamepadState.ThumbSticks;
