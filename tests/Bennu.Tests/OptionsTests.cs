@@ -197,6 +197,8 @@ namespace Bennu.Tests
         public void ANewHighScoreIsInsertedInOrderAndTheExtrasTakeItsInitials_AloneAndInCoop()
         {
             NewMainMenu("Points=\"9500\" CoopPoints=\"7000\"");
+            // The won level also opened the next world.
+            GameData.CurrentPlayers[0].WorldUnblocked = 1;
             GameData.UpdateHighScores();
             MainMenuSceneManager menu = new MainMenuSceneManager(game, new PhysicsSimulator(new Vector2(0, 500), 800, 1113), sound,
                 new GamepadInputComponent(game), keyboard, new MouseInputComponent(game), GameEditMode.Release, true);

@@ -216,7 +216,7 @@ namespace BennuGameObjects.Menu {
             keyboardInputComponent.AnyKeyDown += new EventHandler<KeyEventArgs>(OnKeyDown);
             keyboardInputComponent.AnyKeyUp += new EventHandler<KeyEventArgs>(OnKeyUp);
 
-            if (GameData.CurrentPlayers.Count > 0 && GameData.CurrentPlayers[0].WorldUnblocked >= 0) {
+            if (GameData.CurrentPlayers.Count > 0 && GameData.CurrentPlayers[0].WorldUnblocked >= 0 && GameData.NewHighScore == -1) {
                 if (GameData.GameplayMode == GameplayMode.SinglePlayer) {
                     OnPlayerButtonClick(mainMenuButtons[0], Vector2.Zero);
                     mainMenuButtons[0].Head.Hovering = true;
