@@ -263,10 +263,13 @@ namespace FarseerGames.FarseerXNAGame.Scene
         }
 
         /// <summary>
-        /// Gets the GUI element with the id, or null.
+        /// Gets the GUI element with the id, or null. An id of -1 (GetIdForDirection's "nothing that way")
+        /// is nobody's, and is not asked about: looking an id up clears the old highlight.
         /// </summary>
         public SceneObject GetSceneObjectByID(int id)
         {
+            if (id == -1)
+                return null;
             foreach (SceneObject sceneObject in sceneObjects)
             {
                 DirectionGuiSceneObject directionGuiSceneObject = sceneObject as DirectionGuiSceneObject;
@@ -280,12 +283,12 @@ namespace FarseerGames.FarseerXNAGame.Scene
         /// <summary>
         /// Gets the topmost scene object (the last added) with a body under the mouse, or null.
         /// </summary>
-        /// <param name="mousePos">The mouse position in the window.</param>
+        /// <param name="mousePos">The mouse position on the screen (the window position with the screen matrix
+        /// undone, as the mouse component hands it on); fixed objects are hit there, the others at it plus the screen offset.</param>
         public SceneObject GetSceneObjectAtMousePosition(Vector2 mousePos)
         {
-            Vector2 screenPoint = Vector2.Transform(mousePos, Matrix.Invert(GlobalSettings.Instance.ScreenMatrix));
-            List<Body> screenBodies = GetBodiesAt(screenPoint);
-            List<Body> sceneBodies = GetBodiesAt(screenPoint + screenOffset);
+            List<Body> screenBodies = GetBodiesAt(mousePos);
+            List<Body> sceneBodies = GetBodiesAt(mousePos + screenOffset);
 
             for (int i = sceneObjects.Count - 1; i >= 0; i--)
             {

@@ -104,8 +104,8 @@ namespace Bennu.Tests
             Assert.Same(apart, removed);
             Assert.Equal(new SceneObject[] { sky, under, over }, sceneManager.SceneObjects);
 
-            // The mouse is in window pixels: the scene point less the screen offset, through the screen matrix.
-            Func<float, float, Vector2> mouseAt = (x, y) => Vector2.Transform(new Vector2(x, y) - sceneManager.ScreenOffset, GlobalSettings.Instance.ScreenMatrix);
+            // The mouse is on the screen: the scene point less the screen offset.
+            Func<float, float, Vector2> mouseAt = (x, y) => new Vector2(x, y) - sceneManager.ScreenOffset;
             Assert.Same(over, sceneManager.GetSceneObjectAtMousePosition(mouseAt(305, 305)));
             Assert.Same(under, sceneManager.GetSceneObjectAtMousePosition(mouseAt(295, 305)));
             Assert.Null(sceneManager.GetSceneObjectAtMousePosition(mouseAt(500, 300)));

@@ -296,7 +296,7 @@ namespace BennuGameObjects.Menu
                 if (isEnter)
                 {
                     GameData.CurrentPlayers[0].ResetProgress();
-                    if (CurrentInputState == InputState.PressedNormalOnce)
+                    if (CurrentInputState == InputState.PressedNormalOnce || CurrentInputState == InputState.HoveringNormal)
                     {
                         GameData.CurrentPlayers[0].CurrentDifficulty = Difficulty.Normal;
                         CurrentInputState = InputState.HoveringNormal;

@@ -15,7 +15,7 @@ namespace FarseerGames.FarseerXNAGame.Components.Input
     }
 
     /// <summary>
-    /// Handles a mouse move: the position in scene coordinates and the scroll wheel change.
+    /// Handles a mouse move: the position on the screen (see MouseInputComponent) and the scroll wheel change.
     /// </summary>
     public delegate void MouseMoveHandler(float x, float y, float scroll);
 
@@ -96,8 +96,9 @@ namespace FarseerGames.FarseerXNAGame.Components.Input
 
     /// <summary>
     /// Reads the mouse each update and runs the button actions, and the move actions when
-    /// the mouse moved or scrolled. Positions are given in scene coordinates (the screen
-    /// matrix undone).
+    /// the mouse moved or scrolled. Every mouse position handed to scene code is on the screen:
+    /// the window position with the screen matrix undone, before the scene's screen offset
+    /// (SoundLevelTweaker.MouseDrag adds the offset, GetSceneObjectAtMousePosition hits fixed objects there).
     /// </summary>
     public class MouseInputComponent : GameComponent
     {
@@ -126,6 +127,14 @@ namespace FarseerGames.FarseerXNAGame.Components.Input
             mouseMoveActions.RemoveAll(delegate(MouseMoveAction moveAction) { return moveAction.Action.Target == owner; });
         }
 
+        /// <summary>
+        /// The screen position of a mouse state read in window pixels.
+        /// </summary>
+        public static Vector2 GetScreenPosition(MouseState state)
+        {
+            return Vector2.Transform(new Vector2(state.X, state.Y), Matrix.Invert(GlobalSettings.Instance.ScreenMatrix));
+        }
+
         public override void Update(GameTime gameTime)
         {
             Update(Mouse.GetState());
@@ -139,7 +148,7 @@ namespace FarseerGames.FarseerXNAGame.Components.Input
 
             if (state.X != previous.X || state.Y != previous.Y || state.ScrollWheelValue != previous.ScrollWheelValue)
             {
-                Vector2 position = Vector2.Transform(new Vector2(state.X, state.Y), Matrix.Invert(GlobalSettings.Instance.ScreenMatrix));
+                Vector2 position = GetScreenPosition(state);
                 foreach (MouseMoveAction moveAction in mouseMoveActions.ToArray())
                     moveAction.Action(position.X, position.Y, state.ScrollWheelValue - previous.ScrollWheelValue);
             }

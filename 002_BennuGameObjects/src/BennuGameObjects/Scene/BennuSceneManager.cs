@@ -539,7 +539,7 @@ namespace BennuGameObjects.Scene
             else if (!MouseDisabled && (mouseState.X != previousMouseState.X || mouseState.Y != previousMouseState.Y ||
                 mouseState.LeftButton != previousMouseState.LeftButton))
             {
-                RectangularButton button = GetSceneObjectAtMousePosition(new Vector2(mouseState.X, mouseState.Y)) as RectangularButton;
+                RectangularButton button = GetSceneObjectAtMousePosition(MouseInputComponent.GetScreenPosition(mouseState)) as RectangularButton;
                 if (button != null && buttons.Contains(button))
                 {
                     HoverButton(button);

@@ -370,7 +370,7 @@ namespace BennuGameObjects.Menu {
             }
 
             MouseState mouseState = Mouse.GetState();
-            Vector2 mousePos = new Vector2(mouseState.X, mouseState.Y);
+            Vector2 mousePos = MouseInputComponent.GetScreenPosition(mouseState);
 
             clickedSceneObject = GetSceneObjectAtMousePosition(mousePos);
 
@@ -416,7 +416,7 @@ namespace BennuGameObjects.Menu {
 
             if (clickedSceneObject != null) {
                 MouseState mouseState = Mouse.GetState();
-                Vector2 mousePos = new Vector2(mouseState.X, mouseState.Y);
+                Vector2 mousePos = MouseInputComponent.GetScreenPosition(mouseState);
                 clickedSceneObject.MouseUp(mousePos);
                 clickedSceneObject = null;
             }
