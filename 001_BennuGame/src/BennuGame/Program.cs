@@ -19,6 +19,9 @@ namespace BennuGame
             catch (Exception ex)
             {
                 Console.Error.WriteLine(ex);
+                // MonoGame would delete the disposed game's GL context in the next game's loop, after SDL has been restarted, and crash.
+                ((System.Collections.IList)typeof(Microsoft.Xna.Framework.Graphics.GraphicsDevice).GetField("_disposeContexts",
+                    System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
 
                 using (DebugGame game = new DebugGame(ex))
                 {
