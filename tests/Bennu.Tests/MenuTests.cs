@@ -1,0 +1,292 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using BennuGameObjects.CutSequences;
+using BennuGameObjects.Data;
+using BennuGameObjects.Menu;
+using FarseerGames.FarseerXNAGame.Components.Input;
+using FarseerGames.FarseerXNAGame.Components.Sound;
+using FarseerGames.FarseerXNAGame.Scene;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using ProjectGlobals;
+using Xunit;
+
+namespace Bennu.Tests
+{
+    /// <summary>
+    /// The game as a player starts it: BennuGame switching its scene managers, driven through its input components.
+    /// </summary>
+    public class MenuTests
+    {
+        // The storage device's folder for these tests (the stand-in puts containers under the local data folder).
+        static readonly string storage = Path.Combine(Path.GetTempPath(), "BennuMenuTests");
+        static readonly string savedGameXml = Path.Combine(storage, "Bennu", "Content", "Data", "Game.xml");
+
+        static readonly System.Collections.Generic.List<TestGame> games = new System.Collections.Generic.List<TestGame>();
+
+        class TestGame : BennuGame.BennuGame
+        {
+            TimeSpan total;
+
+            public TestGame()
+            {
+                ((IGraphicsDeviceManager)Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
+                Initialize();
+                games.Add(this); // kept: a finalized game's device and window would pull GL and SDL from under the next one
+                Step(1);
+            }
+
+            public SceneManager Scene { get { return Components.OfType<SceneManager>().Single(); } }
+            public MainMenuSceneManager Menu { get { return (MainMenuSceneManager)Scene; } }
+
+            public void Step(int frames)
+            {
+                for (int i = 0; i < frames; i++)
+                {
+                    total += TimeSpan.FromSeconds(1 / 60.0);
+                    Update(new GameTime(total, TimeSpan.FromSeconds(1 / 60.0)));
+                }
+            }
+
+            public void StepUntil(Func<bool> done)
+            {
+                for (int i = 0; i < 1500 && !done(); i++)
+                    Step(1);
+            }
+
+            public void Key(Keys key)
+            {
+                Thread.Sleep(210); // the main menu's repeat guard
+                KeyboardInputComponent keyboard = Components.OfType<KeyboardInputComponent>().Single();
+                keyboard.Update(new KeyboardState(key));
+                keyboard.Update(new KeyboardState());
+                Step(1);
+            }
+
+            /// <summary>
+            /// Moves the mouse over a scene point (through the screen offset and the screen matrix to window pixels).
+            /// (The menu's clicks read the pointer itself, which the tests can't move: they click with Enter.)
+            /// </summary>
+            public void MouseAt(Vector2 scenePoint)
+            {
+                Thread.Sleep(110); // the main menu's hover interval
+                Vector2 window = Vector2.Transform(scenePoint - Scene.ScreenOffset, GlobalSettings.Instance.ScreenMatrix);
+                Components.OfType<MouseInputComponent>().Single().Update(new MouseState((int)Math.Round(window.X), (int)Math.Round(window.Y), 0,
+                    ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+            }
+
+            public void Exiting()
+            {
+                OnExiting(this, new ExitingEventArgs());
+            }
+
+            /// <summary>
+            /// From the splash screen, through the intro (skipped), into the main menu.
+            /// </summary>
+            public TestGame ToMainMenu()
+            {
+                Key(Keys.Enter);
+                Step(1);
+                Key(Keys.Escape);
+                Step(1);
+                Assert.IsType<MainMenuSceneManager>(Scene);
+                return this;
+            }
+
+            /// <summary>
+            /// Clicks the main menu button (0 one player ... 4 exit) with Enter and waits for its pane.
+            /// </summary>
+            public TestGame Open(int button)
+            {
+                for (int i = 0; i < button; i++)
+                    Key(Keys.Right);
+                Key(Keys.Enter);
+                StepUntil(() => Menu.CurrentViewState == MainMenuSceneManager.ViewState.Down);
+                Assert.Equal(MainMenuSceneManager.ViewState.Down, Menu.CurrentViewState);
+                Step(1);
+                return this;
+            }
+        }
+
+        /// <summary>
+        /// Starts the game with the shipped Game.xml, changed by edit and saved to the storage folder when given.
+        /// </summary>
+        static TestGame Start(Func<string, string> edit)
+        {
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", storage);
+            if (Directory.Exists(storage))
+                Directory.Delete(storage, true);
+            if (edit != null)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(savedGameXml));
+                File.WriteAllText(savedGameXml, edit(File.ReadAllText("Content/Data/Game.xml")));
+            }
+            GameData.MapLocations = null;
+            GameData.NewHighScore = -1;
+            GameData.GameplayMode = GameplayMode.SinglePlayer;
+            return new TestGame();
+        }
+
+        static string WithProgress(string xml, string desertLevelCount, int completed)
+        {
+            string levels = "";
+            for (int i = 0; i < completed; i++)
+                levels += "<CompletedLevel Level=\"" + i + "\" Points=\"100\" />";
+            return xml.Replace("<CompletedLevels />", "<CompletedLevels><MapLocation>" + levels + "</MapLocation></CompletedLevels>")
+                .Replace("LevelCount=\"2\" CoOpLevelCount", "LevelCount=\"" + desertLevelCount + "\" CoOpLevelCount");
+        }
+
+        [Fact]
+        public void TheStartMakesTheFirstPlayerOfTheSavedGameXmlCurrentWithHisVolumes()
+        {
+            TestGame game = Start(null);
+            Assert.Equal("Player1", GameData.CurrentPlayers.Single().Name);
+            Assert.IsType<SplashScreenSceneManager>(game.Scene);
+
+            game = Start(xml => xml.Replace("Player1", "Saved").Replace("FXVolume=\"0.3\" MusicVolume=\"0.75\" ScreenScale", "FXVolume=\"0.2\" MusicVolume=\"0.4\" ScreenScale"));
+            Assert.Equal("Saved", GameData.CurrentPlayers.Single().Name);
+            SoundManagerComponent sound = game.Components.OfType<SoundManagerComponent>().Single();
+            Assert.Equal(0.2f, sound.FxVolume);
+            Assert.Equal(0.4f, sound.SongVolume);
+        }
+
+        [Fact]
+        public void TheSplashScreenGoesOnToTheIntroOnAKeyOrAClick()
+        {
+            TestGame game = Start(null);
+            game.Key(Keys.A);
+            game.Step(1);
+            Assert.IsType<IntroSequenceSceneManager>(game.Scene);
+
+            game = Start(null);
+            MouseInputComponent mouse = game.Components.OfType<MouseInputComponent>().Single();
+            mouse.Update(new MouseState(400, 300, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+            game.Step(1);
+            Assert.IsType<IntroSequenceSceneManager>(game.Scene);
+        }
+
+        [Fact]
+        public void EscapeSkipsTheIntroToTheMainMenu()
+        {
+            TestGame game = Start(null);
+            game.Key(Keys.Enter);
+            game.Step(1);
+            Assert.IsType<IntroSequenceSceneManager>(game.Scene);
+            game.Key(Keys.Escape);
+            game.Step(1);
+            Assert.IsType<MainMenuSceneManager>(game.Scene);
+        }
+
+        [Fact]
+        public void TheMouseHoversTheMainMenuButtonUnderItAndEnterClicksIt()
+        {
+            TestGame game = Start(null).ToMainMenu();
+            MainMenuButton options = game.Menu.SceneObjects.OfType<MainMenuButton>().ElementAt(2);
+            game.MouseAt(options.Head.Body.Position);
+            Assert.Same(options, game.Menu.HoveredSceneObject);
+            game.Key(Keys.Enter);
+            Assert.Same(options, game.Menu.ClickedButton);
+            Assert.Equal(MainMenuSceneManager.ViewState.GoingDown, game.Menu.CurrentViewState);
+        }
+
+        [Fact]
+        public void TwoPlayersOpensTheMapWithTheSecondPlayer()
+        {
+            Start(null).ToMainMenu().Open(1);
+            Assert.Equal(GameplayMode.CoOp, GameData.GameplayMode);
+            Assert.Equal(new[] { "Player1", "Player2" }, GameData.CurrentPlayers.Select(player => player.Name));
+        }
+
+        [Fact]
+        public void NewGameErasesTheProgressOnTheSecondClickAndTakesTheChosenDifficulty()
+        {
+            TestGame game = Start(xml => WithProgress(xml, "2", 1).Replace("CurrentDifficulty=\"Normal\"", "CurrentDifficulty=\"Hard\"")).ToMainMenu().Open(0);
+            GamePlayer player = GameData.CurrentPlayers[0];
+            NewGameButton newGame = game.Menu.SceneObjects.OfType<NewGameButton>().Single();
+            Vector2 normal = newGame.Position + new Vector2(game.Menu.TextureCache["MainMenu\\NewGameButton"].Width / 4f, game.Menu.TextureCache["MainMenu\\NewGameButton"].Height / 2f);
+
+            game.MouseAt(normal);
+            game.Key(Keys.Enter);
+            Assert.Equal(NewGameButton.InputState.PressedNormalOnce, newGame.CurrentInputState);
+            Assert.Equal(1, player.GetCompletedLevelCount());
+            game.Key(Keys.Enter);
+            Assert.Equal(0, player.GetCompletedLevelCount());
+            Assert.Equal(Difficulty.Normal, player.CurrentDifficulty);
+
+            // With no progress left there is nothing to confirm: the half clicked is the difficulty.
+            player.CurrentDifficulty = Difficulty.Hard;
+            game.Key(Keys.Enter);
+            Assert.Equal(Difficulty.Normal, player.CurrentDifficulty);
+        }
+
+        [Fact]
+        public void TheMapOpensAWorldAt75PercentOfThePreviousOne()
+        {
+            TestGame game = Start(xml => WithProgress(xml, "4", 3)).ToMainMenu().Open(0);
+            MapSceneObject map = game.Menu.SceneObjects.OfType<MapSceneObject>().Single();
+            Assert.Equal(2, map.LocationObjects.Count);
+
+            GameData.CurrentPlayers[0].CompletedLevels[0].RemoveAt(2);
+            map.Reset();
+            Assert.Single(map.LocationObjects);
+        }
+
+        [Fact]
+        public void PickingTheFirstLevelWithNoProgressStartsTheTutorial()
+        {
+            TestGame game = Start(null).ToMainMenu().Open(0);
+            MapLocationSceneObject desert = game.Menu.SceneObjects.OfType<MapSceneObject>().Single().LocationObjects[0];
+
+            // The mouse on the world lights its first level; a key that leads nowhere keeps it lit, Enter picks it.
+            game.MouseAt(desert.Body.Position);
+            game.Key(Keys.Right);
+            Assert.True(desert.LevelObjects[0].Hovering);
+            game.Key(Keys.Enter);
+            game.Step(1);
+            Assert.IsType<TutorialSceneManager>(game.Scene);
+        }
+
+        [Fact]
+        public void TheExitButtonFallsAndTheGameSavesToTheStorageFolderOnExit()
+        {
+            TestGame game = Start(null).ToMainMenu();
+            MainMenuSceneManager menu = game.Menu;
+            game.Key(Keys.Left);
+            game.Key(Keys.Enter);
+            game.StepUntil(() => menu.GameState == GameState.Exit);
+            Assert.Equal(GameState.Exit, menu.GameState);
+
+            Assert.False(File.Exists(savedGameXml));
+            game.Exiting();
+            Assert.Contains("Player1", File.ReadAllText(savedGameXml));
+        }
+
+        [Fact]
+        public void AnExceptionInTheGameShowsTheCrashScreen()
+        {
+            // A saved Game.xml without players: the start fails on Players[0].
+            Directory.CreateDirectory(Path.GetDirectoryName(savedGameXml));
+            File.WriteAllText(savedGameXml, "<?xml version=\"1.0\"?><Game><GamePlayers /><MapLocations /><HighScores /><CoopHighScores /></Game>");
+            ProcessStartInfo startInfo = new ProcessStartInfo("dotnet", "BennuGame.dll") { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardError = true };
+            startInfo.Environment["XDG_DATA_HOME"] = storage;
+            using (Process process = Process.Start(startInfo))
+            {
+                string error = "";
+                process.ErrorDataReceived += (sender, e) => error += e.Data + "\n";
+                process.BeginErrorReadLine();
+                for (int i = 0; i < 300 && !error.Contains("ArgumentOutOfRangeException") && !process.HasExited; i++)
+                    Thread.Sleep(100);
+                Thread.Sleep(3000);
+                bool showing = !process.HasExited;
+                if (showing)
+                    process.Kill();
+                Assert.Contains("ArgumentOutOfRangeException", error);
+                Assert.True(showing, "DebugGame closed: " + error);
+            }
+        }
+    }
+}
