@@ -185,12 +185,12 @@ namespace Bennu.Tests
         public void TheMouseHoversTheMainMenuButtonUnderItAndEnterClicksIt()
         {
             TestGame game = Start(null).ToMainMenu();
-            MainMenuButton options = game.Menu.SceneObjects.OfType<MainMenuButton>().ElementAt(2);
-            game.MouseAt(options.Head.Body.Position);
-            Assert.Same(options, game.Menu.HoveredSceneObject);
+            // Near the outer edge of the exit button, far from the screen centre, where a point scaled twice misses it.
+            MainMenuButton exit = game.Menu.SceneObjects.OfType<MainMenuButton>().ElementAt(4);
+            game.MouseAt(exit.Head.Body.Position + new Vector2(exit.Head.Radius * 0.8f, 0));
+            Assert.Same(exit, game.Menu.HoveredSceneObject);
             game.Key(Keys.Enter);
-            Assert.Same(options, game.Menu.ClickedButton);
-            Assert.Equal(MainMenuSceneManager.ViewState.GoingDown, game.Menu.CurrentViewState);
+            Assert.Same(exit, game.Menu.ClickedButton);
         }
 
         [Fact]
