@@ -379,7 +379,7 @@ namespace BennuGameObjects.Menu {
             }
 
             MouseState mouseState = Mouse.GetState();
-            Vector2 mousePos = new Vector2(mouseState.X, mouseState.Y);
+            Vector2 mousePos = MouseInputComponent.GetScreenPosition(mouseState);
 
             clickedSceneObject = GetSceneObjectAtMousePosition(mousePos);
 
@@ -425,7 +425,7 @@ namespace BennuGameObjects.Menu {
 
             if (clickedSceneObject != null) {
                 MouseState mouseState = Mouse.GetState();
-                Vector2 mousePos = new Vector2(mouseState.X, mouseState.Y);
+                Vector2 mousePos = MouseInputComponent.GetScreenPosition(mouseState);
                 clickedSceneObject.MouseUp(mousePos);
                 clickedSceneObject = null;
             }
