@@ -109,8 +109,8 @@ namespace Bennu.Tests
 
         static void Click(MainMenuSceneManager menu, Vector2 scenePosition)
         {
-            Vector2 window = Vector2.Transform(scenePosition - menu.ScreenOffset, GlobalSettings.Instance.ScreenMatrix);
-            menu.GetSceneObjectAtMousePosition(window).MouseUp(window);
+            Vector2 screen = scenePosition - menu.ScreenOffset;
+            menu.GetSceneObjectAtMousePosition(screen).MouseUp(screen);
             Update(menu, 1);
         }
 
