@@ -86,6 +86,7 @@ namespace BennuGameObjects.CutSequences
         {
             //load and set up the puppets and modifiers for the animation
             middleScreenLayer.SpriteSortMode = SpriteSortMode.BackToFront;
+            backScreenLayer.SpriteSortMode = SpriteSortMode.BackToFront;
             isisPuppetFactory = new IsisPuppetFactory();
             isisPuppet = isisPuppetFactory.CreatePuppet(this);
             isisPuppetFactory.SetTextureProperties(isisPuppet, ScreenLayer.Back, ScreenLayer.Back, 0.5f, false);
@@ -125,6 +126,7 @@ namespace BennuGameObjects.CutSequences
             DrawingSceneObject background = new DrawingSceneObject(this, "Backgrounds\\IntroSequenceBackground", Vector2.Zero, false, new Vector2(0, 0));
             background.SortDepth = 0.950f;
             background.IsFixed = false;
+            background.ScreenLayer = ScreenLayer.Back;
             sceneObjects.Add(background);
 
             InitializeBennuAndSetDialog();
