@@ -141,7 +141,7 @@ namespace Bennu.Tests
         }
 
         [Fact]
-        public void WaterBringsTheHippoOnNormalForFiveHundredPointsAndDrownsTheBirdOnHard()
+        public void WaterBringsTheHippoOnNormalAndDrownsTheBirdOnHardAndAStoneCrushesIt()
         {
             BennuSceneManager level = Load("WaterLevel", Difficulty.Normal);
             BirdHead head = level.PlayerBirds[0].Head;
@@ -155,6 +155,13 @@ namespace Bennu.Tests
             level = Load("WaterLevel", Difficulty.Hard);
             Play(level, 3);
             Assert.True(level.PlayerBirds[0].Head.Drowned);
+            Assert.Equal(LevelState.PlayerLost, level.LevelState);
+
+            // A stone deep in the head crushes it.
+            level = Load("CrushLevel", Difficulty.Normal);
+            Play(level, 2);
+            Assert.Equal(BirdHead.State.Destroyed, level.PlayerBirds[0].Head.CurrentState);
+            Assert.False(level.PlayerBirds[0].Head.Drowned);
             Assert.Equal(LevelState.PlayerLost, level.LevelState);
         }
 
