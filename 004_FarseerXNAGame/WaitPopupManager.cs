@@ -1,4 +1,5 @@
-using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using ProjectGlobals;
 
 namespace FarseerGames.FarseerXNAGame
@@ -10,10 +11,26 @@ namespace FarseerGames.FarseerXNAGame
     {
         private ProcessPopup currentPopup;
 
+        /// <summary>
+        /// The process runs within the same update, so the popup is drawn and shown at once, before it starts.
+        /// </summary>
         public void StartPopup(ProcessPopup popup, bool modal, bool closeable, bool blockInput, bool showProgress)
         {
             currentPopup = popup;
-            Console.WriteLine(popup.Message);
+
+            GraphicsDevice graphicsDevice = ((IGraphicsDeviceService)Globals.ContentManager.ServiceProvider
+                .GetService(typeof(IGraphicsDeviceService))).GraphicsDevice;
+            SpriteFont font = Globals.ContentManager.Load<SpriteFont>("Content\\Fonts\\Canaith");
+
+            graphicsDevice.Clear(Color.Black);
+            using (SpriteBatch spriteBatch = new SpriteBatch(graphicsDevice))
+            {
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null,
+                    GlobalSettings.Instance.ScreenMatrix);
+                spriteBatch.DrawString(font, popup.Message, Globals.ScreenCenter - font.MeasureString(popup.Message) / 2, Color.White);
+                spriteBatch.End();
+            }
+            graphicsDevice.Present();
         }
     }
 }
