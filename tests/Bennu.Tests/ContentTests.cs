@@ -50,7 +50,8 @@ namespace Bennu.Tests
             LoadShippedGameData();
             GameData.AddCurrentPlayer(GameData.Players[0].Name, PlayerIndex.One);
             GameData.AddCurrentPlayer(GameData.Players[1].Name, PlayerIndex.Two);
-            using (Game game = new Game())
+            // Not disposed: a disposed Game shuts MonoGame's OpenAL down for the tests that play sounds after this one.
+            Game game = new Game();
             {
                 ((IGraphicsDeviceManager)new GraphicsDeviceManager(game)).CreateDevice();
                 Globals.ContentManager = game.Content;

@@ -21,11 +21,11 @@ namespace Bennu.Tests
 {
     public class LevelTests
     {
-        static Game game;
-        static SoundManagerComponent sound;
+        internal static Game game;
+        internal static SoundManagerComponent sound;
 
         // Data/Levels/OneColourLevel.xml: three red blocks in a row, a red bird touching the first, a 30 s timeout, no borders.
-        static BennuSceneManager LoadOneColourLevel()
+        internal static BennuSceneManager LoadOneColourLevel()
         {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             if (game == null)
@@ -47,12 +47,12 @@ namespace Bennu.Tests
                 new MouseInputComponent(game), TimeSpan.Zero, "OneColourLevel", false, GameEditMode.Release);
         }
 
-        static void Update(BennuSceneManager level, double seconds)
+        internal static void Update(BennuSceneManager level, double seconds)
         {
             level.Update(new GameTime(TimeSpan.FromSeconds(seconds), TimeSpan.FromSeconds(0.05)));
         }
 
-        static int CountBlocks(BennuSceneManager level)
+        internal static int CountBlocks(BennuSceneManager level)
         {
             int count = 0;
             foreach (SceneObject sceneObject in level.SceneObjects)

@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using BennuGameObjects;
+using BennuGameObjects.CutSequences;
+using BennuGameObjects.Data;
+using BennuGameObjects.PlayerBirdObjects;
+using BennuGameObjects.Scene;
+using BennuGameObjects.Scene.Blocks;
+using FarseerGames.FarseerPhysics;
+using FarseerGames.FarseerXNAGame.Components.Input;
+using FarseerGames.FarseerXNAGame.Scene;
+using FarseerXNAGame.Components.Input;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using ProjectGlobals;
+using Xunit;
+
+namespace Bennu.Tests
+{
+    public class BossCoopTests
+    {
+        static double time;
+
+        // A shipped level (Content/Data/Levels, Coop/ in co-op) for Player1, and Player2 in co-op, as the program loads it.
+        static BennuSceneManager Load(string name, bool coop)
+        {
+            LevelTests.LoadOneColourLevel().Dispose(LevelTests.game);
+            if (coop)
+            {
+                GameData.GameplayMode = GameplayMode.CoOp;
+                GameData.AddCurrentPlayer(GameData.Players[1].Name, PlayerIndex.Two);
+            }
+            Game game = LevelTests.game;
+            return new BennuSceneManagerFactory().LoadLevel(game, LevelTests.sound, new GamepadInputComponent(game), new KeyboardInputComponent(game),
+                new MouseInputComponent(game), TimeSpan.Zero, name, false, GameEditMode.Release);
+        }
+
+        // Updates at the game's 60 frames a second: the frog's leap moves its spring a step a frame.
+        static void Run(BennuSceneManager level, int updates)
+        {
+            for (int i = 0; i < updates; i++)
+            {
+                time += 1 / 60.0;
+                level.Update(new GameTime(TimeSpan.FromSeconds(time), TimeSpan.FromSeconds(1 / 60.0)));
+            }
+        }
+
+        // The level's name stands 1.5 s, fades for 1 s, then blows up, and the level plays.
+        static void Start(BennuSceneManager level)
+        {
+            time = 0;
+            Run(level, 1);
+            Thread.Sleep(1600);
+            Run(level, 1);
+            Thread.Sleep(1100);
+            for (int i = 0; i < 600 && level.LevelState != LevelState.Playing; i++)
+                Run(level, 1);
+            Assert.Equal(LevelState.Playing, level.LevelState);
+        }
+
+        static FrogBoss Frog(BennuSceneManager level)
+        {
+            return level.SceneObjects.OfType<FrogBoss>().Single();
+        }
+
+        // Bird 1 flies into the frog's back at 670 px/s for 0.75 s.
+        static void HitFrog(BennuSceneManager level)
+        {
+            PlayerBird bird = level.PlayerBirds[0];
+            bird.Head.Body.Position = Frog(level).Position + new Vector2(-260, -200);
+            bird.Head.Body.LinearVelocity = new Vector2(500, 450);
+            Run(level, 45);
+        }
+
+        // A hit costs 10 of 80 (Normal); after the 1 s cool-down the last hit kills it, its death clears the blocks and wins the level.
+        static void KillFrog(BennuSceneManager level)
+        {
+            FrogBoss frog = Frog(level);
+            HitFrog(level);
+            Assert.Equal(70, frog.Health);
+            frog.Health = 10;
+            Thread.Sleep(1100);
+            HitFrog(level);
+            Assert.Equal(FrogBoss.State.Dead, frog.CurrentState);
+            for (int i = 0; i < 600 && level.LevelState == LevelState.Playing; i++)
+                Run(level, 1);
+            Assert.Equal(0, LevelTests.CountBlocks(level));
+            Assert.Equal(LevelState.PlayerWon, level.LevelState);
+        }
+
+        static void Press(BennuSceneManager level, PlayerIndex playerIndex, Buttons button)
+        {
+            level.OnGamepadStateChange(new GamePadState(), playerIndex, true);
+            level.OnGamepadStateChange(new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, button), playerIndex, true);
+        }
+
+        [Fact]
+        public void TheFrogLeapsBetweenThePlatformsAndDiesAfterFastHitsClearingTheBlocks()
+        {
+            BennuSceneManager level = Load("Level1-1", false);
+            FrogBoss frog = Frog(level);
+            Start(level);
+
+            // A slow touch does not hurt it.
+            level.PlayerBirds[0].Head.Body.Position = frog.Position + new Vector2(0, -165);
+            Run(level, 45);
+            Assert.Equal(80, frog.Health);
+
+            // Its first leap (6 s after it came) lands on the platform nearest the bird.
+            level.PlayerBirds[0].Head.Body.Position = new Vector2(2900, 2000);
+            Thread.Sleep(4500);
+            for (int i = 0; i < 900 && frog.CurrentState != FrogBoss.State.Jumping; i++)
+                Run(level, 1);
+            for (int i = 0; i < 900 && frog.CurrentState != FrogBoss.State.Landed; i++)
+                Run(level, 1);
+            Run(level, 180);
+            Assert.InRange(Vector2.Distance(frog.Position, new Vector2(3000, 1694)), 0, 200);
+
+            KillFrog(level);
+            level.Dispose(LevelTests.game);
+        }
+
+        [Fact]
+        public void TheCageBuildsTheBridgesZoomsOutAndReturnsToTheLevelSelection()
+        {
+            BennuSceneManager level = Load("Level1-0", false);
+            Start(level);
+            level.PlayerBirds[0].Head.Body.Position = new Vector2(690, 120);
+            Run(level, 60);
+            Assert.All(level.SceneObjects.OfType<PathBuilding>(), pathBuilding => Assert.True(pathBuilding.IsActive));
+            Assert.True(GlobalSettings.Instance.Zoom > 0);
+            Assert.Equal(GameState.Playing, level.GameState);
+
+            Thread.Sleep(5100);
+            Run(level, 1);
+            Assert.Equal(GameState.MainMenu, level.GameState);
+            level.Dispose(LevelTests.game);
+            Assert.Equal(0f, GlobalSettings.Instance.Zoom);
+        }
+
+        [Fact]
+        public void TheLastLevelWonLeadsToTheEndingWhichAKeyGoesThroughAndEscapeLeavesForTheMainMenu()
+        {
+            BennuSceneManager level = LevelTests.LoadOneColourLevel();
+            GamePlayer player = GameData.CurrentPlayers[0];
+            player.CompletedLevels[0] = new List<GamePlayerCompletedLevel> { new GamePlayerCompletedLevel(0, 0), new GamePlayerCompletedLevel(1, 0) };
+            player.CompletedLevels[1] = new List<GamePlayerCompletedLevel> { new GamePlayerCompletedLevel(0, 0) };
+            player.CurrentMapLocation = 1;
+            player.CurrentLevel = 1;
+            time = 0;
+            for (int i = 0; i < 120 && level.LevelState != LevelState.PlayerWon; i++)
+                Run(level, 1);
+            Press(level, PlayerIndex.One, Buttons.A);
+            Assert.Equal(GameState.EndSequence, level.GameState);
+            level.Dispose(LevelTests.game);
+
+            // As BennuGame.InitializeEndSequence makes it.
+            Game game = LevelTests.game;
+            KeyboardInputComponent keyboard = new KeyboardInputComponent(game);
+            EndSequenceSceneManager end = new EndSequenceSceneManager(game, new PhysicsSimulator(new Vector2(0, 500), 800, 1200), LevelTests.sound,
+                new GamepadInputComponent(game), keyboard, new MouseInputComponent(game), GameEditMode.Release);
+            end.Initialize(game);
+            for (int i = 1; i <= 20; i++)
+                end.Update(new GameTime(TimeSpan.FromSeconds(i * 0.05), TimeSpan.FromSeconds(0.05)));
+            keyboard.Update(new KeyboardState(Keys.Space));
+            keyboard.Update(new KeyboardState());
+            Assert.Equal(GameState.Playing, end.GameState);
+            keyboard.Update(new KeyboardState(Keys.Escape));
+            keyboard.Update(new KeyboardState());
+            Assert.Equal(GameState.MainMenu, end.GameState);
+            end.Dispose(game);
+        }
+
+        [Fact]
+        public void CoopLoadsTwoBirdsEachOnItsPlayersControlsAndKeepsItsOwnProgress()
+        {
+            BennuSceneManager level = Load("Level1-0", true);
+            GameData.CurrentPlayers[0].CurrentMapLocation = 1;
+            Assert.Equal(2, level.PlayerBirds.Count);
+            Assert.Single(level.SceneObjects.OfType<FrogBoss>());
+            Start(level);
+
+            Press(level, PlayerIndex.Two, Buttons.A);
+            Assert.Equal(BirdTail.State.Created, level.PlayerBirds[1].Tail.CurrentState);
+            Assert.Equal(BirdTail.State.Destroyed, level.PlayerBirds[0].Tail.CurrentState);
+            level.OnGamepadStateChange(new GamePadState(), PlayerIndex.Two, true);
+            Assert.Equal(BirdTail.State.Destroyed, level.PlayerBirds[1].Tail.CurrentState);
+
+            KillFrog(level);
+            // Main Menu, right of Next Level.
+            Press(level, PlayerIndex.One, Buttons.DPadRight);
+            Press(level, PlayerIndex.One, Buttons.A);
+            Assert.Equal(GameState.MainMenu, level.GameState);
+            level.Dispose(LevelTests.game);
+
+            GamePlayer player1 = GameData.Players[0];
+            Assert.Equal(0, player1.CompletedLevels[1][0].Level);
+            GameData.GameplayMode = GameplayMode.SinglePlayer;
+            Assert.Empty(player1.CompletedLevels);
+        }
+
+        [Fact]
+        public void ASavedLevelLoadsAgainWithTheSameObjects()
+        {
+            BennuSceneManager level = Load("Level1-1", false);
+            Assert.True(new BennuSceneManagerFactory().SaveLevel(level, "SavedLevel"));
+            List<string> objects = Describe(level);
+            level.Dispose(LevelTests.game);
+
+            BennuSceneManager again = Load("SavedLevel", false);
+            Assert.Equal(objects, Describe(again));
+            Assert.Equal(level.Timeout, again.Timeout);
+            again.Dispose(LevelTests.game);
+        }
+
+        static List<string> Describe(BennuSceneManager level)
+        {
+            return level.SceneObjects.Select(sceneObject => sceneObject.GetType().Name + " " +
+                Math.Round(sceneObject.Position.X) + "," + Math.Round(sceneObject.Position.Y)).ToList();
+        }
+    }
+}
