@@ -26,15 +26,13 @@ namespace Bennu.Tests
         // A shipped level (Content/Data/Levels, Coop/ in co-op) for Player1, and Player2 in co-op, as the program loads it.
         static BennuSceneManager Load(string name, bool coop)
         {
-            LevelTests.LoadOneColourLevel().Dispose(LevelTests.game);
+            TestGame.LoadGameData();
             if (coop)
             {
                 GameData.GameplayMode = GameplayMode.CoOp;
                 GameData.AddCurrentPlayer(GameData.Players[1].Name, PlayerIndex.Two);
             }
-            Game game = LevelTests.game;
-            return new BennuSceneManagerFactory().LoadLevel(game, LevelTests.sound, new GamepadInputComponent(game), new KeyboardInputComponent(game),
-                new MouseInputComponent(game), TimeSpan.Zero, name, false, GameEditMode.Release);
+            return TestGame.LoadLevel(name);
         }
 
         // Updates at the game's 60 frames a second: the frog's leap moves its spring a step a frame.
@@ -119,7 +117,7 @@ namespace Bennu.Tests
             Assert.InRange(Vector2.Distance(frog.Position, new Vector2(3000, 1694)), 0, 200);
 
             KillFrog(level);
-            level.Dispose(LevelTests.game);
+            level.Dispose(TestGame.Current);
         }
 
         [Fact]
@@ -136,7 +134,7 @@ namespace Bennu.Tests
             Thread.Sleep(5100);
             Run(level, 1);
             Assert.Equal(GameState.MainMenu, level.GameState);
-            level.Dispose(LevelTests.game);
+            level.Dispose(TestGame.Current);
             Assert.Equal(0f, GlobalSettings.Instance.Zoom);
         }
 
@@ -154,12 +152,12 @@ namespace Bennu.Tests
                 Run(level, 1);
             Press(level, PlayerIndex.One, Buttons.A);
             Assert.Equal(GameState.EndSequence, level.GameState);
-            level.Dispose(LevelTests.game);
+            level.Dispose(TestGame.Current);
 
             // As BennuGame.InitializeEndSequence makes it.
-            Game game = LevelTests.game;
+            Game game = TestGame.Current;
             KeyboardInputComponent keyboard = new KeyboardInputComponent(game);
-            EndSequenceSceneManager end = new EndSequenceSceneManager(game, new PhysicsSimulator(new Vector2(0, 500), 800, 1200), LevelTests.sound,
+            EndSequenceSceneManager end = new EndSequenceSceneManager(game, new PhysicsSimulator(new Vector2(0, 500), 800, 1200), TestGame.Sound,
                 new GamepadInputComponent(game), keyboard, new MouseInputComponent(game), GameEditMode.Release);
             end.Initialize(game);
             for (int i = 1; i <= 20; i++)
@@ -193,7 +191,7 @@ namespace Bennu.Tests
             Press(level, PlayerIndex.One, Buttons.DPadRight);
             Press(level, PlayerIndex.One, Buttons.A);
             Assert.Equal(GameState.MainMenu, level.GameState);
-            level.Dispose(LevelTests.game);
+            level.Dispose(TestGame.Current);
 
             GamePlayer player1 = GameData.Players[0];
             Assert.Equal(0, player1.CompletedLevels[1][0].Level);
@@ -207,12 +205,12 @@ namespace Bennu.Tests
             BennuSceneManager level = Load("Level1-1", false);
             Assert.True(new BennuSceneManagerFactory().SaveLevel(level, "SavedLevel"));
             List<string> objects = Describe(level);
-            level.Dispose(LevelTests.game);
+            level.Dispose(TestGame.Current);
 
             BennuSceneManager again = Load("SavedLevel", false);
             Assert.Equal(objects, Describe(again));
             Assert.Equal(level.Timeout, again.Timeout);
-            again.Dispose(LevelTests.game);
+            again.Dispose(TestGame.Current);
         }
 
         static List<string> Describe(BennuSceneManager level)

@@ -1,50 +1,23 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using BennuGameObjects;
 using BennuGameObjects.Data;
 using BennuGameObjects.Scene;
 using BennuGameObjects.Scene.Blocks;
 using FarseerGames.FarseerXNAGame;
-using FarseerGames.FarseerXNAGame.Components.Input;
-using FarseerGames.FarseerXNAGame.Components.Sound;
 using FarseerGames.FarseerXNAGame.Scene;
-using FarseerXNAGame.Components.Input;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
-
-// The scenes share static game data, the content manager and one SDL video device.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Bennu.Tests
 {
     public class LevelTests
     {
-        internal static Game game;
-        internal static SoundManagerComponent sound;
-
         // Data/Levels/OneColourLevel.xml: three red blocks in a row, a red bird touching the first, a 30 s timeout, no borders.
         internal static BennuSceneManager LoadOneColourLevel()
         {
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            if (game == null)
-            {
-                game = new Game();
-                ((IGraphicsDeviceManager)new GraphicsDeviceManager(game)).CreateDevice();
-                sound = new SoundManagerComponent(game, "BennuSounds");
-            }
-            Globals.ContentManager = game.Content;
-            GameData.GameplayMode = GameplayMode.SinglePlayer;
-            GameData.Players = new List<GamePlayer>();
-            GameData.CurrentPlayers = new List<GamePlayer>();
-            GameData.MapLocations = new List<MapLocation>();
-            GameData.Highscores = new List<HighScore>();
-            GameData.CoopHighscores = new List<HighScore>();
-            GameData.LoadFromFile("Content/Data/Game.xml");
-            GameData.AddCurrentPlayer(GameData.Players[0].Name, PlayerIndex.One);
-            return new BennuSceneManagerFactory().LoadLevel(game, sound, new GamepadInputComponent(game), new KeyboardInputComponent(game),
-                new MouseInputComponent(game), TimeSpan.Zero, "OneColourLevel", false, GameEditMode.Release);
+            TestGame.LoadGameData();
+            return TestGame.LoadLevel("OneColourLevel");
         }
 
         internal static void Update(BennuSceneManager level, double seconds)

@@ -11,7 +11,6 @@ using FarseerGames.FarseerXNAGame.Components.Sound;
 using FarseerGames.FarseerXNAGame.Scene;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using ProjectGlobals;
 using Xunit;
 
 namespace Bennu.Tests
@@ -24,92 +23,6 @@ namespace Bennu.Tests
         // The storage device's folder for these tests (the stand-in puts containers under the local data folder).
         static readonly string storage = Path.Combine(Path.GetTempPath(), "BennuMenuTests");
         static readonly string savedGameXml = Path.Combine(storage, "Bennu", "Content", "Data", "Game.xml");
-
-        static readonly System.Collections.Generic.List<TestGame> games = new System.Collections.Generic.List<TestGame>();
-
-        class TestGame : BennuGame.BennuGame
-        {
-            TimeSpan total;
-
-            public TestGame()
-            {
-                ((IGraphicsDeviceManager)Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
-                Initialize();
-                games.Add(this); // kept: a finalized game's device and window would pull GL and SDL from under the next one
-                Step(1);
-            }
-
-            public SceneManager Scene { get { return Components.OfType<SceneManager>().Single(); } }
-            public MainMenuSceneManager Menu { get { return (MainMenuSceneManager)Scene; } }
-
-            public void Step(int frames)
-            {
-                for (int i = 0; i < frames; i++)
-                {
-                    total += TimeSpan.FromSeconds(1 / 60.0);
-                    Update(new GameTime(total, TimeSpan.FromSeconds(1 / 60.0)));
-                }
-            }
-
-            public void StepUntil(Func<bool> done)
-            {
-                for (int i = 0; i < 1500 && !done(); i++)
-                    Step(1);
-            }
-
-            public void Key(Keys key)
-            {
-                Thread.Sleep(210); // the main menu's repeat guard
-                KeyboardInputComponent keyboard = Components.OfType<KeyboardInputComponent>().Single();
-                keyboard.Update(new KeyboardState(key));
-                keyboard.Update(new KeyboardState());
-                Step(1);
-            }
-
-            /// <summary>
-            /// Moves the mouse over a scene point (through the screen offset and the screen matrix to window pixels).
-            /// (The menu's clicks read the pointer itself, which the tests can't move: they click with Enter.)
-            /// </summary>
-            public void MouseAt(Vector2 scenePoint)
-            {
-                Thread.Sleep(110); // the main menu's hover interval
-                Vector2 window = Vector2.Transform(scenePoint - Scene.ScreenOffset, GlobalSettings.Instance.ScreenMatrix);
-                Components.OfType<MouseInputComponent>().Single().Update(new MouseState((int)Math.Round(window.X), (int)Math.Round(window.Y), 0,
-                    ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
-            }
-
-            public void Exiting()
-            {
-                OnExiting(this, new ExitingEventArgs());
-            }
-
-            /// <summary>
-            /// From the splash screen, through the intro (skipped), into the main menu.
-            /// </summary>
-            public TestGame ToMainMenu()
-            {
-                Key(Keys.Enter);
-                Step(1);
-                Key(Keys.Escape);
-                Step(1);
-                Assert.IsType<MainMenuSceneManager>(Scene);
-                return this;
-            }
-
-            /// <summary>
-            /// Clicks the main menu button (0 one player ... 4 exit) with Enter and waits for its pane.
-            /// </summary>
-            public TestGame Open(int button)
-            {
-                for (int i = 0; i < button; i++)
-                    Key(Keys.Right);
-                Key(Keys.Enter);
-                StepUntil(() => Menu.CurrentViewState == MainMenuSceneManager.ViewState.Down);
-                Assert.Equal(MainMenuSceneManager.ViewState.Down, Menu.CurrentViewState);
-                Step(1);
-                return this;
-            }
-        }
 
         /// <summary>
         /// Starts the game with the shipped Game.xml, changed by edit and saved to the storage folder when given.
@@ -128,7 +41,7 @@ namespace Bennu.Tests
             GameData.MapLocations = null;
             GameData.NewHighScore = -1;
             GameData.GameplayMode = GameplayMode.SinglePlayer;
-            return new TestGame();
+            return TestGame.Current.Restart();
         }
 
         static string WithProgress(string xml, string desertLevelCount, int completed)

@@ -7,9 +7,7 @@ using System.Threading;
 using BennuGameObjects.Data;
 using BennuGameObjects.Menu;
 using FarseerGames.FarseerPhysics;
-using FarseerGames.FarseerXNAGame;
 using FarseerGames.FarseerXNAGame.Components.Input;
-using FarseerGames.FarseerXNAGame.Components.Sound;
 using FarseerGames.FarseerXNAGame.Scene;
 using FarseerXNAGame.Components.Input;
 using Microsoft.Xna.Framework;
@@ -24,53 +22,29 @@ namespace Bennu.Tests
     // with the save going to a container in a folder of the test's own.
     public class OptionsTests
     {
-        static Game game;
-        static SoundManagerComponent sound;
         static KeyboardInputComponent keyboard;
         static double seconds;
 
         // Loads the game data (Player1's points given), makes Players[0] current as BennuGame does and opens the main menu.
         static MainMenuSceneManager NewMainMenu(string player1Points = "Points=\"0\" CoopPoints=\"0\"")
         {
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            if (game == null)
-            {
-                game = new Game();
-                ((IGraphicsDeviceManager)new GraphicsDeviceManager(game)).CreateDevice();
-                sound = new SoundManagerComponent(game, "BennuSounds");
-                Globals.ContentManager = game.Content;
-                GameData.LoadGraphicsContent(game.Content);
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "bennu-options-tests-" + Environment.ProcessId));
-            }
-            Globals.ContentManager = game.Content;
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "bennu-options-tests-" + Environment.ProcessId));
+            Game game = TestGame.Current;
             keyboard = new KeyboardInputComponent(game);
             GlobalSettings.Instance.StorageDevice = Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(PlayerIndex.One, null, null));
             GlobalSettings.Instance.StorageDeviceState = StorageDeviceState.Saved;
             string path = Path.Combine(Path.GetTempPath(), "bennu-options-tests-" + Environment.ProcessId + ".xml");
             File.WriteAllText(path, new Regex("Points=\"0\" CoopPoints=\"0\"").Replace(File.ReadAllText("Content/Data/Game.xml"), player1Points, 1));
-            ResetGameData();
-            GameData.LoadFromFile(path);
-            GameData.GameplayMode = GameplayMode.SinglePlayer;
+            TestGame.LoadGameData(path);
             GameData.NewHighScore = -1;
-            GameData.AddCurrentPlayer(GameData.Players[0].Name, PlayerIndex.One);
-            return new MainMenuSceneManager(game, new PhysicsSimulator(new Vector2(0, 500), 800, 1113), sound, new GamepadInputComponent(game),
+            return new MainMenuSceneManager(game, new PhysicsSimulator(new Vector2(0, 500), 800, 1113), TestGame.Sound, new GamepadInputComponent(game),
                 keyboard, new MouseInputComponent(game), GameEditMode.Release, true);
-        }
-
-        static void ResetGameData()
-        {
-            GameData.Players = new List<GamePlayer>();
-            GameData.CurrentPlayers = new List<GamePlayer>();
-            GameData.MapLocations = new List<MapLocation>();
-            GameData.Highscores = new List<HighScore>();
-            GameData.CoopHighscores = new List<HighScore>();
         }
 
         // Saves as the game does and loads the save back from the container as the game does at start-up.
         static List<GamePlayer> SaveAndLoad()
         {
             Assert.True(GameData.SaveToFile());
-            ResetGameData();
             GameData.MapLocations = null;
             GameData.LoadFromFile();
             return GameData.Players;
@@ -145,7 +119,7 @@ namespace Bennu.Tests
 
             float volume = GameData.Players[0].MusicVolume;
             Assert.InRange(volume, 0.65f, 0.7f);
-            Assert.Equal(volume, sound.SongVolume);
+            Assert.Equal(volume, TestGame.Sound.SongVolume);
             Assert.Equal(volume, SaveAndLoad()[0].MusicVolume, 3);
         }
 
@@ -200,7 +174,8 @@ namespace Bennu.Tests
             // The won level also opened the next world.
             GameData.CurrentPlayers[0].WorldUnblocked = 1;
             GameData.UpdateHighScores();
-            MainMenuSceneManager menu = new MainMenuSceneManager(game, new PhysicsSimulator(new Vector2(0, 500), 800, 1113), sound,
+            Game game = TestGame.Current;
+            MainMenuSceneManager menu = new MainMenuSceneManager(game, new PhysicsSimulator(new Vector2(0, 500), 800, 1113), TestGame.Sound,
                 new GamepadInputComponent(game), keyboard, new MouseInputComponent(game), GameEditMode.Release, true);
             Press(false, Keys.B, Keys.D1, Keys.E, Keys.N);
             Assert.Equal(new[] { "Ra", "BEN", "Isis" }, GameData.Highscores.Take(3).Select(h => h.PlayerName));
@@ -210,7 +185,7 @@ namespace Bennu.Tests
             GameData.GameplayMode = GameplayMode.CoOp;
             GameData.AddCurrentPlayer(GameData.Players[1].Name, PlayerIndex.Two);
             GameData.UpdateHighScores();
-            menu = new MainMenuSceneManager(game, new PhysicsSimulator(new Vector2(0, 500), 800, 1113), sound,
+            menu = new MainMenuSceneManager(game, new PhysicsSimulator(new Vector2(0, 500), 800, 1113), TestGame.Sound,
                 new GamepadInputComponent(game), keyboard, new MouseInputComponent(game), GameEditMode.Release, true);
             Press(false, Keys.A, Keys.B, Keys.C, Keys.X, Keys.Y, Keys.Z);
             Assert.Equal(new[] { "Osiris+Horus", "ABC+XYZ", "Thoth+Anubis" }, GameData.CoopHighscores.Skip(1).Take(3).Select(h => h.PlayerName));

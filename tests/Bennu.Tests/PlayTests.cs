@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using BennuGameObjects;
 using BennuGameObjects.CutSequences;
 using BennuGameObjects.Data;
 using BennuGameObjects.PlayerBirdObjects;
@@ -11,7 +9,6 @@ using BennuGameObjects.Scene.Blocks;
 using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerXNAGame;
 using FarseerGames.FarseerXNAGame.Components.Input;
-using FarseerGames.FarseerXNAGame.Components.Sound;
 using FarseerGames.FarseerXNAGame.Scene;
 using FarseerXNAGame.Components.Input;
 using Microsoft.Xna.Framework;
@@ -25,28 +22,11 @@ namespace Bennu.Tests
     /// </summary>
     public class PlayTests
     {
-        static Game game;
-        static SoundManagerComponent sound;
         double seconds;
 
         void NewGame(Difficulty difficulty)
         {
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            if (game == null)
-            {
-                game = new Game();
-                ((IGraphicsDeviceManager)new GraphicsDeviceManager(game)).CreateDevice();
-                sound = new SoundManagerComponent(game, "BennuSounds");
-            }
-            Globals.ContentManager = game.Content;
-            GameData.GameplayMode = GameplayMode.SinglePlayer;
-            GameData.Players = new List<GamePlayer>();
-            GameData.CurrentPlayers = new List<GamePlayer>();
-            GameData.MapLocations = new List<MapLocation>();
-            GameData.Highscores = new List<HighScore>();
-            GameData.CoopHighscores = new List<HighScore>();
-            GameData.LoadFromFile("Content/Data/Game.xml");
-            GameData.AddCurrentPlayer(GameData.Players[0].Name, PlayerIndex.One);
+            TestGame.LoadGameData();
             GameData.CurrentPlayers[0].CurrentDifficulty = difficulty;
             seconds = 0;
         }
@@ -54,8 +34,7 @@ namespace Bennu.Tests
         BennuSceneManager Load(string name, Difficulty difficulty, bool isRestart = false)
         {
             NewGame(difficulty);
-            return new BennuSceneManagerFactory().LoadLevel(game, sound, new GamepadInputComponent(game), new KeyboardInputComponent(game),
-                new MouseInputComponent(game), TimeSpan.Zero, name, isRestart, GameEditMode.Release);
+            return TestGame.LoadLevel(name, isRestart);
         }
 
         /// <summary>Plays for a while, 20 frames a second.</summary>
@@ -211,8 +190,9 @@ namespace Bennu.Tests
         public void TheTutorialsPlaygroundEndsInTheFirstLevelOnceItsBlocksAreBurnt()
         {
             NewGame(Difficulty.Normal);
+            Game game = TestGame.Current;
             PhysicsSimulator physicsSimulator = new PhysicsSimulator(new Vector2(0, 270), 800, 1200);
-            TutorialSceneManager tutorial = new TutorialSceneManager(game, physicsSimulator, sound, new GamepadInputComponent(game),
+            TutorialSceneManager tutorial = new TutorialSceneManager(game, physicsSimulator, TestGame.Sound, new GamepadInputComponent(game),
                 new KeyboardInputComponent(game), new MouseInputComponent(game), GameEditMode.Release);
             tutorial.Initialize(game);
             Play(tutorial, 0.1);

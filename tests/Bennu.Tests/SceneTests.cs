@@ -62,13 +62,9 @@ namespace Bennu.Tests
 
         static KeyScene NewSceneManager()
         {
-            if (game == null)
-            {
-                game = new Game();
-                ((IGraphicsDeviceManager)new GraphicsDeviceManager(game)).CreateDevice();
-                Globals.ContentManager = new CountingContentManager();
-                keyboard = new KeyboardInputComponent(game);
-            }
+            game = TestGame.Current;
+            Globals.ContentManager = new CountingContentManager();
+            keyboard = new KeyboardInputComponent(game);
             return new KeyScene(new PhysicsSimulator(new Vector2(0, 500), 800, 1200));
         }
 
