@@ -9,15 +9,11 @@ namespace FarseerGames.FarseerXNAGame
     /// </summary>
     public class WaitPopupManager
     {
-        private ProcessPopup currentPopup;
-
         /// <summary>
         /// The process runs within the same update, so the popup is drawn and shown at once, before it starts.
         /// </summary>
         public void StartPopup(ProcessPopup popup, bool modal, bool closeable, bool blockInput, bool showProgress)
         {
-            currentPopup = popup;
-
             GraphicsDevice graphicsDevice = ((IGraphicsDeviceService)Globals.ContentManager.ServiceProvider
                 .GetService(typeof(IGraphicsDeviceService))).GraphicsDevice;
             SpriteFont font = Globals.ContentManager.Load<SpriteFont>("Content\\Fonts\\Canaith");

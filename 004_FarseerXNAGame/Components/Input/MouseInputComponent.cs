@@ -9,8 +9,6 @@ namespace FarseerGames.FarseerXNAGame.Components.Input
     public enum MouseButtons
     {
         Left,
-        Right,
-        Middle,
         LeftButton = Left
     }
 
@@ -37,17 +35,10 @@ namespace FarseerGames.FarseerXNAGame.Components.Input
 
         internal abstract void Check(MouseState state, MouseState previousState);
 
+        /// <summary>The game only uses the left button.</summary>
         protected ButtonState GetButtonState(MouseState state)
         {
-            switch (button)
-            {
-                case MouseButtons.Right:
-                    return state.RightButton;
-                case MouseButtons.Middle:
-                    return state.MiddleButton;
-                default:
-                    return state.LeftButton;
-            }
+            return state.LeftButton;
         }
     }
 
