@@ -11,10 +11,11 @@ namespace FarseerGames.FarseerPhysics
     public class PhysicsSimulator
     {
         #region Constants
-        // Each update is cut into sub-steps no longer than this...
-        private const float MaxSubStepTime = 1 / 120f;
+        // Each update is cut into sub-steps no longer than this: a frame of the game's 60 a second is one step,
+        // as the depths the game reads in its contacts (a bird crushed under the frog) are measured on...
+        private const float MaxSubStepTime = 1 / 60f;
         // ...and short enough that no body moves further than this many pixels in one.
-        private const float MaxSubStepTravel = 4;
+        private const float MaxSubStepTravel = 16;
         private const int MaxSubSteps = 16;
         // Slower approaches do not bounce, so that resting bodies stay at rest.
         private const float RestitutionThreshold = 30;

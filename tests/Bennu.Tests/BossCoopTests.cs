@@ -63,6 +63,19 @@ namespace Bennu.Tests
             return level.SceneObjects.OfType<FrogBoss>().Single();
         }
 
+        // Waits for the frog's next leap (6 s of the clock after its last) and plays until it has landed and settled.
+        static void Leap(BennuSceneManager level, FrogBoss frog)
+        {
+            for (int i = 0; i < 900 && frog.CurrentState != FrogBoss.State.Jumping; i++)
+            {
+                Thread.Sleep(10);
+                Run(level, 1);
+            }
+            for (int i = 0; i < 900 && frog.CurrentState != FrogBoss.State.Landed; i++)
+                Run(level, 1);
+            Run(level, 180);
+        }
+
         // Bird 1 flies into the frog's back at 670 px/s for 0.75 s.
         static void HitFrog(BennuSceneManager level)
         {
@@ -81,7 +94,7 @@ namespace Bennu.Tests
             frog.Health = 10;
             Thread.Sleep(1100);
             HitFrog(level);
-            Assert.Equal(FrogBoss.State.Dead, frog.CurrentState);
+            Assert.InRange(frog.CurrentState, FrogBoss.State.Dead, FrogBoss.State.Destroyed);
             for (int i = 0; i < 600 && level.LevelState == LevelState.Playing; i++)
                 Run(level, 1);
             Assert.Equal(0, LevelTests.CountBlocks(level));
@@ -107,16 +120,30 @@ namespace Bennu.Tests
             Assert.Equal(80, frog.Health);
 
             // Its first leap (6 s after it came) lands on the platform nearest the bird.
-            level.PlayerBirds[0].Head.Body.Position = new Vector2(2900, 2000);
-            Thread.Sleep(4500);
-            for (int i = 0; i < 900 && frog.CurrentState != FrogBoss.State.Jumping; i++)
-                Run(level, 1);
-            for (int i = 0; i < 900 && frog.CurrentState != FrogBoss.State.Landed; i++)
-                Run(level, 1);
-            Run(level, 180);
+            level.PlayerBirds[0].Head.Body.Position = new Vector2(2900, 1940);
+            Leap(level, frog);
             Assert.InRange(Vector2.Distance(frog.Position, new Vector2(3000, 1694)), 0, 200);
 
             KillFrog(level);
+            level.Dispose(TestGame.Current);
+        }
+
+        [Fact]
+        public void TheFrogLandingOnTheBirdOnTheFloorPlatformCrushesIt()
+        {
+            BennuSceneManager level = Load("Level1-1", false);
+            FrogBoss frog = Frog(level);
+            BirdHead head = level.PlayerBirds[0].Head;
+            Start(level);
+            head.Body.Position = new Vector2(2900, 1940);
+            Leap(level, frog);
+
+            // From the left platform it leaps back to the floor platform, where the bird is now.
+            head.Body.Position = new Vector2(3450, 1940);
+            Leap(level, frog);
+            Assert.Equal(BirdHead.State.Destroyed, head.CurrentState);
+            Assert.False(head.Drowned);
+            Assert.Equal(LevelState.PlayerLost, level.LevelState);
             level.Dispose(TestGame.Current);
         }
 

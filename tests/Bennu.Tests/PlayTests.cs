@@ -105,7 +105,7 @@ namespace Bennu.Tests
 
             // A switcher gives its colour 3 s (of the clock) after it was made.
             System.Threading.Thread.Sleep(3000);
-            Play(level, 3);
+            Play(level, 1.5);
             Assert.Equal(GameColor.Red, head.GameColor);
             Assert.Equal(GameColor.Blue, Assert.Single(Blocks(level)).GameColor);
             Assert.InRange(head.Position.Y, 270, 290);
