@@ -116,11 +116,6 @@ namespace FarseerGames.FarseerPhysics.Dynamics
         #endregion
 
         #region Simulation
-        internal Vector2 GetWorldPosition(Vector2 localPosition)
-        {
-            return position + Vector2.Transform(localPosition, Matrix.CreateRotationZ(rotation));
-        }
-
         /// <summary>Velocity of the body's material at a point given relative to its centre.</summary>
         internal Vector2 GetVelocityAt(Vector2 r)
         {
