@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
 using BennuGameObjects.Data;
+using BennuGameObjects.GUI;
 using BennuGameObjects.Scene;
 using BennuGameObjects.Scene.Blocks;
 using FarseerGames.FarseerXNAGame;
 using FarseerGames.FarseerXNAGame.Scene;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -34,6 +38,25 @@ namespace Bennu.Tests
                     count += ((GameBuilding)sceneObject).Blocks.Count;
             }
             return count;
+        }
+
+        // What a scene object draws on its layer, alone on a clear 800x600 screen.
+        static Color[] Drawn(SceneObject sceneObject, ScreenLayer layer)
+        {
+            GraphicsDevice device = TestGame.Current.GraphicsDevice;
+            using (RenderTarget2D target = new RenderTarget2D(device, 800, 600))
+            using (SpriteBatch spriteBatch = new SpriteBatch(device))
+            {
+                device.SetRenderTarget(target);
+                device.Clear(Color.Transparent);
+                spriteBatch.Begin();
+                sceneObject.Draw(spriteBatch, layer, new GameTime());
+                spriteBatch.End();
+                device.SetRenderTarget(null);
+                Color[] pixels = new Color[800 * 600];
+                target.GetData(pixels);
+                return pixels;
+            }
         }
 
         [Fact]
@@ -70,6 +93,38 @@ namespace Bennu.Tests
             // The result's first button is Retry.
             level.OnGamepadStateChange(new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, Buttons.A), PlayerIndex.One, true);
             Assert.Equal(GameState.Restart, level.GameState);
+        }
+
+        [Fact]
+        public void TheResultFrameFadesInToOpaqueAndDrawsNothingOnceHidden()
+        {
+            BennuSceneManager level = LoadOneColourLevel();
+            Update(level, 0.05);
+            Update(level, 30);
+            LevelResultFrame frame = level.SceneObjects.OfType<LevelResultFrame>().Single();
+
+            // It fades in for half a second of the clock, then stands opaque (its top left corner square at 150, 10).
+            double seconds = 30;
+            for (int i = 0; i < 100 && frame.State != Frame.CurrentState.Displaying; i++)
+            {
+                Thread.Sleep(16);
+                Update(level, seconds += 0.016);
+            }
+            Color[] drawn = Drawn(frame, ScreenLayer.Overlay);
+            Assert.Equal(255, drawn[18 * 800 + 158].A);
+            // Its text too: where the glyphs are solid, the text colour shows unmixed with the frame under it.
+            Assert.Contains(new Color(255, 224, 208), drawn);
+
+            // Its lines fly a while; once it has faded out, nothing of it is left on the screen.
+            for (int i = 0; i < 40; i++)
+                Update(level, seconds += 0.016);
+            frame.StartFading();
+            for (int i = 0; i < 100 && frame.State != Frame.CurrentState.Hidden; i++)
+            {
+                Thread.Sleep(16);
+                Update(level, seconds += 0.016);
+            }
+            Assert.Equal(0, Drawn(frame, ScreenLayer.Overlay).Count(pixel => pixel.A != 0));
         }
 
         [Fact]

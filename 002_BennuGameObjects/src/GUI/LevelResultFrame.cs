@@ -79,7 +79,7 @@ namespace BennuGameObjects.GUI
 					this.textColor = new Color(148, 16, 16, 0);
 				}
 				this.position = Globals.ScreenCenter + new Vector2(GlobalSettings.Instance.Random.Next(800), GlobalSettings.Instance.Random.Next(600))
-					- new Vector2(GlobalSettings.Instance.Random.Next(800), GlobalSettings.Instance.Random.Next(600)) / 2.0f;
+					- new Vector2(800, 600) / 2.0f;
 				this.direction = new Vector2((float)GlobalSettings.Instance.Random.Next(5) - 2.5f, (float)GlobalSettings.Instance.Random.Next(5) - 2.5f);
 				this.rotation = 0.0f;
 				this.scale = 0.01f;
@@ -269,7 +269,7 @@ namespace BennuGameObjects.GUI
 		{
 			base.Draw(spriteBatch, currentScreenLayer, gameTime);
 
-			if (currentScreenLayer == ScreenLayer.Overlay)
+			if (currentScreenLayer == ScreenLayer.Overlay && this.currentState != CurrentState.Hidden)
 			{
 				List<CrazyLine> crazyLines;
 				if (this.playerWon)
@@ -338,6 +338,7 @@ namespace BennuGameObjects.GUI
 						this.textColor.A + this.fadeSpeedIn, 255.0f));
 					break;
 				case CurrentState.Displaying:
+					this.textColor.A = 255;
 					List<CrazyLine> crazyLines;
 					List<string> crazyLineStrings;
 					if (this.playerWon)

@@ -160,7 +160,7 @@ namespace BennuGameObjects.GUI
             attrib = node.Attributes["WaitingTime"];
             if (attrib != null)
             {
-                newWaitingTime = Convert.ToSingle(attrib.Value);
+                newWaitingTime = Convert.ToSingle(attrib.Value, Globals.InvariantCultureInfo);
             }
             else newWaitingTime = 0;
 
@@ -168,7 +168,7 @@ namespace BennuGameObjects.GUI
             attrib = node.Attributes["DisplayTime"];
             if (attrib != null)
             {
-                newDisplayTime = Convert.ToSingle(attrib.Value);
+                newDisplayTime = Convert.ToSingle(attrib.Value, Globals.InvariantCultureInfo);
             }
             else newDisplayTime = -1;
 
@@ -184,7 +184,7 @@ namespace BennuGameObjects.GUI
             attrib = node.Attributes["FontSpacingY"];
             if (attrib != null)
             {
-                newFontSpacingY = Convert.ToSingle(attrib.Value);
+                newFontSpacingY = Convert.ToSingle(attrib.Value, Globals.InvariantCultureInfo);
             }
             else newFontSpacingY = 25;
 
@@ -212,7 +212,7 @@ namespace BennuGameObjects.GUI
             string textLinesString = "";
             for (int i = 0; i < textLines.Length; ++i)
             {
-                textLinesString += textLines[i] + ";";
+                textLinesString += (i > 0 ? ";" : "") + textLines[i];
             }
             attribute = document.CreateAttribute("TextLines");
             attribute.Value = textLinesString;

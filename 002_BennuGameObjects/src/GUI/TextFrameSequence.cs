@@ -36,6 +36,7 @@ namespace BennuGameObjects.GUI
 				{
 					if(this.usedTextFrames.Count > 0)
 					{
+						this.usedTextFrames.AddRange(this.textFrames);
 						this.textFrames = this.usedTextFrames;
 						this.usedTextFrames = new List<TextFrame>();
 					}

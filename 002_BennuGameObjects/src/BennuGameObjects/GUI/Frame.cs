@@ -410,7 +410,7 @@ namespace BennuGameObjects.GUI
 
             //Top center
             drawingSquares[(sizeX - 1) / 2, 0] = new SquareInfo(sceneManager.TextureCache["FrameTopCenter"],
-                                                 position + new Vector2(SQUARE_SIDE * (sizeX - 1) / 2, 0), 0);
+                                                 position + new Vector2(SQUARE_SIDE * ((sizeX - 1) / 2), 0), 0);
 
             //Rotated sides
             for (int i = 1; i < sizeY - 1; i++)
@@ -508,6 +508,7 @@ namespace BennuGameObjects.GUI
                         if (timeElapsed.TotalMilliseconds >= fadeTimeIn)
                         {
                             transparency = 255;
+                            imageColor.A = transparency;
 
                             if (OnFadeInEnd != null)
                                 OnFadeInEnd();

@@ -60,7 +60,6 @@ namespace BennuGameObjects.GUI.Points
             : base(newSceneManager, newPosition, new string[] { newScoreDescription }, 0f, newDisplayTime)
         {
             ownerPlayer = newOwnerPlayer;
-            textColor = initialColor;
 
             //Common initialization
             isFixed = false;
@@ -74,6 +73,7 @@ namespace BennuGameObjects.GUI.Points
             }
             initialColor = textColors[initialColorIndex];
             finalColor = textColors[finalColorIndex];
+            textColor = initialColor;
 
             position -= new Vector2(textLines[0].Length * 5.1f, 12 * fontScale);
             screenLayer = ScreenLayer.Overlay; sortDepth = 0f;
