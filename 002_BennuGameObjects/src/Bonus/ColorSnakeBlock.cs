@@ -51,7 +51,7 @@ namespace BennuGameObjects.Bonus
 				return;
 			}
 
-			spriteBatch.Draw(this.Texture, this.body.Position, null, Color.White, this.body.Rotation, new Vector2(8.0f, 8.0f),
+			spriteBatch.Draw(this.Texture, this.body.Position, null, Globals.TranslateGameColor(this.color), this.body.Rotation, new Vector2(8.0f, 8.0f),
 							 this.width / 16.0f, SpriteEffects.None, 0.0f);
 		}
 	}

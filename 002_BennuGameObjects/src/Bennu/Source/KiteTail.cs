@@ -38,6 +38,8 @@ namespace BennuGameObjects.Bonus
         public KiteTail(SceneManager newSceneManager, KiteHead newKiteHead)
             : base(newSceneManager)
         {
+            this.kiteHead = newKiteHead;
+            this.bodies = new List<Body>();
         }
 
         public override void Draw(SpriteBatch spriteBatch, ScreenLayer currentScreenLayer, GameTime gameTime)

@@ -85,7 +85,7 @@ namespace BennuGameObjects.Bonus
             {
                 Vector2 jointPosition = (blocks[i].Position + blocks[i + 1].Position) / 2;
                 
-                RevoluteJoint joint = new RevoluteJoint(blocks[i].Body, blocks[i + 1].Body, position);
+                RevoluteJoint joint = new RevoluteJoint(blocks[i].Body, blocks[i + 1].Body, jointPosition);
                 joints.Add(joint);
                 sceneManager.PhysicsSimulator.Add(joint);
             }
@@ -143,9 +143,9 @@ namespace BennuGameObjects.Bonus
                         Vector2 forceVector = 230 * Vector2.Transform(blocks[i].ContactNormal,
                                     Matrix.CreateRotationZ(MathHelper.ToRadians(90)));
 
-                        if (forceVector.X <= 10)
+                        if (Math.Abs(forceVector.X) <= 10)
                             forceVector.X = 0;
-                        if (forceVector.Y <= 10)
+                        if (Math.Abs(forceVector.Y) <= 10)
                             forceVector.Y = 0;
 
                         blocks[i].Body.ApplyForce(forceVector);
