@@ -171,7 +171,7 @@ namespace BennuGame
             {
                 result = Guide.BeginShowStorageDeviceSelector(PlayerIndex.One, null, null);
                 GlobalSettings.Instance.StorageDevice = Guide.EndShowStorageDeviceSelector(result);
-                GlobalSettings.Instance.StorageDeviceState = ProjectGlobals.StorageDeviceState.Saved;
+                GlobalSettings.Instance.StorageDeviceState = GlobalSettings.Instance.StorageDevice != null ? ProjectGlobals.StorageDeviceState.Saved : ProjectGlobals.StorageDeviceState.Declined;
                 GameData.LoadFromFile();
                 GameData.AddCurrentPlayer(GameData.Players[0].Name, PlayerIndex.One);
                 InitializeSplashScreen();
