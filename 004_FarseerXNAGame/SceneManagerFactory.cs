@@ -35,6 +35,7 @@ namespace FarseerGames.FarseerXNAGame
 
         protected void SaveSceneAttributes(XmlDocument document, XmlNode xmlNode, SceneManager sceneManager)
         {
+            AppendAttribute(document, xmlNode, "Gravity", ToString(sceneManager.PhysicsSimulator.Gravity));
             AppendAttribute(document, xmlNode, "SceneWidth", sceneManager.PhysicsSimulator.SceneWidth.ToString());
             AppendAttribute(document, xmlNode, "SceneHeight", sceneManager.PhysicsSimulator.SceneHeight.ToString());
             AppendAttribute(document, xmlNode, "ScreenOffset", ToString(sceneManager.ScreenOffset));

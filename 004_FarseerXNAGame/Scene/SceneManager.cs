@@ -222,6 +222,9 @@ namespace FarseerGames.FarseerXNAGame.Scene
             {
                 sceneObject.Dispose();
             }
+            if (spriteBatch != null)
+                spriteBatch.Dispose();
+            scissorRasterizerState.Dispose();
         }
 
         public void SwitchGameStateTo(GameState newGameState)

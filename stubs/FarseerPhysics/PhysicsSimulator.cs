@@ -56,6 +56,11 @@ namespace FarseerGames.FarseerPhysics
         public float BiasFactor { get; set; }
         public int Iterations { get; set; }
 
+        public Vector2 Gravity
+        {
+            get { return gravity; }
+        }
+
         public int SceneWidth
         {
             get { return sceneWidth; }

@@ -1,5 +1,7 @@
 using System;
 using System.Xml;
+using BennuGameObjects;
+using BennuGameObjects.Scene;
 using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics.Dynamics;
@@ -131,6 +133,22 @@ namespace Bennu.Tests
             loaded.SetGenericAttributesFromXmlNode(node);
             Assert.Equal(new Vector2(12.5f, -3), loaded.Position);
             Assert.Equal(0.25f, loaded.SortDepth);
+        }
+
+        [Fact]
+        public void ASavedSceneLoadsAgainWithItsGravity()
+        {
+            // The play level has no gravity: its bird stays where it stands.
+            TestGame.LoadGameData();
+            BennuSceneManager level = TestGame.LoadLevel("PlayLevel");
+            Assert.True(new BennuSceneManagerFactory().SaveLevel(level, "SavedPlayLevel"));
+            level.Dispose(TestGame.Current);
+
+            BennuSceneManager again = TestGame.LoadLevel("SavedPlayLevel");
+            for (int i = 1; i <= 20; i++)
+                again.Update(new GameTime(TimeSpan.FromSeconds(i * 0.05), TimeSpan.FromSeconds(0.05)));
+            Assert.InRange(again.PlayerBirds[0].Head.Position.Y, 295, 305);
+            again.Dispose(TestGame.Current);
         }
     }
 }
