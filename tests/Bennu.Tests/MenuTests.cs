@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using BennuGameObjects.CutSequences;
 using BennuGameObjects.Data;
@@ -10,7 +12,9 @@ using FarseerGames.FarseerXNAGame.Components.Input;
 using FarseerGames.FarseerXNAGame.Components.Sound;
 using FarseerGames.FarseerXNAGame.Scene;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
+using ProjectGlobals;
 using Xunit;
 
 namespace Bennu.Tests
@@ -146,6 +150,75 @@ namespace Bennu.Tests
             GameData.CurrentPlayers[0].CompletedLevels[0].RemoveAt(2);
             map.Reset();
             Assert.Single(map.LocationObjects);
+        }
+
+        [Fact]
+        public void AWorldPastTheNextOpensOnlyAt75PercentOfTheWorldBeforeIt()
+        {
+            // Three worlds of four levels: three of the first done, one of the second.
+            TestGame game = Start(xml => xml.Replace("<CompletedLevels />", "<CompletedLevels><MapLocation><CompletedLevel Level=\"0\" Points=\"100\" />"
+                    + "<CompletedLevel Level=\"1\" Points=\"100\" /><CompletedLevel Level=\"2\" Points=\"100\" /></MapLocation>"
+                    + "<MapLocation><CompletedLevel Level=\"0\" Points=\"100\" /></MapLocation></CompletedLevels>")
+                .Replace("LevelCount=\"2\"", "LevelCount=\"4\"")
+                .Replace("</MapLocations>", "<MapLocation Name=\"Nile\" BirdPart=\"Tail\" FontColor=\"120, 200, 255\" Pos=\"600, 100\" NamePos=\"0, 40\" "
+                    + "SelectionRect=\"0, 0, 120, 60\" LevelCount=\"4\" CoOpLevelCount=\"1\" /></MapLocations>")).ToMainMenu().Open(0);
+            Assert.Equal(2, game.Menu.SceneObjects.OfType<MapSceneObject>().Single().LocationObjects.Count);
+        }
+
+        [Fact]
+        public void AWorldOnTheMapOpenedAgainAnswersAClickOnce()
+        {
+            TestGame game = Start(null).ToMainMenu();
+            MapSceneObject map = game.Menu.SceneObjects.OfType<MapSceneObject>().Single();
+            int clicks = 0;
+            map.OnMapLocationClick += (sceneObject, mousePos) => clicks++;
+            game.Open(0);
+            game.Key(Keys.Enter);
+            game.StepUntil(() => game.Menu.CurrentViewState == MainMenuSceneManager.ViewState.Top);
+            game.Open(0);
+
+            Vector2 desert = map.LocationObjects[0].Body.Position - game.Menu.ScreenOffset;
+            game.Menu.GetSceneObjectAtMousePosition(desert).MouseUp(desert);
+            Assert.Equal(1, clicks);
+        }
+
+        [Fact]
+        public void AButtonHungRightUnderTheTopHasNoRopeAndIsDrawn()
+        {
+            TestGame game = Start(null).ToMainMenu();
+            // The first point of its rope lies in the top border.
+            MainMenuButton button = new MainMenuButton(game.Menu, new Vector2(700, 90 + 59 + 10), MainButtonType.Options);
+            game.Menu.SceneObjects.Add(button);
+            Assert.False(button.Tail.HasPoints);
+            game.Menu.Draw(new GameTime());
+        }
+
+        [Fact]
+        public void TheWindBlowsTheButtonsTogetherWithTheirCollisionSound()
+        {
+            TestGame game = Start(null);
+            GlobalSettings.Instance.Random = new Random(3);
+            game.ToMainMenu();
+            // The sounds played so far, by name.
+            var played = (Dictionary<string, SoundEffect>)typeof(SoundManagerComponent)
+                .GetField("soundEffects", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(TestGame.Sound);
+            played.Remove("MainButtonCollision");
+            game.StepUntil(() => played.ContainsKey("MainButtonCollision"));
+            Assert.Contains("MainButtonCollision", played.Keys);
+        }
+
+        [Fact]
+        public void WhenTheWindStopsItsSoundFadesFromTheLevelItBlewAt()
+        {
+            TestGame game = Start(null);
+            GlobalSettings.Instance.Random = new Random(3);
+            game.ToMainMenu();
+            WindParticleFX wind = game.Menu.WindParticleFX;
+            Assert.True(wind.IsBlowing);
+            game.StepUntil(() => !wind.IsBlowing);
+            game.Step(1);
+            SoundEffectInstance sound = (SoundEffectInstance)typeof(WindParticleFX).GetField("windFX", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wind);
+            Assert.Equal(Math.Min(wind.WindForce.X * 4 / MainMenuSceneManager.NATURAL_BUTTON_POSITION, 1), sound.Volume, 2);
         }
 
         [Fact]

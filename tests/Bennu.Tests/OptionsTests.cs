@@ -168,6 +168,32 @@ namespace Bennu.Tests
         }
 
         [Fact]
+        public void HoldingTheScreenSizeTweakerDownStopsAtTheSmallestSize_AndANewSecondPlayerLeavesTheSize()
+        {
+            MainMenuSceneManager menu = NewMainMenu();
+            OpenPane(menu, 2);
+            Press(false, Keys.Right, Keys.Right, Keys.Down, Keys.Right);
+            keyboard.Update(new KeyboardState(Keys.Enter));
+            keyboard.Update(new KeyboardState(Keys.Enter, Keys.Down));
+            Update(menu, 120);
+            keyboard.Update(new KeyboardState());
+            Assert.Equal(0.7f, GlobalSettings.Instance.Scale, 3);
+
+            GameData.AddCurrentPlayer("Newcomer", PlayerIndex.Two);
+            Assert.Equal(0.7f, GlobalSettings.Instance.Scale, 3);
+        }
+
+        [Fact]
+        public void TheMainMenuTakesKeysWhileNoPlayerIsCurrent()
+        {
+            MainMenuSceneManager menu = NewMainMenu();
+            GameData.CurrentPlayers.Clear();
+            Press(false, Keys.Right, Keys.Enter);
+            Update(menu, 1);
+            Assert.Equal(MainMenuSceneManager.ViewState.Top, menu.CurrentViewState);
+        }
+
+        [Fact]
         public void ANewHighScoreIsInsertedInOrderAndTheExtrasTakeItsInitials_AloneAndInCoop()
         {
             NewMainMenu("Points=\"9500\" CoopPoints=\"7000\"");
@@ -190,6 +216,20 @@ namespace Bennu.Tests
             Press(false, Keys.A, Keys.B, Keys.C, Keys.X, Keys.Y, Keys.Z);
             Assert.Equal(new[] { "Osiris+Horus", "ABC+XYZ", "Thoth+Anubis" }, GameData.CoopHighscores.Skip(1).Take(3).Select(h => h.PlayerName));
             Assert.Equal(5, GameData.CoopHighscores.Count);
+        }
+
+        [Fact]
+        public void TheFirstPlayerInCoopCorrectsHisInitialsWithBackspace()
+        {
+            NewMainMenu("Points=\"9500\" CoopPoints=\"7000\"");
+            GameData.GameplayMode = GameplayMode.CoOp;
+            GameData.AddCurrentPlayer(GameData.Players[1].Name, PlayerIndex.Two);
+            GameData.UpdateHighScores();
+            Game game = TestGame.Current;
+            new MainMenuSceneManager(game, new PhysicsSimulator(new Vector2(0, 500), 800, 1113), TestGame.Sound,
+                new GamepadInputComponent(game), keyboard, new MouseInputComponent(game), GameEditMode.Release, true);
+            Press(false, Keys.A, Keys.Q, Keys.Back, Keys.B, Keys.C, Keys.X, Keys.Y, Keys.Z);
+            Assert.Equal("ABC+XYZ", GameData.CoopHighscores[2].PlayerName);
         }
     }
 }

@@ -103,6 +103,7 @@ namespace BennuGameObjects.Menu
             geom.RestitutionCoefficient = 0.3f;
             geom.CollisionCategories = CollisionCategories.Cat1;
             geom.CollidesWith = CollisionCategories.Cat1;
+            geom.Collision += OnGeometryCollision;
 
             return body;
         }

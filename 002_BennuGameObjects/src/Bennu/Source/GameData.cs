@@ -311,8 +311,11 @@ namespace BennuGameObjects.Data
                 new SortedList<int, List<GamePlayerCompletedLevel>>(),
                 new Dictionary<string, SortedList<int, List<GamePlayerCompletedLevel>>>(),
                 0.9f, Difficulty.Normal);
-            ProjectGlobals.GlobalSettings.Instance.Scale = 0.9f;
-            ProjectGlobals.GlobalSettings.Instance.RecalculateScaleObjects();
+            if (currentPlayers.Count == 0)
+            {
+                ProjectGlobals.GlobalSettings.Instance.Scale = 0.9f;
+                ProjectGlobals.GlobalSettings.Instance.RecalculateScaleObjects();
+            }
 
             currentPlayers.Add(player);
             players.Add(player);

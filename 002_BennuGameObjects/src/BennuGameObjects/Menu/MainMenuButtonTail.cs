@@ -64,7 +64,7 @@ namespace BennuGameObjects.Menu
             if (currentScreenLayer != ScreenLayer.Front)
                 return;
 
-            if (bodies != null)
+            if (joints != null)
             {
                 Vector2 vecToNext;
                 float height;
@@ -127,10 +127,11 @@ namespace BennuGameObjects.Menu
         }
         public void Create()
         {
-            while (bodies.Count > 1)
+            Destroy(false);
+            while (bodies.Count > 0)
             {
-                sceneManager.PhysicsSimulator.Remove(bodies[1]);
-                bodies.RemoveAt(1);
+                sceneManager.PhysicsSimulator.Remove(bodies[0]);
+                bodies.RemoveAt(0);
             }
 
             Body tempBody;
@@ -153,7 +154,7 @@ namespace BennuGameObjects.Menu
                 bodies.Add(tempBody);
             }
 
-            if (collisionGeom == null || sceneManager.GetBodyOwner(collisionGeom.Body) is MainMenuButtonTail)
+            if (collisionGeom == null || bodies.Count == 0 || sceneManager.GetBodyOwner(collisionGeom.Body) is MainMenuButtonTail)
                 return;
 
             Body connectedBody = collisionGeom.Body;
@@ -200,7 +201,8 @@ namespace BennuGameObjects.Menu
             {
                 foreach (Joint currentJoint in joints)
                 {
-                    currentJoint.Dispose();
+                    if (currentJoint != null)
+                        currentJoint.Dispose();
                 }
                 joints = null;
             }

@@ -64,17 +64,20 @@ namespace BennuGameObjects.Menu
             {
                 currentPlayer = GameData.CurrentPlayers[0];
                 highestPlayableWorld = currentPlayer.GetHighestPlayableWorld(false);
-
-                allLocationSceneObjects = new MapLocationSceneObject[GameData.MapLocations.Count];
-                for (int i = 0; i < allLocationSceneObjects.Length; i++)
-                {
-                    allLocationSceneObjects[i] = new MapLocationSceneObject(sceneManager, this, GameData.MapLocations[i], position);
-                }
             }
             else
             {
                 currentPlayer = null;
                 highestPlayableWorld = 0;
+            }
+
+            if (GameData.MapLocations != null)
+            {
+                allLocationSceneObjects = new MapLocationSceneObject[GameData.MapLocations.Count];
+                for (int i = 0; i < allLocationSceneObjects.Length; i++)
+                {
+                    allLocationSceneObjects[i] = new MapLocationSceneObject(sceneManager, this, GameData.MapLocations[i], position);
+                }
             }
 
             timeElapsed = TimeSpan.Zero;
@@ -117,6 +120,9 @@ namespace BennuGameObjects.Menu
             {
                 foreach (MapLocationSceneObject e in playerlocationObjects)
                 {
+                    e.OnMouseUp -= OnMapLocationClick;
+                    e.OnMouseOver -= OnMapLocationMouseOver;
+                    e.OnMouseOut -= OnMapLocationMouseOut;
                     e.RemoveFromScene();
                 }
                 playerlocationObjects = null;

@@ -132,7 +132,7 @@ namespace BennuGameObjects.Menu.Extras
             }
             else if (key == Keys.Back)
             {
-                if (!selectedIsCoop && initials.Length > 0 || selectedIsCoop && initials.Length > 4)
+                if (inputState == InputState.PlayerOne && initials.Length > 0 || initials.Length > 4)
                     initials = initials.Substring(0, initials.Length - 1);
             }
             

@@ -395,8 +395,8 @@ namespace BennuGameObjects.Menu.Options
                         ProjectGlobals.GlobalSettings.Instance.Scale -=
                             SIZE_CHANGE_SPEED;
 
-                        if (ProjectGlobals.GlobalSettings.Instance.Scale < 0)
-                            ProjectGlobals.GlobalSettings.Instance.Scale = 0;
+                        if (ProjectGlobals.GlobalSettings.Instance.Scale < MIN_SCALE)
+                            ProjectGlobals.GlobalSettings.Instance.Scale = MIN_SCALE;
 
                         ProjectGlobals.GlobalSettings.Instance.RecalculateScaleObjects();
 

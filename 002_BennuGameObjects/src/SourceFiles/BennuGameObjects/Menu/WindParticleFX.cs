@@ -222,7 +222,7 @@ namespace BennuGameObjects.Menu
                     frontDustEmitter.DischargeQuantity = (uint)(5 * force);
 
                     fader.Fade(previousVolume, windForce.X * 4 / maxWindForce, 2000);
-                    previousVolume = windForce.X / maxWindForce;
+                    previousVolume = Math.Min(windForce.X * 4 / maxWindForce, 1);
                 }
 
                 //Now I'm blowing/not blowing

@@ -241,7 +241,7 @@ namespace BennuGameObjects.Data {
 
                 ++output;
                 for (int i = CurrentMapLocation + 1; i < CompletedLevels.Count && i < GameData.MapLocations.Count - 1; i++) {
-                    percentageCompleted = (float)CompletedLevels[CurrentMapLocation].Count / (float)GameData.MapLocations[i].LevelCount;
+                    percentageCompleted = (float)CompletedLevels[i].Count / (float)GameData.MapLocations[i].LevelCount;
 
                     if (percentageCompleted >= WORLD_UNLOCK_PERCENTAGE) {
                         ++output;

@@ -346,6 +346,7 @@ namespace BennuGameObjects.Menu {
                                         clickedButton.Tail.SetSoftness(BUTTON_UP_SOFTNESS);
                                         screenOffset.Y = 0;
                                         clickedButton = null;
+                                        currentMenuPane = null;
 
                                         break;
                                     }
@@ -461,6 +462,10 @@ namespace BennuGameObjects.Menu {
                 }
                 if (e.key == Keys.Space) {
                     spaceDown = true;
+                }
+
+                if (GameData.CurrentPlayers.Count == 0) {
+                    return;
                 }
 
                 GamePadState dpadState;

@@ -36,7 +36,8 @@ namespace BennuGameObjects.Menu.Options {
         public override Vector2 Position {
             get { return selectionBody.Position - 
                                 new Vector2(sliderTexture.Width / 2 - selectionDimensions.X / 2, 0); }
-            set { selectionBody.Position = value; }
+            set { selectionBody.Position = value + 
+                                new Vector2(sliderTexture.Width / 2 - selectionDimensions.X / 2, 0); }
         }
 
         public SliderState CurrentState {
@@ -90,7 +91,7 @@ namespace BennuGameObjects.Menu.Options {
 
             if (Hovering) {
                 spriteBatch.Draw(sceneManager.TextureCache["Selection"],
-                Globals.ToIntVector(selectionBody.Position - sceneManager.ScreenOffset) +
+                Globals.ToIntVector(selectionBody.Position - (isFixed ? Vector2.Zero : sceneManager.ScreenOffset)) +
                     new Vector2(15, sliderTexture.Height / 2f + 10),
                     null, Color.White, 0f, new Vector2(sceneManager.TextureCache["Selection"].Width,
                     sceneManager.TextureCache["Selection"].Height) / 2, 1f, SpriteEffects.None, 0.0f);
