@@ -6,6 +6,7 @@ using System.Threading;
 using BennuGameObjects.CutSequences;
 using BennuGameObjects.Data;
 using BennuGameObjects.Menu;
+using BennuGameObjects.PuppetTheatre;
 using FarseerGames.FarseerXNAGame.Components.Input;
 using FarseerGames.FarseerXNAGame.Components.Sound;
 using FarseerGames.FarseerXNAGame.Scene;
@@ -92,6 +93,51 @@ namespace Bennu.Tests
             game.Key(Keys.Escape);
             game.Step(1);
             Assert.IsType<MainMenuSceneManager>(game.Scene);
+        }
+
+        [Fact]
+        public void TheIntrosSpellBlowsBennusCrownOffFromWhereItIsAndHisPartsStopWhenTheViewScrollsUp()
+        {
+            TestGame.LoadGameData();
+            KeyboardInputComponent keyboard = new KeyboardInputComponent(TestGame.Current);
+            IntroSequenceSceneManager intro = TestGame.NewSequence<IntroSequenceSceneManager>(keyboard);
+            Puppet bennu = intro.SceneObjects.OfType<Puppet>().Single(puppet => puppet.PuppetSegments.ContainsKey("Wing"));
+            PuppetTexture[] parts = { bennu.PuppetSegments["Head"].PuppetTextures[4], bennu.PuppetSegments["Wing"].PuppetTextures[0],
+                bennu.PuppetSegments["LeftLeg"].PuppetTextures[0], bennu.PuppetSegments["RightLeg"].PuppetTextures[0] };
+            Vector2 crownAt = parts[0].Position;
+            double time = 0;
+            Action<int> run = delegate(int updates)
+            {
+                for (int i = 0; i < updates; i++)
+                {
+                    time += 0.05;
+                    intro.Update(new GameTime(TimeSpan.FromSeconds(time), TimeSpan.FromSeconds(0.05)));
+                }
+            };
+            // Enter skips each line (a line shows after up to 3 s and fades for 0.5 s, of the clock) till Set's spell blows Bennu apart.
+            Action<Func<bool>> skipUntil = delegate(Func<bool> done)
+            {
+                for (int i = 0; i < 20000 && !done(); i++)
+                {
+                    keyboard.Update(new KeyboardState(Keys.Enter));
+                    keyboard.Update(new KeyboardState());
+                    run(1);
+                    Thread.Sleep(1);
+                }
+                Assert.True(done());
+            };
+            skipUntil(() => parts[0].PuppetModifiers.Count > 0);
+            run(1);
+            Assert.InRange(Vector2.Distance(crownAt, parts[0].Position), 0, 6);
+
+            // Bennu's last line goes and the view scrolls up: the parts stay where they have flown.
+            skipUntil(() => intro.ScreenOffset.Y < 590);
+            Vector2[] positions = parts.Select(part => part.Position).ToArray();
+            float[] rotations = parts.Select(part => part.Rotation).ToArray();
+            run(10);
+            Assert.Equal(positions, parts.Select(part => part.Position).ToArray());
+            Assert.Equal(rotations, parts.Select(part => part.Rotation).ToArray());
+            intro.Dispose(TestGame.Current);
         }
 
         [Fact]

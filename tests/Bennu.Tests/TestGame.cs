@@ -8,6 +8,7 @@ using BennuGameObjects;
 using BennuGameObjects.Data;
 using BennuGameObjects.Menu;
 using BennuGameObjects.Scene;
+using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerXNAGame;
 using FarseerGames.FarseerXNAGame.Components.Input;
 using FarseerGames.FarseerXNAGame.Components.Sound;
@@ -81,6 +82,18 @@ namespace Bennu.Tests
             TestGame game = Current;
             return new BennuSceneManagerFactory().LoadLevel(game, Sound, new GamepadInputComponent(game), new KeyboardInputComponent(game),
                 new MouseInputComponent(game), TimeSpan.Zero, name, isRestart, GameEditMode.Release);
+        }
+
+        /// <summary>
+        /// A cut sequence (the intro, the ending) as BennuGame makes it, on the given keyboard.
+        /// </summary>
+        public static T NewSequence<T>(KeyboardInputComponent keyboard) where T : SceneManager
+        {
+            TestGame game = Current;
+            T sequence = (T)Activator.CreateInstance(typeof(T), game, new PhysicsSimulator(new Vector2(0, 500), 800, 1200), Sound,
+                new GamepadInputComponent(game), keyboard, new MouseInputComponent(game), GameEditMode.Release);
+            sequence.Initialize(game);
+            return sequence;
         }
 
         /// <summary>

@@ -280,7 +280,7 @@ namespace BennuGameObjects.PuppetTheatre.Factories
             bennuPuppet.PuppetSegments[SEGMENT_HEAD].PuppetModifiers.Add(new PathModifier(pathHead, 6f));
             bennuPuppet.PuppetSegments[SEGMENT_HEAD].PuppetModifiers.Add(new FixedRotationPuppetModifier(.4f, true));
 
-            Vector2 positionEye = bennuPuppet.PuppetSegments[SEGMENT_HEAD].PuppetTextures[0].Position;
+            Vector2 positionEye = bennuPuppet.PuppetSegments[SEGMENT_HEAD].PuppetTextures[4].Position;
             Vector2[] pathEye = new Vector2[] { positionEye, positionEye + new Vector2(20, -80), positionEye + new Vector2(130, -230), positionEye + new Vector2(245, -500), positionEye + new Vector2(2358, -740) };
             bennuPuppet.PuppetSegments[SEGMENT_HEAD].PuppetTextures[4].PuppetModifiers.Add(new PathModifier(pathEye, 5f));
             bennuPuppet.PuppetSegments[SEGMENT_HEAD].PuppetTextures[4].PuppetModifiers.Add(new FixedRotationPuppetModifier(.4f, true)); 
@@ -340,15 +340,16 @@ namespace BennuGameObjects.PuppetTheatre.Factories
         public void StopExploding(Puppet bennuPuppet)
         {
             bennuPuppet.PuppetSegments[SEGMENT_HEAD].PuppetModifiers.Clear();
+            bennuPuppet.PuppetSegments[SEGMENT_HEAD].PuppetTextures[4].PuppetModifiers.Clear();
             bennuPuppet.PuppetSegments[SEGMENT_TORSO].PuppetTextures[0].PuppetModifiers.Clear();
             bennuPuppet.PuppetSegments[SEGMENT_TORSO].PuppetTextures[1].PuppetModifiers.Clear();
             bennuPuppet.PuppetSegments[SEGMENT_TORSO].PuppetTextures[2].PuppetModifiers.Clear();
             bennuPuppet.PuppetSegments[SEGMENT_TORSO].PuppetTextures[3].PuppetModifiers.Clear();
             bennuPuppet.PuppetSegments[SEGMENT_TORSO].PuppetTextures[4].PuppetModifiers.Clear();
             bennuPuppet.PuppetSegments[SEGMENT_TORSO].PuppetTextures[5].PuppetModifiers.Clear();
-            bennuPuppet.PuppetSegments[SEGMENT_WING].PuppetModifiers.Clear();
-            bennuPuppet.PuppetSegments[SEGMENT_LEFT_LEG].PuppetModifiers.Clear();
-            bennuPuppet.PuppetSegments[SEGMENT_RIGHT_LEG].PuppetModifiers.Clear();
+            bennuPuppet.PuppetSegments[SEGMENT_WING].PuppetTextures[0].PuppetModifiers.Clear();
+            bennuPuppet.PuppetSegments[SEGMENT_LEFT_LEG].PuppetTextures[0].PuppetModifiers.Clear();
+            bennuPuppet.PuppetSegments[SEGMENT_RIGHT_LEG].PuppetTextures[0].PuppetModifiers.Clear();
         }
         
         public void MoveHeadAway(Puppet bennuPuppet)
