@@ -50,9 +50,20 @@ namespace BennuGameObjects.PuppetTheatre.Modifiers
         /// <param name="gameTime">The game time</param>
         public override void Update(PuppetSceneObject puppetSceneObject, GameTime gameTime)
         {
+            // A puppet's rotation wraps into [0, 2pi]: take the turn nearest to the swing
+            float orientation = puppetSceneObject.Rotation - centerOrientation;
+            if (orientation > maxRotation + MathHelper.Pi)
+            {
+                orientation -= MathHelper.TwoPi;
+            }
+            else if (orientation < minRotation - MathHelper.Pi)
+            {
+                orientation += MathHelper.TwoPi;
+            }
+
             if (rotatingToMax)
             {
-                if (puppetSceneObject.Rotation - centerOrientation > maxRotation)
+                if (orientation > maxRotation)
                 {
                     rotatingToMax = false;
                 }
@@ -63,7 +74,7 @@ namespace BennuGameObjects.PuppetTheatre.Modifiers
             }
             else
             {
-                if (puppetSceneObject.Rotation - centerOrientation < minRotation)
+                if (orientation < minRotation)
                 {
                     rotatingToMax = true;
                 }

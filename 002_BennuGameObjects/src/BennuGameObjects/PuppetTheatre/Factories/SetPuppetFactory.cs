@@ -154,6 +154,17 @@ namespace BennuGameObjects.PuppetTheatre.Factories
                      }
                 }
             }
+            else
+            {
+                // Force the sprite to flip correctly
+                foreach (PuppetSegment segment in setPuppet.PuppetSegments.Values)
+                {
+                     foreach (PuppetTexture puppetTexture in segment.PuppetTextures)
+                     {
+                        puppetTexture.SpriteEffects = SpriteEffects.None;
+                     }
+                }
+            }
 
             setPuppet.PuppetModifiers.Add(new WalkingMotionPuppetModifier(xSpeed,
                 0.9f, setPuppet.Position.Y + 9, setPuppet.Position.Y - 9, true));

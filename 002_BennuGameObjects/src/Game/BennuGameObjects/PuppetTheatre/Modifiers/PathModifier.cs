@@ -41,7 +41,7 @@ namespace BennuGameObjects.PuppetTheatre.Modifiers
 
         public override void Update(PuppetSceneObject puppetSceneObject, GameTime gameTime)
         {
-            if (nextPoint == Vector2.Zero)
+            if (currentIndex >= points.Length - 1)
             {
                 return;
             }

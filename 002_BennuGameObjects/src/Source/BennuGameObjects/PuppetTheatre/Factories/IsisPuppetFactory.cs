@@ -107,6 +107,12 @@ namespace BennuGameObjects.PuppetTheatre.Factories
                     foreach (PuppetTexture puppetTexture in puppetSegment.PuppetTextures)
                         puppetTexture.SpriteEffects = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
             }
+            else
+            {
+                foreach (PuppetSegment puppetSegment in isisPuppet.PuppetSegments.Values)
+                    foreach (PuppetTexture puppetTexture in puppetSegment.PuppetTextures)
+                        puppetTexture.SpriteEffects = Microsoft.Xna.Framework.Graphics.SpriteEffects.None;
+            }
 
             isisPuppet.PuppetModifiers.Add(new Modifiers.WalkingMotionPuppetModifier(motionSpeed, 0.9f, isisPuppet.Position.Y + 9, isisPuppet.Position.Y - 9));
         }
