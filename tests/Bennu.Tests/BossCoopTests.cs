@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using BennuGameObjects;
 using BennuGameObjects.CutSequences;
 using BennuGameObjects.Data;
 using BennuGameObjects.PlayerBirdObjects;
+using BennuGameObjects.PuppetTheatre;
 using BennuGameObjects.Scene;
 using BennuGameObjects.Scene.Blocks;
 using FarseerGames.FarseerPhysics;
@@ -237,6 +240,34 @@ namespace Bennu.Tests
             BennuSceneManager again = Load("SavedLevel", false);
             Assert.Equal(objects, Describe(again));
             Assert.Equal(level.Timeout, again.Timeout);
+            again.Dispose(TestGame.Current);
+        }
+
+        [Fact]
+        public void APuppetsXmlMayHoldCommentsAndItsOriginIsSavedTheSameInAnyCulture()
+        {
+            // The frog level's papyrus, with comments in it and its trunk's origin half a pixel off.
+            File.WriteAllText("Content/Data/Levels/PapyrusLevel.xml", File.ReadAllText("Content/Data/Levels/Level1-0.xml")
+                .Replace("<PuppetSegment", "<!-- the papyrus --><PuppetSegment")
+                .Replace("<PuppetTexture Pos=\"0, 0\" Origin=\"32, 32\"", "<!-- its trunk --><PuppetTexture Pos=\"0, 0\" Origin=\"32.5, 32\""));
+            BennuSceneManager level = Load("PapyrusLevel", false);
+            PuppetTexture trunk = level.SceneObjects.OfType<Puppet>().Single().PuppetSegments["Trunk"].PuppetTextures[0];
+            Assert.Equal(new Vector2(32.5f, 32), trunk.Origin);
+
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(new BennuSceneManagerFactory().SaveLevel(level, "SavedLevel"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            level.Dispose(TestGame.Current);
+            BennuSceneManager again = Load("SavedLevel", false);
+            trunk = again.SceneObjects.OfType<Puppet>().Single().PuppetSegments["Trunk"].PuppetTextures[0];
+            Assert.Equal(new Vector2(32.5f, 32), trunk.Origin);
             again.Dispose(TestGame.Current);
         }
 

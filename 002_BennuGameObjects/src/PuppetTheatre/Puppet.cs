@@ -116,6 +116,7 @@ namespace BennuGameObjects.PuppetTheatre
 
             foreach (XmlNode segmentNode in node.ChildNodes)
             {
+                if (segmentNode.NodeType != XmlNodeType.Element) continue;
                 PuppetSegment newPuppetSegment = PuppetSegment.FromXmlNode(sceneManager, segmentNode);
                 newPuppetSegment.ContainerPuppet = newPuppet;
                 newPuppet.puppetSegments.Add(segmentNode.Attributes["Key"].Value, newPuppetSegment);

@@ -118,7 +118,7 @@ namespace BennuGameObjects.PuppetTheatre
 
             XmlAttribute attribute;
             attribute = document.CreateAttribute("Origin");
-            attribute.Value = origin.X + ", " + origin.Y;
+            attribute.Value = origin.X.ToString(Globals.InvariantCultureInfo) + ", " + origin.Y.ToString(Globals.InvariantCultureInfo);
             xmlNode.Attributes.Append(attribute);
 
             attribute = document.CreateAttribute("Rotation");

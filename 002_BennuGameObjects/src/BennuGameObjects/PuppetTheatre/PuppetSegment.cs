@@ -86,7 +86,9 @@ namespace BennuGameObjects.PuppetTheatre
 
             foreach (XmlNode puppetTextureNode in node.ChildNodes)
             {
+                if (puppetTextureNode.NodeType != XmlNodeType.Element) continue;
                 PuppetTexture puppetTexture = PuppetTexture.FromXmlNode(sceneManager, puppetTextureNode);
+                if (puppetTexture == null) continue;
                 puppetTexture.ContainerSegment = puppetSegment;
                 puppetSegment.puppetTextures.Add(puppetTexture);
             }
