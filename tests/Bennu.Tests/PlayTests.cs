@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
 using BennuGameObjects.CutSequences;
 using BennuGameObjects.Data;
+using BennuGameObjects.GUI;
 using BennuGameObjects.PlayerBirdObjects;
 using BennuGameObjects.Scene;
 using BennuGameObjects.Scene.Blocks;
@@ -186,15 +189,28 @@ namespace Bennu.Tests
             Assert.Equal(30, level.Timeout);
         }
 
-        [Fact]
-        public void TheTutorialsPlaygroundEndsInTheFirstLevelOnceItsBlocksAreBurnt()
+        /// <summary>The tutorial as BennuGame.InitializeTutorial makes it, on its own keyboard.</summary>
+        TutorialSceneManager NewTutorial(KeyboardInputComponent keyboard)
         {
             NewGame(Difficulty.Normal);
             Game game = TestGame.Current;
             PhysicsSimulator physicsSimulator = new PhysicsSimulator(new Vector2(0, 270), 800, 1200);
             TutorialSceneManager tutorial = new TutorialSceneManager(game, physicsSimulator, TestGame.Sound, new GamepadInputComponent(game),
-                new KeyboardInputComponent(game), new MouseInputComponent(game), GameEditMode.Release);
+                keyboard, new MouseInputComponent(game), GameEditMode.Release);
             tutorial.Initialize(game);
+            return tutorial;
+        }
+
+        static void Escape(KeyboardInputComponent keyboard)
+        {
+            keyboard.Update(new KeyboardState(Keys.Escape));
+            keyboard.Update(new KeyboardState());
+        }
+
+        [Fact]
+        public void TheTutorialsPlaygroundEndsInTheFirstLevelOnceItsBlocksAreBurnt()
+        {
+            TutorialSceneManager tutorial = NewTutorial(new KeyboardInputComponent(TestGame.Current));
             Play(tutorial, 0.1);
             // Start skips the cut scene.
             Pad(tutorial, Buttons.Start);
@@ -207,6 +223,58 @@ namespace Bennu.Tests
             Play(tutorial, 3);
             Assert.Equal(GameState.Level, tutorial.GameState);
             Assert.Equal(1, GameData.CurrentPlayers[0].CurrentLevel);
+        }
+
+        [Fact]
+        public void TurningBennuBothWaysEndsTheTutorialsFirstHintAndEscapeLeavesTheTutorialForTheMainMenu()
+        {
+            KeyboardInputComponent keyboard = new KeyboardInputComponent(TestGame.Current);
+            TutorialSceneManager tutorial = NewTutorial(keyboard);
+            Play(tutorial, 0.1);
+            Pad(tutorial, Buttons.Start);
+            Play(tutorial, 0.2);
+            TextFrameSequence hints = tutorial.SceneObjects.OfType<TextFrameSequence>().Single();
+            // The first hint shows 0.1 s (of the clock) after the playground starts, and stays till Bennu has turned both ways.
+            Thread.Sleep(150);
+            Play(tutorial, 0.05);
+            Assert.Equal(Frame.CurrentState.FadingIn, hints.TextFrames[0].State);
+            Pad(tutorial, 0, 0.5f);
+            Play(tutorial, 0.05);
+            Pad(tutorial, 0, -0.5f);
+            Play(tutorial, 0.05);
+            Pad(tutorial, 0);
+            Assert.Equal(Frame.CurrentState.FadingOut, hints.TextFrames[0].State);
+
+            Escape(keyboard);
+            Assert.Equal(GameState.MainMenu, tutorial.GameState);
+            tutorial.Dispose(TestGame.Current);
+        }
+
+        [Fact]
+        public void EscapeWhileIsisSpellFliesAtBennuStartsThePlaygroundOnce()
+        {
+            KeyboardInputComponent keyboard = new KeyboardInputComponent(TestGame.Current);
+            TutorialSceneManager tutorial = NewTutorial(keyboard);
+            TextFrameSequence dialog = tutorial.SceneObjects.OfType<TextFrameSequence>().First();
+            // A button skips each line (a line shows after 0.1 s and fades for 0.5 s, of the clock); Isis casts her spell as her last one goes.
+            for (int i = 0; i < 20000 && dialog.FramesShown < 8; i++)
+            {
+                Pad(tutorial, Buttons.A);
+                Play(tutorial, 0.05);
+                Thread.Sleep(1);
+            }
+            Assert.Equal(8, dialog.FramesShown);
+            Escape(keyboard);
+            // The spell flies 12 px a frame; once it hits, Bennu would change for 1.2 s (of the clock).
+            for (int i = 0; i < 100; i++)
+            {
+                Play(tutorial, 0.05);
+                Thread.Sleep(15);
+            }
+            Assert.Equal(LevelState.Playing, tutorial.LevelState);
+            Assert.Single(tutorial.PlayerBirds);
+            Assert.Equal(4, Blocks(tutorial).Count);
+            tutorial.Dispose(TestGame.Current);
         }
     }
 }

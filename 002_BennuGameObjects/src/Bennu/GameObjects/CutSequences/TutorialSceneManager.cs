@@ -313,7 +313,11 @@ namespace BennuGameObjects.CutSequences
 
         private void ReplaceBennu()
         {
-            sceneObjects.Remove(bennuPuppet);
+            //the explosion and skipping the sequence both replace bennu, only the first one does
+            if (!sceneObjects.Remove(bennuPuppet))
+            {
+                return;
+            }
 
             //show the new bennu!
             playerBird.UpdateMe = true;
@@ -568,7 +572,6 @@ namespace BennuGameObjects.CutSequences
                     if (tutorialFrameSequence.TextFrames[0].DisplayTime != -1)
                         return;
 
-                    tutorialFrameSequence.TextFrames[0].DisplayTime = 4000;
                     if ((tutorialFrameSequence.FramesShown == 0 && state == BirdTail.State.Destroyed) || 
                         (tutorialFrameSequence.FramesShown == 2 && state == BirdTail.State.Created))
                     {
@@ -578,7 +581,10 @@ namespace BennuGameObjects.CutSequences
                             rotatedAntiClockwise = true;
 
                         if (rotatedClockwise && rotatedAntiClockwise)
+                        {
+                            tutorialFrameSequence.TextFrames[0].DisplayTime = 4000;
                             SkipText(true);
+                        }
                     }
                     break;
                 case 1:
@@ -703,13 +709,13 @@ namespace BennuGameObjects.CutSequences
                 ReplaceBennu();
                 timelineEvent = TimelineEvent.StartingTutorial;
             }
-            else if (tutorialIsOver)
+            else
             {                
                 soundManagerComponent.StopSong();
                 windParticleFX.Stop(true);
                 GameData.CurrentPlayers[0].CurrentMapLocation = 0;
                 GameData.CurrentPlayers[0].CurrentLevel = 0;
-                if (GameData.CurrentPlayers[0].AdvanceToNextLevel(false))
+                if (tutorialIsOver && GameData.CurrentPlayers[0].AdvanceToNextLevel(false))
                 {
                     SwitchGameStateTo(GameState.Level);
                 }
@@ -741,7 +747,7 @@ namespace BennuGameObjects.CutSequences
                 }
                 else if ((stateChanged && keyPressed.HasValue) && keyPressed.Value == Buttons.Y)
                 {
-                    SkipText();
+                    SkipText(true);
                     return;
                 }
                 else
