@@ -39,7 +39,7 @@ namespace Bennu.Tests
         }
 
         // Updates at the game's 60 frames a second: the frog's leap moves its spring a step a frame.
-        static void Run(BennuSceneManager level, int updates)
+        static void Run(SceneManager level, int updates)
         {
             for (int i = 0; i < updates; i++)
             {
@@ -184,12 +184,9 @@ namespace Bennu.Tests
             Assert.Equal(GameState.EndSequence, level.GameState);
             level.Dispose(TestGame.Current);
 
-            // As BennuGame.InitializeEndSequence makes it.
             Game game = TestGame.Current;
             KeyboardInputComponent keyboard = new KeyboardInputComponent(game);
-            EndSequenceSceneManager end = new EndSequenceSceneManager(game, new PhysicsSimulator(new Vector2(0, 500), 800, 1200), TestGame.Sound,
-                new GamepadInputComponent(game), keyboard, new MouseInputComponent(game), GameEditMode.Release);
-            end.Initialize(game);
+            EndSequenceSceneManager end = TestGame.NewSequence<EndSequenceSceneManager>(keyboard);
             for (int i = 1; i <= 20; i++)
                 end.Update(new GameTime(TimeSpan.FromSeconds(i * 0.05), TimeSpan.FromSeconds(0.05)));
             keyboard.Update(new KeyboardState(Keys.Space));
@@ -199,6 +196,31 @@ namespace Bennu.Tests
             keyboard.Update(new KeyboardState());
             Assert.Equal(GameState.MainMenu, end.GameState);
             end.Dispose(game);
+        }
+
+        [Fact]
+        public void TheEndingsRebornBennuRisesFiveSecondsBeforeTheViewScrollsUp()
+        {
+            TestGame.LoadGameData();
+            KeyboardInputComponent keyboard = new KeyboardInputComponent(TestGame.Current);
+            EndSequenceSceneManager end = TestGame.NewSequence<EndSequenceSceneManager>(keyboard);
+            // A key skips each line (a line shows after 0.1 s to 0.5 s and fades for 0.5 s, of the clock) till the reborn Bennu, a second puppet, rises.
+            time = 0;
+            for (int i = 0; i < 9000 && end.SceneObjects.OfType<Puppet>().Count() < 2; i++)
+            {
+                keyboard.Update(new KeyboardState(Keys.Space));
+                keyboard.Update(new KeyboardState());
+                Run(end, 1);
+                Thread.Sleep(1);
+            }
+            Assert.Equal(2, end.SceneObjects.OfType<Puppet>().Count());
+            // It rises for 5 s before the view scrolls up to THE END.
+            float bottom = end.ScreenOffset.Y;
+            Run(end, 290);
+            Assert.Equal(bottom, end.ScreenOffset.Y);
+            Run(end, 20);
+            Assert.True(end.ScreenOffset.Y < bottom);
+            end.Dispose(TestGame.Current);
         }
 
         [Fact]

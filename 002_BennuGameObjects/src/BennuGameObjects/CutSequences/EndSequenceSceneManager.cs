@@ -896,8 +896,6 @@ namespace BennuGameObjects.CutSequences
 						base.AddSceneObject(bennuPuppet);
 						bennuPuppetFactory.StartUpwardsFlightMotion(bennuPuppet);
 						ScrollUp();
-
-						AdvanceToNextEvent(gameTime);
 					}
 					break;
 				#endregion // Bennu burns, is reborn
