@@ -1,11 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Xml;
 using BennuGameObjects.Data;
+using BennuGameObjects.PlayerBirdObjects;
 using BennuGameObjects.Scene;
 using BennuGameObjects.Scene.Blocks;
+using BennuGameObjects.Scene.Colors;
 using FarseerGames.FarseerXNAGame;
 using FarseerGames.FarseerXNAGame.Scene;
+using MercuryParticleEngine;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -34,6 +41,25 @@ namespace Bennu.Tests
                     count += ((GameBuilding)sceneObject).Blocks.Count;
             }
             return count;
+        }
+
+        /// <summary>
+        /// Draws into an 800x600 black picture and gives the sum of its colours.
+        /// </summary>
+        internal static long Brightness(Action<SpriteBatch> draw)
+        {
+            GraphicsDevice device = TestGame.Current.GraphicsDevice;
+            using (RenderTarget2D target = new RenderTarget2D(device, 800, 600))
+            using (SpriteBatch spriteBatch = new SpriteBatch(device))
+            {
+                device.SetRenderTarget(target);
+                device.Clear(Color.Black);
+                draw(spriteBatch);
+                device.SetRenderTarget(null);
+                Color[] pixels = new Color[800 * 600];
+                target.GetData(pixels);
+                return pixels.Sum(pixel => (long)pixel.R + pixel.G + pixel.B);
+            }
         }
 
         [Fact]
@@ -97,6 +123,73 @@ namespace Bennu.Tests
             level.OnGamepadStateChange(new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, Buttons.DPadRight), PlayerIndex.One, true);
             level.OnGamepadStateChange(new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, Buttons.A), PlayerIndex.One, true);
             Assert.Equal(GameState.Restart, level.GameState);
+        }
+
+        [Fact]
+        public void ABuildingThatBurnsBlockByBlockBurnsOnlyTheBlockTheFlameTouches()
+        {
+            // Two red blocks side by side left of the red bird, in a building that does not spread its fire.
+            BennuSceneManager level = LoadOneColourLevel();
+            GameBuilding building = new GameBuilding(level, new Vector2(380, 300), Building.BlockDestructionMode.SingleBlock, Building.BlockExpansionMode.None);
+            Block far = new Block(level, building, GameColor.Red, 1, Block.Appearance.Active);
+            Block near = new Block(level, building, GameColor.Red, 2, Block.Appearance.Active);
+            near.Position = new Vector2(40, 0);
+            building.AddBlock(far, true, true);
+            building.AddBlock(near, true, true);
+            building.FindAdjacentBlocks();
+            level.AddSceneObject(building);
+
+            Assert.True(Task.Run(() => Update(level, 0.05)).Wait(10000));
+            Assert.Equal(Block.State.Disappearing, near.CurrentState);
+            Assert.Equal(Block.State.Idle, far.CurrentState);
+        }
+
+        [Fact]
+        public void ADuplicateIsOfItsOriginalsKindAndShape()
+        {
+            BennuSceneManager level = LoadOneColourLevel();
+            Obstacle cross = new Obstacle(level, "Cross", 2);
+            Assert.Equal(2, ((Obstacle)cross.Duplicate()).Body.Geometries.Count);
+
+            XmlDocument document = new XmlDocument();
+            XmlNode node = document.CreateNode(XmlNodeType.Element, "LimeStone", "");
+            Assert.True(new LimeStone(level, "Stone", 1).Duplicate().SetXMLNode(document, node));
+            Assert.Equal("Stone", node.Attributes["TypeName"].Value);
+        }
+
+        [Fact]
+        public void ADispenserTurnedFromRedToBlueFlamesLikeABlueOneAndADestroyedBallFlameIsGone()
+        {
+            BennuSceneManager level = LoadOneColourLevel();
+            ColorDispenser dispenser = new ColorDispenser(level, GameColor.Red);
+            dispenser.Position = new Vector2(400, 300);
+            ParticleSystem turned = new ParticleSystem(Globals.ContentManager, false);
+            ParticleSystem blue = new ParticleSystem(Globals.ContentManager, false);
+            ColorDispenserParticleFX turnedFX = new ColorDispenserParticleFX(turned, dispenser, 90);
+            dispenser.RotateColor();
+            turnedFX.ChangeColor(dispenser.GameColor);
+            ColorDispenserParticleFX blueFX = new ColorDispenserParticleFX(blue, dispenser, 91);
+
+            ColorDispenserBall ball = new ColorDispenserBall(level, GameColor.Red);
+            ball.Position = new Vector2(400, 300);
+            ParticleSystem ballSystem = new ParticleSystem(Globals.ContentManager, false);
+            ColorDispenserBallParticleFX ballFX = new ColorDispenserBallParticleFX(ballSystem, ball, 0);
+            ballFX.Destroy();
+
+            for (int i = 1; i <= 30; i++)
+            {
+                GameTime gameTime = new GameTime(TimeSpan.FromSeconds(i / 60.0), TimeSpan.FromSeconds(1 / 60.0));
+                turnedFX.Update();
+                blueFX.Update();
+                ballFX.Update();
+                turned.Update(gameTime);
+                blue.Update(gameTime);
+                ballSystem.Update(gameTime);
+            }
+            double ratio = (double)Brightness(spriteBatch => turned.Draw(spriteBatch, Matrix.Identity)) /
+                Brightness(spriteBatch => blue.Draw(spriteBatch, Matrix.Identity));
+            Assert.InRange(ratio, 0.85, 1.15);
+            Assert.Equal(0, Brightness(spriteBatch => ballSystem.Draw(spriteBatch, Matrix.Identity)));
         }
     }
 }

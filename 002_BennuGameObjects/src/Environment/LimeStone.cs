@@ -80,7 +80,7 @@ namespace BennuGameObjects.Scene
 
         public override SceneObject Duplicate()
         {
-            LimeStone limeStone = new LimeStone(sceneManager, new Random().Next(3) + 1);
+            LimeStone limeStone = new LimeStone(sceneManager, typeName, new Random().Next(3) + 1);
             limeStone.Position = this.Position;
             limeStone.Rotation = this.Rotation;
             limeStone.body.Scale = this.body.Scale;
@@ -95,7 +95,7 @@ namespace BennuGameObjects.Scene
             XmlAttribute xmlAttribute = node.Attributes["TypeName"];
             string newTypeName = xmlAttribute != null ? xmlAttribute.Value : "MossyStone";
 
-            LimeStone limeStone = new LimeStone(sceneManager, newTypeName, new Random(DateTime.Now.Millisecond).Next(3) + 1);
+            LimeStone limeStone = new LimeStone(sceneManager, newTypeName, new Random().Next(3) + 1);
             limeStone.SetGenericAttributesFromXmlNode(node);
             return limeStone;
         }

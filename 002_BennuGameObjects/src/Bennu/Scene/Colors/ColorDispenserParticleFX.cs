@@ -114,6 +114,16 @@ namespace BennuGameObjects.Scene.Colors
                 secondBallOpacityModifier = new MercuryParticleEngine.Modifiers.Opacity3Modifier(0.3f, 0.75f, 0.5f, 0.2f, 32);
                 secondBallEmitter.ApplyModifier(secondBallOpacityModifier);
             }
+            else
+            {
+                firstBallEmitter.RemoveModifier(firstBallOpacityModifier);
+                firstBallOpacityModifier = new MercuryParticleEngine.Modifiers.Opacity3Modifier(0, 0.5f, 0.25f, 0, 32);
+                firstBallEmitter.ApplyModifier(firstBallOpacityModifier);
+
+                secondBallEmitter.RemoveModifier(secondBallOpacityModifier);
+                secondBallOpacityModifier = new MercuryParticleEngine.Modifiers.Opacity3Modifier(0, 0.5f, 0.25f, 0, 32);
+                secondBallEmitter.ApplyModifier(secondBallOpacityModifier);
+            }
         }
 
         private void CreateParticleFX(ParticleSystem particleSystem)

@@ -60,7 +60,7 @@ namespace BennuGameObjects.Scene
 
         public override SceneObject Duplicate()
         {
-            Obstacle tmpObstacle = new Obstacle(sceneManager, typeName);
+            Obstacle tmpObstacle = new Obstacle(sceneManager, typeName, geometryCount);
             tmpObstacle.Position = Position;
             return tmpObstacle;
         }

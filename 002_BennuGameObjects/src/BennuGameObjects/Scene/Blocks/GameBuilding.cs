@@ -454,7 +454,10 @@ namespace BennuGameObjects.Scene.Blocks
 
                     block.Position -= position;
                     if (!block.SetXMLNode(document, node))
+                    {
+                        block.Position += position;
                     return false;
+                    }
                     block.Position += position;
 
 

@@ -228,10 +228,10 @@ namespace BennuGameObjects.Scene.Blocks {
                     }
                 }
 
-                // add all adjacent blocks of the same color to be destroyed
+                // in total mode, add all adjacent blocks of the same color to be destroyed
                 for (int i=0; i < block.AdjacentBlocks.Count; ++i) {
                     Block blockNext = block.AdjacentBlocks[i];
-                    if (blockNext.CanBeDestroyed() && blockNext.GameColor == block.GameColor) {
+                    if (blockDestructionMode == BlockDestructionMode.ColorSpreadTotal && blockNext.CanBeDestroyed() && blockNext.GameColor == block.GameColor) {
                         pendingDeletion.Push(blockNext);
                         senders.Push(block);
                     }
@@ -345,6 +345,8 @@ namespace BennuGameObjects.Scene.Blocks {
 
             OnAllBlocksDestroyed = null;
             OnBirdDestroyingBlock = null;
+            sceneManager.OnRemoveSceneObject -= new RemoveSceneObjectHandler(OnRemoveSceneObject);
+            sceneManager.OnDuplicateSceneObject -= new DuplicateSceneObjectHandler(OnDuplicateSceneObject);
 
             // dispose our constituent blocks
             if (blocks != null) {

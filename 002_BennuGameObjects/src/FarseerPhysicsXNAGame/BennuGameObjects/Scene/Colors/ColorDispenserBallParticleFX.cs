@@ -23,6 +23,7 @@ namespace BennuGameObjects.Scene.Colors
         Color2Modifier ballColorModifier;
         Opacity3Modifier ballOpacityModifier;
         int index;
+        string fxId;
 
 		public ColorDispenserBallParticleFX(ParticleSystem newBackParticleSystem, ColorDispenserBall newColorDispenserBall, int newIndex)
 		{
@@ -58,7 +59,7 @@ namespace BennuGameObjects.Scene.Colors
 
         void CreateParticleFX(ParticleSystem particleSystem)
 		{
-            string fxId = "ColorDispenserBallFX" + colorDispenserBall.GameColor;
+            fxId = "ColorDispenserBallFX" + colorDispenserBall.GameColor;
 
 			// Only create the emitter group if the particle system doesn't have it yet
             if (!particleSystem.ContainsEmitterGroup(fxId))
@@ -117,7 +118,7 @@ namespace BennuGameObjects.Scene.Colors
 
 		public void Destroy()
 		{
-            backParticleSystem.RemoveEmitterGroup("ColorDispenserFX" + index);
+            backParticleSystem.RemoveEmitterGroup(fxId);
 		}
 	}
 }
