@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BennuGameObjects.CutSequences;
 using BennuGameObjects.Data;
+using BennuGameObjects.HUD;
 using BennuGameObjects.PlayerBirdObjects;
 using BennuGameObjects.Scene;
 using BennuGameObjects.Scene.Blocks;
@@ -12,6 +14,7 @@ using FarseerGames.FarseerXNAGame.Components.Input;
 using FarseerGames.FarseerXNAGame.Scene;
 using FarseerXNAGame.Components.Input;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -207,6 +210,48 @@ namespace Bennu.Tests
             Play(tutorial, 3);
             Assert.Equal(GameState.Level, tutorial.GameState);
             Assert.Equal(1, GameData.CurrentPlayers[0].CurrentLevel);
+        }
+
+        [Fact]
+        public void AChainOfLessThanTwoBallsSwingsTheBirdAndATouchWithNoBlockFlaresTheFlameForItsWhile()
+        {
+            // The chain starts 1 px over the stone below: one ball.
+            BennuSceneManager level = Load("PlayLevel", Difficulty.Normal);
+            PlayerBird bird = level.PlayerBirds[0];
+            Play(level, 0.1);
+            bird.Head.Body.Position = new Vector2(400, 430);
+            Pad(level, Buttons.A);
+            Assert.Equal(BirdTail.State.Created, bird.Tail.CurrentState);
+            Assert.Single(bird.Tail.Balls);
+            Assert.NotEqual(Vector2.Zero, bird.Tail.CalculateForceDirectionVector(true));
+
+            // The flaring flame is 55 faster than the 15 of its ball.
+            bird.Head.OnBlockCollision(null);
+            Play(level, 0.05);
+            Assert.Equal(70, level.BackParticleSystem.GetEmitterGroup("BennuFire0").Emitters[0].ParticleSpeed);
+        }
+
+        [Fact]
+        public void WonJustAfterTheEclipseIsCompleteTheMoonMovesAway()
+        {
+            // The moon is complete 0.11 s before the 40 s; the block the bird touches at 39.3 s burns in 0.5 s.
+            BennuSceneManager level = Load("PlayLevel", Difficulty.Normal);
+            Eclipse eclipse = level.SceneObjects.OfType<BottomBar>().Single().Eclipse;
+            Play(level, 39.3);
+            level.PlayerBirds[0].Head.Body.Position = new Vector2(657, 100);
+            while (level.LevelState == LevelState.Playing)
+                Play(level, 0.05);
+            Assert.Equal(LevelState.PlayerWon, level.LevelState);
+
+            Action<SpriteBatch> drawBack = spriteBatch =>
+            {
+                spriteBatch.Begin();
+                eclipse.Draw(spriteBatch, ScreenLayer.Front, new GameTime());
+                spriteBatch.End();
+            };
+            long dark = LevelTests.Brightness(drawBack);
+            Play(level, 0.5);
+            Assert.True(LevelTests.Brightness(drawBack) > dark);
         }
     }
 }

@@ -134,6 +134,7 @@ namespace BennuGameObjects.Scene
         public void Rollback()
         {
             speedVector = -speedVector * 10;
+            eclipseFinished = false;
         }
         #endregion
 

@@ -355,6 +355,7 @@ namespace BennuGameObjects.PlayerBirdObjects
                         {
                             Destroy(true);
                             sceneManager.SoundManagerComponent.PlayFX("BennuCrushed");
+                            break;
 
                         }
                     }
@@ -371,6 +372,9 @@ namespace BennuGameObjects.PlayerBirdObjects
                         if (collidedFrogBoss.CurrentState == FrogBoss.State.Dead)
                             return false;
                         
+                        // a touch after the crush window forgets how fast the boss was before
+                        if ((DateTime.Now - lastFrogBossCollisionTime).TotalMilliseconds >= IS_CRUSHED_BY_BOSS_TIME)
+                            minVelocityReached = false;
                         lastFrogBossCollisionTime = DateTime.Now;
                         Vector2 vel = collidedFrogBoss.Velocity;
                         if (vel.Length() >= BirdHead.MIN_BOSS_VELOCITY)
@@ -381,6 +385,7 @@ namespace BennuGameObjects.PlayerBirdObjects
                         {
                             Destroy(true);
                             sceneManager.SoundManagerComponent.PlayFX("BennuCrushed");
+                            break;
                         }
                     }
                 }

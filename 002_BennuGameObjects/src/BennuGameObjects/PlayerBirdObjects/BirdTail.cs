@@ -503,10 +503,12 @@ namespace BennuGameObjects.PlayerBirdObjects
                 {
                     // Takes the distance from the head to the first point
                     Vector2 posVector = balls[0].Position - birdHead.Position;
+                    forceDirectionAccumulator = posVector;
                     forceDirectionMagnitude = posVector.Length();                    
                 }
                 else
                 {
+                    forceDirectionAccumulator = connectedBody.Position - birdHead.Position;
                     forceDirectionMagnitude = (connectedBody.Position - birdHead.Position).Length();
                 }
             }

@@ -308,6 +308,7 @@ namespace BennuGameObjects.PlayerBirdObjects
         public override void Dispose()
         {
             base.Dispose();
+            sceneManager.OnGameEditModeChange -= OnGameEditModeChange;
             head.Dispose();
             head = null;
             tail.Dispose();

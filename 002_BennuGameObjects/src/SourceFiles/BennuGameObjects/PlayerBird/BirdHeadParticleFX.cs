@@ -327,6 +327,7 @@ namespace BennuGameObjects.PlayerBirdObjects
                 ballEmitter.ParticleSpeedRange += 10;
 
                 headModifier.CurrentFlameState = BennuFireModifier.FlameState.Flaring;
+                flaringStartTime = DateTime.Now;
             }
 
             //If the head has a touch then change flame state of the tail
