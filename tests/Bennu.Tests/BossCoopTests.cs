@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using BennuGameObjects;
@@ -12,6 +14,7 @@ using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerXNAGame.Components.Input;
 using FarseerGames.FarseerXNAGame.Scene;
 using FarseerXNAGame.Components.Input;
+using FarseerGames.FarseerXNAGame;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using ProjectGlobals;
@@ -238,6 +241,91 @@ namespace Bennu.Tests
             Assert.Equal(objects, Describe(again));
             Assert.Equal(level.Timeout, again.Timeout);
             again.Dispose(TestGame.Current);
+        }
+
+        [Fact]
+        public void ASavedLevelKeepsBothTimeoutsAndOnACommaCultureTheFractionsOfItsPaths()
+        {
+            // Saved on Normal on a German system, with a bridge that grows half a block to the right.
+            BennuSceneManager level = Load("Level1-1", false);
+            PathBuilding bridge = new PathBuilding(level, new Vector2(100, 100), Building.BlockDestructionMode.ColorSpreadTotal,
+                Building.BlockExpansionMode.Path, new List<Vector2> { new Vector2(0.5f, 0) });
+            bridge.AddBlock(new Block(level, bridge, GameColor.Red, 1, Block.Appearance.Active), true, true);
+            level.AddSceneObject(bridge);
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(new BennuSceneManagerFactory().SaveLevel(level, "SavedLevel"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            level.Dispose(TestGame.Current);
+            Assert.Contains("Path=\"0.5,0\"", File.ReadAllText("Content/Data/Levels/SavedLevel.xml"));
+
+            // On Hard it has the level's Hard timeout.
+            TestGame.LoadGameData();
+            GameData.CurrentPlayers[0].CurrentDifficulty = Difficulty.Hard;
+            BennuSceneManager again = TestGame.LoadLevel("SavedLevel");
+            Assert.Equal(240, again.Timeout);
+            again.Dispose(TestGame.Current);
+        }
+
+        [Fact]
+        public void OnceTheLevelsNameIsGoneABlockTakenOutOfTheSceneLeavesItsBuilding()
+        {
+            BennuSceneManager level = Load("Level1-1", false);
+            Start(level);
+            for (int i = 0; i < 600 && level.SceneObjects.OfType<AlphabetBuilding>().Any(); i++)
+                Run(level, 1);
+            Assert.Empty(level.SceneObjects.OfType<AlphabetBuilding>());
+
+            // As the level editor takes a block out.
+            GameBuilding building = level.SceneObjects.OfType<GameBuilding>().Single();
+            Block block = building.Blocks[0];
+            level.RemoveSceneObject(block);
+            Assert.DoesNotContain(block, building.Blocks);
+            level.Dispose(TestGame.Current);
+        }
+
+        [Fact]
+        public void AFrogThatOnceHitTheBirdFastDoesNotCrushItWhenStill()
+        {
+            BennuSceneManager level = Load("Level1-1", false);
+            FrogBoss frog = Frog(level);
+            BirdHead head = level.PlayerBirds[0].Head;
+            Start(level);
+
+            // The bird, in the air in the way of the frog's leap, is knocked away.
+            for (int i = 0; i < 900 && frog.CurrentState != FrogBoss.State.Jumping; i++)
+            {
+                Thread.Sleep(10);
+                Run(level, 1);
+            }
+            Run(level, 6);
+            head.Body.Position = frog.Position + new Vector2(-230, -20);
+            head.Body.LinearVelocity = Vector2.Zero;
+            Run(level, 20);
+            Assert.Equal(BirdHead.State.Normal, head.CurrentState);
+
+            // It waits on the right platform until the frog has landed and sits still.
+            Thread.Sleep(100);
+            head.Body.Position = new Vector2(4080, 1786);
+            head.Body.LinearVelocity = Vector2.Zero;
+            for (int i = 0; i < 900 && frog.CurrentState != FrogBoss.State.Landed; i++)
+                Run(level, 1);
+            Run(level, 180);
+
+            // Much later, within the crush window, it sinks 5 px into the platform, then into the still frog's back.
+            Thread.Sleep(100);
+            head.Body.Position = new Vector2(4080, 1792);
+            Run(level, 1);
+            head.Body.Position = frog.Position + new Vector2(0, -147);
+            Run(level, 1);
+            Assert.Equal(BirdHead.State.Normal, head.CurrentState);
+            level.Dispose(TestGame.Current);
         }
 
         static List<string> Describe(BennuSceneManager level)

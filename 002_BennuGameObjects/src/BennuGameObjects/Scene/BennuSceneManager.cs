@@ -89,6 +89,12 @@ namespace BennuGameObjects.Scene
             get { return timeout; }
         }
 
+        /// <summary>
+        /// The level file's time limits in seconds (Timeout, on Hard, and NormalTimeout), which a saved level keeps.
+        /// </summary>
+        public int LevelTimeout { get; set; }
+        public int LevelNormalTimeout { get; set; }
+
         public bool HasBorders
         {
             get { return hasBorders; }

@@ -184,6 +184,8 @@ namespace BennuGameObjects
             LoadLevelAttributes(nodeLevel.Attributes, screenOffset, out timeout, out normalTimeout, out hasBorders, out cameraPoints);
 
             sceneManager = new BennuSceneManager(game, physicsSimulator, soundManagerComponent, newGamepadInputComponent, newKeyboardInputComponent, newMouseInputComponent, timeElapsed, (int)Data.GameData.CurrentPlayers[0].CurrentDifficulty == 0 ? normalTimeout : timeout, hasBorders, gameEditMode, isRestart, hasBorders, cameraPoints);
+            sceneManager.LevelTimeout = timeout;
+            sceneManager.LevelNormalTimeout = normalTimeout;
 
             GetSceneObjects(sceneManager, nodeLevel.ChildNodes, out sceneObjects, out playerBirds);
 
@@ -230,7 +232,10 @@ namespace BennuGameObjects
         {
             XmlAttribute levelAttribute;
             levelAttribute = document.CreateAttribute("Timeout");
-            levelAttribute.Value = sceneManager.Timeout + "";
+            levelAttribute.Value = sceneManager.LevelTimeout + "";
+            xmlNode.Attributes.Append(levelAttribute);
+            levelAttribute = document.CreateAttribute("NormalTimeout");
+            levelAttribute.Value = sceneManager.LevelNormalTimeout + "";
             xmlNode.Attributes.Append(levelAttribute);
             levelAttribute = document.CreateAttribute("HasBorders");
             levelAttribute.Value = Convert.ToString(sceneManager.HasBorders);
@@ -241,7 +246,7 @@ namespace BennuGameObjects
                 StringBuilder cameraPointsString = new StringBuilder();
                 foreach (Vector2 point in sceneManager.Camera.Points)
                 {
-                    cameraPointsString.Append(point.X + ", " + point.Y);
+                    cameraPointsString.Append(point.X.ToString(Globals.InvariantCultureInfo) + ", " + point.Y.ToString(Globals.InvariantCultureInfo));
                     cameraPointsString.Append(";");
                 }
                 levelAttribute.Value = cameraPointsString.ToString();

@@ -86,7 +86,7 @@ namespace BennuGameObjects.Scene.Blocks
             foreach (Vector2 point in path)
             {
                 pathMessage.Append(";");
-                pathMessage.Append(point.X + "," + point.Y);
+                pathMessage.Append(point.X.ToString(Globals.InvariantCultureInfo) + "," + point.Y.ToString(Globals.InvariantCultureInfo));
             }
 
             pathMessage = pathMessage.Remove(0, 1);
