@@ -269,8 +269,10 @@ namespace Bennu.Tests
         [Fact]
         public void ASavedLevelKeepsBothTimeoutsItsPuppetsAndOnACommaCultureItsFractions()
         {
-            // The frog level's papyrus, with comments in it and its trunk's origin half a pixel off.
+            // The cage level with a camera point, comments in its papyrus and its building, and its trunk's origin half a pixel off.
             File.WriteAllText("Content/Data/Levels/PapyrusLevel.xml", File.ReadAllText("Content/Data/Levels/Level1-0.xml")
+                .Replace("ScreenOffset=\"0, 0\">", "ScreenOffset=\"0, 0\" CameraPoints=\"100, 50;\">")
+                .Replace("<Block Pos=\"40, 40\"", "<!-- its foot --><Block Pos=\"40, 40\"")
                 .Replace("<PuppetSegment", "<!-- the papyrus --><PuppetSegment")
                 .Replace("<PuppetTexture Pos=\"0, 0\" Origin=\"32, 32\"", "<!-- its trunk --><PuppetTexture Pos=\"0, 0\" Origin=\"32.5, 32\""));
             BennuSceneManager level = Load("PapyrusLevel", false);
@@ -293,7 +295,9 @@ namespace Bennu.Tests
                 CultureInfo.CurrentCulture = culture;
             }
             level.Dispose(TestGame.Current);
-            Assert.Contains("Path=\"0.5,0\"", File.ReadAllText("Content/Data/Levels/SavedLevel.xml"));
+            string saved = File.ReadAllText("Content/Data/Levels/SavedLevel.xml");
+            Assert.Contains("Path=\"0.5,0\"", saved);
+            Assert.Contains("CameraPoints=\"100, 50;\"", saved);
 
             // On Hard it has the level's Hard timeout, and its trunk where it was.
             TestGame.LoadGameData();

@@ -244,7 +244,8 @@ namespace BennuGameObjects
             {
                 levelAttribute = document.CreateAttribute("CameraPoints");
                 StringBuilder cameraPointsString = new StringBuilder();
-                foreach (Vector2 point in sceneManager.Camera.Points)
+                // the last point is the screen offset, which loading adds again
+                foreach (Vector2 point in sceneManager.Camera.Points.Take(sceneManager.Camera.Points.Length - 1))
                 {
                     cameraPointsString.Append(point.X.ToString(Globals.InvariantCultureInfo) + ", " + point.Y.ToString(Globals.InvariantCultureInfo));
                     cameraPointsString.Append(";");

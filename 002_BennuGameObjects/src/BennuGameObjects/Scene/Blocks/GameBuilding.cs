@@ -357,6 +357,7 @@ namespace BennuGameObjects.Scene.Blocks
 
             foreach (XmlNode childNode in node.ChildNodes)
             {
+                if (childNode.NodeType != XmlNodeType.Element) continue;
                 rpgBlock = Block.FromXmlNode(sceneManager, this, childNode);
 
                 rpgBlock.SpawnSpeed = spawnSpeed;
