@@ -59,8 +59,8 @@ namespace BennuGame
         {
             graphics = new GraphicsDeviceManager(this);
 
-            graphics.PreferredBackBufferWidth = 800;
-            graphics.PreferredBackBufferHeight = 600;
+            graphics.PreferredBackBufferWidth = GlobalSettings.SCREEN_RESOLUTION_X;
+            graphics.PreferredBackBufferHeight = GlobalSettings.SCREEN_RESOLUTION_Y;
 
             graphics.IsFullScreen = true;
 
@@ -262,10 +262,9 @@ namespace BennuGame
 
             foreach (var gameComponent in Components)
             {
-                var component = (GameComponent)gameComponent;
-                if (component != gamerServicesComponent)
+                if (gameComponent != gamerServicesComponent)
                 {
-                    component.Initialize();
+                    gameComponent.Initialize();
                 }
             }
         }

@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
+using ProjectGlobals;
 
 namespace BennuGame
 {
@@ -58,8 +59,8 @@ namespace BennuGame
 			
             graphics = new GraphicsDeviceManager(this);
 				
-			graphics.PreferredBackBufferWidth = 800; 
-            graphics.PreferredBackBufferHeight = 600;
+			graphics.PreferredBackBufferWidth = GlobalSettings.SCREEN_RESOLUTION_X; 
+            graphics.PreferredBackBufferHeight = GlobalSettings.SCREEN_RESOLUTION_Y;
             graphics.IsFullScreen = false;
 			this.IsMouseVisible = true;			
         }
@@ -74,8 +75,7 @@ namespace BennuGame
 			
 			foreach (var gameComponent in this.Components)
 			{
-				var component = (GameComponent)gameComponent;
-				component.Initialize();
+				gameComponent.Initialize();
 			}	
         }
 
