@@ -290,7 +290,7 @@ namespace BennuGame
         {
             graphics.GraphicsDevice.Clear(Color.Black);
 
-            #region Touch Controls
+            #region Scissoring
 
             graphics.GraphicsDevice.RasterizerState = new RasterizerState { ScissorTestEnable = true };
             graphics.GraphicsDevice.ScissorRectangle = GlobalSettings.Instance.ScissorRectangle;
@@ -303,7 +303,7 @@ namespace BennuGame
 
             base.Draw(gameTime);
 
-            #region Touch Controls
+            #region Scissoring
 
             graphics.GraphicsDevice.RasterizerState = new RasterizerState { ScissorTestEnable = false };
 
@@ -314,7 +314,7 @@ namespace BennuGame
         {
             if (exit) return;
 
-            #region Touch Controls
+            #region Storage Device
 
             bool updatingStorageDevice = false;
 
