@@ -300,11 +300,11 @@ namespace BennuGameObjects.PlayerBirdObjects
             Vector2 direction;
             float traveledDistance;
             int posCounter;
-            float proportionalMovement;
+            float chainAngle;
 
             // Finding bird's facing Direction
-            proportionalMovement = birdHead.Rotation + MathHelper.ToRadians(90);
-            direction = new Vector2((float)Math.Cos(proportionalMovement), (float)Math.Sin(proportionalMovement));
+            chainAngle = birdHead.Rotation + MathHelper.ToRadians(90);
+            direction = new Vector2((float)Math.Cos(chainAngle), (float)Math.Sin(chainAngle));
             direction.Normalize();
             collidedSceneObject = null;
 
@@ -375,14 +375,14 @@ namespace BennuGameObjects.PlayerBirdObjects
                 {
                     // Direction from the bird head to the end of the chain
                     currentVector = balls[balls.Count - 1].Position - birdHead.Position;
-                    proportionalMovement = (float)Math.Atan2(currentVector.Y, currentVector.X) + MathHelper.ToRadians(90f);
+                    chainAngle = (float)Math.Atan2(currentVector.Y, currentVector.X) + MathHelper.ToRadians(90f);
 
                     foreach (BirdTailBall currentBall in balls)
                     {
                         currentBall.Detach();
                         ballCache.Enqueue(currentBall);
                         // Dettached balls keep the chain's direction
-                        currentBall.Rotation = proportionalMovement;
+                        currentBall.Rotation = chainAngle;
                     }
 
                     this.balls.Clear();
