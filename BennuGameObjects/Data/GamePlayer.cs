@@ -234,7 +234,7 @@ namespace BennuGameObjects.Data {
 
                 if (justWonLevel &&
                         !currentLevelWonBefore &&
-                        ((float)(completedCount - 1) / (float)GameData.MapLocations[CurrentMapLocation].LevelCount < WORLD_UNLOCK_PERCENTAGE)) {
+                        ((completedCount - 1) / (float)GameData.MapLocations[CurrentMapLocation].LevelCount < WORLD_UNLOCK_PERCENTAGE)) {
                     worldUnblocked = CurrentMapLocation + 1;
                     return worldUnblocked;
                 }

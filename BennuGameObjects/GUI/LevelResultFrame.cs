@@ -254,7 +254,7 @@ namespace BennuGameObjects.GUI
 					this.isisPuppetFactory.StartHappyMotion(this.isisPuppet, true, false);
 					this.displayLine = this.winLines[GlobalSettings.Instance.Random.Next(this.winLines.Count)];
 				}
-				this.scoreDisplay = (ScoreDisplay)((BennuSceneManager)sceneManager).PointsDisplay;
+				this.scoreDisplay = ((BennuSceneManager)sceneManager).PointsDisplay;
 			}
 			else
 			{
