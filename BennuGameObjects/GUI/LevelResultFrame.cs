@@ -78,8 +78,8 @@ namespace BennuGameObjects.GUI
 				{
 					this.textColor = new Color(148, 16, 16, 0);
 				}
-				this.position = Globals.ScreenCenter + new Vector2(GlobalSettings.Instance.Random.Next(800), GlobalSettings.Instance.Random.Next(600))
-					- new Vector2(800, 600) / 2.0f;
+				this.position = Globals.ScreenCenter + new Vector2(GlobalSettings.Instance.Random.Next(GlobalSettings.SCREEN_RESOLUTION_X), GlobalSettings.Instance.Random.Next(GlobalSettings.SCREEN_RESOLUTION_Y))
+					- new Vector2(GlobalSettings.SCREEN_RESOLUTION_X, GlobalSettings.SCREEN_RESOLUTION_Y) / 2.0f;
 				this.direction = new Vector2((float)GlobalSettings.Instance.Random.Next(5) - 2.5f, (float)GlobalSettings.Instance.Random.Next(5) - 2.5f);
 				this.rotation = 0.0f;
 				this.scale = 0.01f;
