@@ -310,10 +310,10 @@ namespace BennuGameObjects.Data
                 new GamepadData(playerIndex), GamePlayer.ControlDevice.Gamepad,
                 new SortedList<int, List<GamePlayerCompletedLevel>>(),
                 new Dictionary<string, SortedList<int, List<GamePlayerCompletedLevel>>>(),
-                0.9f, Difficulty.Normal);
+                ProjectGlobals.GlobalSettings.DEFAULT_SCREEN_SCALE, Difficulty.Normal);
             if (currentPlayers.Count == 0)
             {
-                ProjectGlobals.GlobalSettings.Instance.Scale = 0.9f;
+                ProjectGlobals.GlobalSettings.Instance.Scale = ProjectGlobals.GlobalSettings.DEFAULT_SCREEN_SCALE;
                 ProjectGlobals.GlobalSettings.Instance.RecalculateScaleObjects();
             }
 

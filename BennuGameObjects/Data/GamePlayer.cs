@@ -450,7 +450,7 @@ namespace BennuGameObjects.Data {
 
             //This is optional
             name = node.Attributes["ScreenScale"];
-            float screenScale = name == null ? .9f : Convert.ToSingle(name.Value, Globals.InvariantCultureInfo);
+            float screenScale = name == null ? ProjectGlobals.GlobalSettings.DEFAULT_SCREEN_SCALE : Convert.ToSingle(name.Value, Globals.InvariantCultureInfo);
 
             //Likewise optional
             name = node.Attributes["CurrentDifficulty"];
