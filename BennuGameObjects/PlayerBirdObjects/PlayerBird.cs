@@ -253,7 +253,7 @@ namespace BennuGameObjects.PlayerBirdObjects
                     285f * new Vector2((float)Math.Cos(pointerRotation), (float)Math.Sin(pointerRotation)),
                     null, head.TintColor, head.Body.Rotation - (float)Math.PI, pointerTextureOrigin,
                     1 / (1 - GlobalSettings.Instance.Zoom), SpriteEffects.None, 0f);
-                if (GameData.CurrentPlayers[0].CurrentDifficulty == 0)
+                if (GameData.CurrentPlayers[0].CurrentDifficulty == Difficulty.Normal)
                 {
                     for (float i = 47.5f; i < 285f; i += 47.5f)
                     {
