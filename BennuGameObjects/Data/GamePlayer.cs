@@ -234,7 +234,7 @@ namespace BennuGameObjects.Data {
 
                 if (justWonLevel &&
                         !currentLevelWonBefore &&
-                        ((float)(completedCount - 1) / (float)GameData.MapLocations[CurrentMapLocation].LevelCount < WORLD_UNLOCK_PERCENTAGE)) {
+                        ((completedCount - 1) / (float)GameData.MapLocations[CurrentMapLocation].LevelCount < WORLD_UNLOCK_PERCENTAGE)) {
                     worldUnblocked = CurrentMapLocation + 1;
                     return worldUnblocked;
                 }
@@ -450,7 +450,7 @@ namespace BennuGameObjects.Data {
 
             //This is optional
             name = node.Attributes["ScreenScale"];
-            float screenScale = name == null ? .9f : Convert.ToSingle(name.Value, Globals.InvariantCultureInfo);
+            float screenScale = name == null ? ProjectGlobals.GlobalSettings.DEFAULT_SCREEN_SCALE : Convert.ToSingle(name.Value, Globals.InvariantCultureInfo);
 
             //Likewise optional
             name = node.Attributes["CurrentDifficulty"];
