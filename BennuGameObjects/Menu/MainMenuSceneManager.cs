@@ -34,7 +34,7 @@ namespace BennuGameObjects.Menu {
         public const float MIN_SELECTION_INTERVAL = 100;  //Minimum interval between selections (in ms)
         public const float MAX_BUTTON_MOVE_TIME = 3000; //Miliseconds in which the move should be done
         public const int BOTTOM_SCENE_HEIGHT = 513;
-        public const int NATURAL_BUTTON_POSITION = 400;
+        public const int MAX_WIND_FORCE = 400;
 
         private MainMenuButton[] mainMenuButtons;
         private MainMenuButton? clickedButton;
@@ -131,7 +131,7 @@ namespace BennuGameObjects.Menu {
             sceneBackgroundColumnGeom.RestitutionCoefficient = BUTTON_UP_SOFTNESS;
             physicsSimulator.Add(sceneBackgroundColumnBody);
 
-            windParticleFX = new WindParticleFX(this, middleParticleSystem, backParticleSystem, NATURAL_BUTTON_POSITION, soundManagerComponent);
+            windParticleFX = new WindParticleFX(this, middleParticleSystem, backParticleSystem, MAX_WIND_FORCE, soundManagerComponent);
 
             // **** BUTTONS ****** //
             mainMenuButtons = new MainMenuButton[5];

@@ -264,7 +264,7 @@ namespace Bennu.Tests
             game.StepUntil(() => !wind.IsBlowing);
             game.Step(1);
             SoundEffectInstance sound = (SoundEffectInstance)typeof(WindParticleFX).GetField("windFX", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wind);
-            Assert.Equal(Math.Min(wind.WindForce.X * 4 / MainMenuSceneManager.NATURAL_BUTTON_POSITION, 1), sound.Volume, 2);
+            Assert.Equal(Math.Min(wind.WindForce.X * 4 / MainMenuSceneManager.MAX_WIND_FORCE, 1), sound.Volume, 2);
         }
 
         [Fact]
