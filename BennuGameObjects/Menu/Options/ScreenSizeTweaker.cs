@@ -377,8 +377,8 @@ namespace BennuGameObjects.Menu.Options
                         ProjectGlobals.GlobalSettings.Instance.Scale +=
                             SIZE_CHANGE_SPEED;
 
-                        if (ProjectGlobals.GlobalSettings.Instance.Scale > 1)
-                            ProjectGlobals.GlobalSettings.Instance.Scale = 1;
+                        if (ProjectGlobals.GlobalSettings.Instance.Scale > MAX_SCALE)
+                            ProjectGlobals.GlobalSettings.Instance.Scale = MAX_SCALE;
 
                         ProjectGlobals.GlobalSettings.Instance.RecalculateScaleObjects();
 
