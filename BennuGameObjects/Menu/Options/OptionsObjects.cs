@@ -86,9 +86,9 @@ namespace BennuGameObjects.Menu.Options
 
         public SceneObject GetIdOwner(int id)
         {
-            SceneObject so = ((DirectionGuiSceneObject)controlTweaker).GetIdOwner(id);
+            SceneObject so = controlTweaker.GetIdOwner(id);
             if (so != null) return so;
-            so = ((DirectionGuiSceneObject)soundLevelTweaker).GetIdOwner(id);
+            so = soundLevelTweaker.GetIdOwner(id);
             if (so != null) return so;
             so = screenSizeTweaker.GetIdOwner(id);
             if (so != null) return so;

@@ -294,7 +294,7 @@ namespace BennuGameObjects.Menu.Options
         private float SetMusicVolumeFromBody()
         {
             float bodyAngle = GetMusicContinuousAngle(musicIndicatorBody.Rotation);
-            float bodyVolume = MathHelper.Max(MathHelper.Min((float)(bodyAngle - 3*MathHelper.Pi/2.0)/(float)(MathHelper.Pi/2), 1), 0);
+            float bodyVolume = MathHelper.Max(MathHelper.Min((float)(bodyAngle - 3*MathHelper.Pi/2.0)/(MathHelper.Pi/2), 1), 0);
             sceneManager.SoundManagerComponent.SongVolume = bodyVolume;
             if (GameData.CurrentPlayers.Count > 0)
             {
@@ -315,7 +315,7 @@ namespace BennuGameObjects.Menu.Options
         private float SetFxVolumeFromBody()
         {
             float bodyAngle = GetFXContinuousAngle(fxIndicatorBody.Rotation);
-            float bodyVolume = 1 - MathHelper.Max(MathHelper.Min(bodyAngle/(float)(MathHelper.Pi/2), 1), 0);
+            float bodyVolume = 1 - MathHelper.Max(MathHelper.Min(bodyAngle/(MathHelper.Pi/2), 1), 0);
             sceneManager.SoundManagerComponent.FxVolume = bodyVolume;
             if (GameData.CurrentPlayers.Count > 0)
             {
