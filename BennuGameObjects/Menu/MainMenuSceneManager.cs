@@ -617,9 +617,8 @@ namespace BennuGameObjects.Menu {
             foreach (GamePlayer gamePlayer in GameData.CurrentPlayers.ToArray()) {
                 if (gamePlayer.GamepadData.PlayerIndex == playerIndex) {
                     playerFound = true;
-                    GamePadThumbSticks gpts = gamepadState.ThumbSticks;
 
-                    float tsX = gpts.Left.X;
+                    float tsX = gamepadState.ThumbSticks.Left.X;
                     float tsY = gamepadState.ThumbSticks.Left.Y;
 
                     //The selected menu will receive the gamepad state as well
