@@ -263,12 +263,12 @@ namespace BennuGameObjects.Menu.Options
 
         public override SceneObject ContainsBody(Body body)
         {
-            SceneObject body0;
+            SceneObject owner;
 
             foreach (ControlTweakerPlayerSelect playerSelect in playerSelects)
             {
-                body0 = playerSelect.ContainsBody(body);
-                if (body0 != null)
+                owner = playerSelect.ContainsBody(body);
+                if (owner != null)
                 {
                     if ((playerSelect == playerSelects[0] &&
                         (playerSelect.CurrentState == ControlTweakerPlayerSelect.State.Extended ||
@@ -284,14 +284,14 @@ namespace BennuGameObjects.Menu.Options
                         this.helpTextFrame.TextLines = new string[] { "Click to select controls for player 1." };
                     }
 
-                    return body0;
+                    return owner;
                 }
             }
 
             foreach (ControlTweakerSlider slider in sliders)
             {
-                body0 = slider.ContainsBody(body);
-                if (body0 != null)
+                owner = slider.ContainsBody(body);
+                if (owner != null)
                 {
                     if ((slider == sliders[0] &&
                         (slider.CurrentState == ControlTweakerSlider.SliderState.Extended ||
@@ -307,7 +307,7 @@ namespace BennuGameObjects.Menu.Options
                         this.helpTextFrame.TextLines = new string[] { "Click to use the keyboard and change keys for player " + ((currentPlayer == GameData.Players[0]) ? "1" : "2") + "." };
                     }
 
-                    return body0;
+                    return owner;
                 }
             }
             return null;
