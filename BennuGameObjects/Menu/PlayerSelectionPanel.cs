@@ -120,7 +120,7 @@ namespace BennuGameObjects.Menu
                                                        GamePlayer.ControlDevice.Keyboard,
                                                        new SortedList<int, List<GamePlayerCompletedLevel>>(),
                                                        new Dictionary<string, SortedList<int, List<GamePlayerCompletedLevel>>>(),
-                                                       0.9f,
+                                                       ProjectGlobals.GlobalSettings.DEFAULT_SCREEN_SCALE,
                                                        Difficulty.Normal);
                 GameData.Players.Add(gamePlayer);
                 GameData.CurrentPlayers.Clear();
