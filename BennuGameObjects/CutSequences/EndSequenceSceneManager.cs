@@ -20,7 +20,6 @@ using BennuGameObjects.PuppetTheatre.Factories;
 using BennuGameObjects.PuppetTheatre;
 using BennuGameObjects.PuppetTheatre.Modifiers;
 using BennuGameObjects.PuppetTheatre.FX;
-using IGameTime = Microsoft.Xna.Framework.GameTime;
 using BennuGameObjects.GUI;
 using BennuGameObjects.Modifiers;
 using BennuGameObjects.Data;
@@ -749,7 +748,7 @@ namespace BennuGameObjects.CutSequences
 		/// Jumps to the next event.
 		/// </summary>
 		/// <param name="gameTime">Time elapsed so far.</param>
-		protected override void AdvanceToNextEvent(IGameTime gameTime)
+		protected override void AdvanceToNextEvent(GameTime gameTime)
 		{
 			base.AdvanceToNextEvent(gameTime);
 
