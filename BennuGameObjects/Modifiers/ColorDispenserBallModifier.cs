@@ -90,7 +90,7 @@ namespace BennuGameObjects.Modifiers
 
             if (currentState != State.Normal)
             {
-                emitter.ParticleSpeed = (float)BALL_SPEED * 11 / currentRadius;
+                emitter.ParticleSpeed = BALL_SPEED * 11 / currentRadius;
 
                 if (currentState == State.Expanding)
                 {
