@@ -55,10 +55,10 @@ namespace BennuGameObjects.PuppetTheatre.Factories
             leftArmPuppetTexture.SortDepth = 0.1f;
             leftArmPuppetSegment.PuppetTextures.Add(leftArmPuppetTexture);
 
-            PuppetTexture leftBlockPuppetTexture = new PuppetTexture(sceneManager, leftArmPuppetSegment,
+            PuppetTexture ankhPuppetTexture = new PuppetTexture(sceneManager, leftArmPuppetSegment,
                 new Vector2(-15, 181), new Vector2(21, 5), "Content\\Textures\\Puppets\\Isis\\Ankh");
-            leftBlockPuppetTexture.SortDepth = 0.1f;
-            leftArmPuppetSegment.PuppetTextures.Add(leftBlockPuppetTexture);
+            ankhPuppetTexture.SortDepth = 0.1f;
+            leftArmPuppetSegment.PuppetTextures.Add(ankhPuppetTexture);
 
             PuppetSegment rightArmPuppetSegment = new PuppetSegment(sceneManager, isisPuppet, new Vector2(115, 109), new Vector2(125, 113));
             isisPuppet.PuppetSegments[SEGMENT_RIGHT_ARM] = rightArmPuppetSegment;
@@ -67,10 +67,10 @@ namespace BennuGameObjects.PuppetTheatre.Factories
             rightArmPuppetTexture.SortDepth = 0.1f;
             rightArmPuppetSegment.PuppetTextures.Add(rightArmPuppetTexture);
 
-            PuppetTexture armorPuppetTexture = new PuppetTexture(sceneManager, rightArmPuppetSegment,
+            PuppetTexture staffPuppetTexture = new PuppetTexture(sceneManager, rightArmPuppetSegment,
                 new Vector2(75, -31), new Vector2(12, 205), "Content\\Textures\\Puppets\\Isis\\Staff");
-            armorPuppetTexture.SortDepth = 0.1f;
-            rightArmPuppetSegment.PuppetTextures.Add(armorPuppetTexture);
+            staffPuppetTexture.SortDepth = 0.1f;
+            rightArmPuppetSegment.PuppetTextures.Add(staffPuppetTexture);
 
             PuppetSegment leftLegPuppetSegment = new PuppetSegment(sceneManager, isisPuppet, new Vector2(20, 353), new Vector2(48, 356));
             isisPuppet.PuppetSegments[SEGMENT_LEFT_LEG] = leftLegPuppetSegment;
