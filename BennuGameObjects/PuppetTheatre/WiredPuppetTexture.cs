@@ -32,8 +32,8 @@ namespace BennuGameObjects.PuppetTheatre
         }
 
 
-        public WiredPuppetTexture(SceneManager newSceneManager, PuppetSegment newContainerSegment, Vector2 newPosition, Vector2 newOrigin, string newwireTexturePath, Vector2 newWireOffset, float newWireTopOffsetX) :
-            base(newSceneManager, newContainerSegment, newPosition, newOrigin, newwireTexturePath)
+        public WiredPuppetTexture(SceneManager newSceneManager, PuppetSegment newContainerSegment, Vector2 newPosition, Vector2 newOrigin, string newTexturePath, Vector2 newWireOffset, float newWireTopOffsetX) :
+            base(newSceneManager, newContainerSegment, newPosition, newOrigin, newTexturePath)
         {
             wireTexture = Globals.ContentManager.Load<Texture2D>(@"Content\Textures\MainMenu\Rope");
             wireTextureOrigin = new Vector2(wireTexture.Width / 2f, wireTexture.Height / 2f);
