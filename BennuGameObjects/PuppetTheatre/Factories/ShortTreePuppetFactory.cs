@@ -16,8 +16,8 @@ namespace BennuGameObjects.PuppetTheatre.Factories
         public override Puppet CreatePuppet(SceneManager sceneManager)
         {
             Vector2 position = new Vector2(650, 200);
-            Vector2 size = new Vector2(85, 210);
-            ShortTreePuppet newTree = new ShortTreePuppet(sceneManager, position, size);
+            Vector2 origin = new Vector2(85, 210);
+            ShortTreePuppet newTree = new ShortTreePuppet(sceneManager, position, origin);
             //TRUNK
             PuppetSegment newPuppetSegment = new PuppetSegment(sceneManager, newTree, Vector2.Zero, new Vector2(79, 110));
             newTree.PuppetSegments[SEGMENT_TRUNK] = newPuppetSegment;
