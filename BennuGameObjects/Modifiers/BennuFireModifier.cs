@@ -56,11 +56,11 @@ namespace BennuGameObjects.Modifiers
                     {
                         if (Block.CurrentState != Block.State.Destroyed)
                         {
-                            Vector2 diffToBirdHead = (Block.Position - currentPosition);
-                            if (diffToBirdHead.Length() > 5)
+                            Vector2 diffToBlock = (Block.Position - currentPosition);
+                            if (diffToBlock.Length() > 5)
                             {
-                                diffToBirdHead.Normalize();
-                                currentPosition += diffToBirdHead * 4;
+                                diffToBlock.Normalize();
+                                currentPosition += diffToBlock * 4;
                             }
                         }
                         else
