@@ -129,7 +129,7 @@ namespace BennuGameObjects.CutSequences
             background.ScreenLayer = ScreenLayer.Back;
             sceneObjects.Add(background);
 
-            InitializeBennuAndSetDialog();
+            InitializeBennuAndIsisDialog();
 
             InitializeParticleSystemAssets();
             CreateSunParticleEmitter();
@@ -185,7 +185,7 @@ namespace BennuGameObjects.CutSequences
             }
         }
 
-        private void InitializeBennuAndSetDialog()
+        private void InitializeBennuAndIsisDialog()
         {
             //add bennu-isis dialog frame
             KeyboardData kd = GameData.Players[0].KeyboardData;
@@ -291,7 +291,7 @@ namespace BennuGameObjects.CutSequences
             isisPuppetFactory.StartTalking(isisPuppet);
         }
 
-        private void StopSetTalking()
+        private void StopIsisTalking()
         {
             isisPuppetFactory.StopTalking(isisPuppet);
         }
@@ -330,7 +330,7 @@ namespace BennuGameObjects.CutSequences
             explosionStartTime = DateTime.Now;
         }
 
-        private void ExitStageLeftSet()
+        private void ExitStageLeftIsis()
         {
             isisPuppetFactory.StartWalkingMotion(isisPuppet, false);
         }
@@ -399,7 +399,7 @@ namespace BennuGameObjects.CutSequences
             else
             {
                 tf.OnDisplay += StartIsisTalking;
-                tf.OnHide += StopSetTalking;
+                tf.OnHide += StopIsisTalking;
             }
             return tf;
         }
