@@ -299,7 +299,7 @@ namespace BennuGameObjects.Scene
             target = target / playerBirds.Count - Globals.ScreenCenter;
             if (!ignoreSceneLimits)
             {
-                target = Vector2.Clamp(target, Vector2.Zero, new Vector2(physicsSimulator.SceneWidth - 800, physicsSimulator.SceneHeight - 600));
+                target = Vector2.Clamp(target, Vector2.Zero, new Vector2(physicsSimulator.SceneWidth - GlobalSettings.SCREEN_RESOLUTION_X, physicsSimulator.SceneHeight - GlobalSettings.SCREEN_RESOLUTION_Y));
             }
             screenOffset = smoothly ? screenOffset + (target - screenOffset) * FOLLOW_FACTOR : target;
         }
