@@ -7,6 +7,7 @@ using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Collisions;
 using BennuGameObjects.Scene;
 using BennuGameObjects.Data;
+using ProjectGlobals;
 
 namespace BennuGameObjects.HUD
 {
@@ -27,9 +28,9 @@ namespace BennuGameObjects.HUD
         {
             bottomBarPosition = new Vector2(sceneManager.PhysicsSimulator.SceneWidth / 2f,
                                             sceneManager.PhysicsSimulator.SceneHeight - (Texture.Height / 2f));
-            drawPosition = new Vector2(800f / 2f,
-                                       600f - (Texture.Height / 2f));
-            eclipse = new Eclipse(sceneManager, new Vector2(800f / 2f, 600f - Texture.Height / 2f), timeout);
+            drawPosition = new Vector2(GlobalSettings.SCREEN_RESOLUTION_X / 2f,
+                                       GlobalSettings.SCREEN_RESOLUTION_Y - (Texture.Height / 2f));
+            eclipse = new Eclipse(sceneManager, new Vector2(GlobalSettings.SCREEN_RESOLUTION_X / 2f, GlobalSettings.SCREEN_RESOLUTION_Y - Texture.Height / 2f), timeout);
             eclipse.SortDepth = 1f;
             FinalizeBody(bottomBarPosition + new Vector2(0f, 6f));
             endIsNear = false;
@@ -47,7 +48,7 @@ namespace BennuGameObjects.HUD
 
         public override void Update(GameTime gameTime)
         {
-            eclipse.Position = new Vector2(800f / 2f, 600f - Texture.Height / 2f);
+            eclipse.Position = new Vector2(GlobalSettings.SCREEN_RESOLUTION_X / 2f, GlobalSettings.SCREEN_RESOLUTION_Y - Texture.Height / 2f);
             eclipse.Update(gameTime);
             if (((BennuSceneManager)sceneManager).Timeout - ((BennuSceneManager)sceneManager).GetSecondsElapsed(gameTime) < 55)
             {
