@@ -154,7 +154,7 @@ namespace BennuGameObjects.Scene.Blocks
         {
             foreach(Block block in blocks)
             {
-                if(block != null && (block as EditableSceneObject).Body == body)
+                if(block != null && block.Body == body)
                     return this;
             }
             return null;
