@@ -183,7 +183,7 @@ namespace BennuGameObjects
             LoadSceneAttributes(nodeLevel.Attributes, ref physicsSimulator, ref screenOffset);
             LoadLevelAttributes(nodeLevel.Attributes, screenOffset, out timeout, out normalTimeout, out hasBorders, out cameraPoints);
 
-            sceneManager = new BennuSceneManager(game, physicsSimulator, soundManagerComponent, newGamepadInputComponent, newKeyboardInputComponent, newMouseInputComponent, timeElapsed, (int)Data.GameData.CurrentPlayers[0].CurrentDifficulty == 0 ? normalTimeout : timeout, hasBorders, gameEditMode, isRestart, hasBorders, cameraPoints);
+            sceneManager = new BennuSceneManager(game, physicsSimulator, soundManagerComponent, newGamepadInputComponent, newKeyboardInputComponent, newMouseInputComponent, timeElapsed, Data.GameData.CurrentPlayers[0].CurrentDifficulty == Data.Difficulty.Normal ? normalTimeout : timeout, hasBorders, gameEditMode, isRestart, hasBorders, cameraPoints);
             sceneManager.LevelTimeout = timeout;
             sceneManager.LevelNormalTimeout = normalTimeout;
 
